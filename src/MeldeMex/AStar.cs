@@ -282,7 +282,7 @@ namespace MeldeMex
 			{
 				// Reaching the last cap means the end node was never taken, so the path is
 				// partial.
-				NavigationPath.Status status = mIterationCount < mMaxIterations?NavigationPath.Status.Complete:NavigationPath.Status.Partial;
+				NavigationPath.Status status = mIterationCount < mMaxIterations?NavigationPath.Status.Full:NavigationPath.Status.Partial;
 
 				// Construct the final path in reverse ordering
 				mPath.setStatus(status);
