@@ -1,0 +1,35 @@
+namespace DawnOfMan
+{
+    // Plain stand-ins: the AI rules and player commands below are constructed by the beings'
+    // createAiRules but do nothing; a rule list skips them (AiRule.update returns false).
+
+    public class AiRuleBringTransportToTown : AiRule { }
+    public class AiRuleCelebrate : AiRule { }
+    public class AiRuleCombatPositions : AiRule { }
+    public class AiRuleDrink : AiRule { public AiRuleDrink(float threshold) { } }
+    public class AiRuleDrinkAlcohol : AiRule { }
+    public class AiRuleEat : AiRule { public AiRuleEat(float threshold) { } }
+    public class AiRuleGoGetBetterItems : AiRule { }
+    public class AiRuleGoGetDefaultItems : AiRule { }
+    public class AiRuleGoGetOutfit : AiRule { }
+    public class AiRuleGoGetResourceToEat : AiRule { public AiRuleGoGetResourceToEat(float threshold) { } }
+    public class AiRuleGoGetResourceToStore : AiRule { }
+    public class AiRuleGoGetTransport : AiRule { }
+    public class AiRuleGoGetWeapons : AiRule { public AiRuleGoGetWeapons(ResourceAttribute attribute) { } }
+    public class AiRuleGoReturnWarmOutfit : AiRule { }
+    public class AiRuleGoStoreResource : AiRule { }
+    public class AiRuleRecoverMorale : AiRule { }
+    public class AiRuleRest : AiRule { }
+    public class AiRuleShelter : AiRule { }
+    public class AiRuleTaskDeliverResource : AiRule { }
+    public class AiRuleTaskFinalize : AiRule { public AiRuleTaskFinalize(TaskType taskType) { } }
+    public class AiRuleTaskGetResource : AiRule { }
+    public class AiRuleTaskGetTool : AiRule { }
+    public class AiRuleTaskMeetup : AiRule { public AiRuleTaskMeetup(TaskType taskType) { } }
+    public class AiRuleTraderUnclip : AiRule { }
+    public class AiRuleWander : AiRule { }
+    public class CommandAttack : AiRule { }
+    public class CommandEnterStructure : AiRule { }
+    public class CommandGetTransport : AiRule { }
+    public class CommandPickUpResource : AiRule { }
+}

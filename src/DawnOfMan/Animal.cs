@@ -1,0 +1,10 @@
+namespace DawnOfMan
+{
+    public class Animal : Being
+    {
+        public AnimalType getAnimalType()
+        {
+            return (AnimalType)getEntityType();
+        }
+    }
+}

@@ -1,0 +1,508 @@
+using System;
+using System.Collections.Generic;
+using MeldeMex;
+using UnityEngine;
+
+namespace DawnOfMan
+{
+    /// <summary>
+    /// Owns every entity: spawns, morphs, destroys, updates them with the time slicing of
+    /// GameConstants, finds and counts them, and saves them.
+    /// </summary>
+    public class EntityManager : TransientSingleton<EntityManager>, SelfSerializable
+    {
+        private const float WarningSignSize = 24f;
+
+        private class Header
+        {
+            public int NextId = 1;
+            public float YearTime;
+            public List<string> UnlockedTechs = new List<string>();
+            /// <summary>
+            /// Class name of each saved entity, in the order of Body.Entities.
+            /// </summary>
+            public string[] Classes;
+        }
+
+        private class Body
+        {
+            public List<Entity> Entities;
+        }
+
+        private Header mState = new Header();
+        private NavigationGraph mNavigationGraph;
+        private MessageLog mMessageLog;
+        private List<Entity> mEntities = new List<Entity>();
+        private List<Entity> mUpdateList = new List<Entity>();
+        private Dictionary<int, Entity> mEntitiesById = new Dictionary<int, Entity>();
+        private List<Entity> mLoadedEntities = new List<Entity>();
+        private List<Entity> mMorphedEntities = new List<Entity>();
+
+        public EntityManager(NavigationGraph navigationGraph)
+        {
+            mNavigationGraph = navigationGraph;
+            mMessageLog = new MessageLog();
+        }
+
+        /// <summary>
+        /// Entities read from a save are initialized here; spawned ones already were.
+        /// </summary>
+        public void init()
+        {
+            foreach (Entity entity in mLoadedEntities)
+            {
+                entity.preInit();
+            }
+            foreach (Entity entity in mLoadedEntities)
+            {
+                entity.init();
+            }
+            mLoadedEntities.Clear();
+        }
+
+        public override void destroy()
+        {
+            foreach (Entity entity in mEntities)
+            {
+                entity.destroy();
+            }
+            mEntities.Clear();
+            mEntitiesById.Clear();
+            mMessageLog.destroy();
+            base.destroy();
+        }
+
+        public NavigationGraph getNavigationGraph()
+        {
+            return mNavigationGraph;
+        }
+
+        public List<Entity> getEntities()
+        {
+            return mEntities;
+        }
+
+        public Entity findEntity(int id)
+        {
+            Entity entity;
+            mEntitiesById.TryGetValue(id, out entity);
+            return entity;
+        }
+
+        //---------------------------------------------------------------------------------------
+        // Lifecycle
+
+        public T spawn<T>(EntityType entityType, EntityParameters parameters) where T : PhysicalEntity, new()
+        {
+            T entity = new T();
+            entity.initState(mState.NextId++, entityType, parameters);
+            add(entity);
+            entity.init();
+            entity.onSpawn();
+            return entity;
+        }
+
+        public PhysicalEntity spawn(EntityType entityType, EntityParameters parameters)
+        {
+            if (entityType is HumanType)
+            {
+                return spawn<Resident>(entityType, parameters);
+            }
+            if (entityType is AnimalType)
+            {
+                return spawn<Animal>(entityType, parameters);
+            }
+            if (entityType is ResourceType)
+            {
+                return spawn<Resource>(entityType, parameters);
+            }
+            if (entityType is TransportType)
+            {
+                return spawn<Transport>(entityType, parameters);
+            }
+            if (entityType is StructureType)
+            {
+                return spawn<Structure>(entityType, parameters);
+            }
+            return spawn<PhysicalEntity>(entityType, parameters);
+        }
+
+        /// <summary>
+        /// The new being takes the old one's id and place in the lists; the old one is destroyed at
+        /// the end of the next fixed update, so the caller may still use it.
+        /// </summary>
+        public T morphBeing<T>(Being being) where T : Being, new()
+        {
+            T newBeing = new T();
+            newBeing.morphFrom(being);
+            mEntities[mEntities.IndexOf(being)] = newBeing;
+            mEntitiesById[newBeing.getId()] = newBeing;
+            mMorphedEntities.Add(being);
+            return newBeing;
+        }
+
+        public void destroyPhysicalEntity(PhysicalEntity entity)
+        {
+            PhysicalEntity parent = entity.getParent();
+            if (!entity.isActive() && parent != null && parent.getSlotStorage() != null)
+            {
+                parent.getSlotStorage().removeItem(entity);
+            }
+            mMessageLog.clearTarget(entity);
+            entity.destroy();
+            mEntities.Remove(entity);
+            mEntitiesById.Remove(entity.getId());
+        }
+
+        private void add(Entity entity)
+        {
+            mEntities.Add(entity);
+            mEntitiesById[entity.getId()] = entity;
+        }
+
+        public void fixedUpdate(float gameDelta, int frameIndex)
+        {
+            if (gameDelta <= 0f)
+            {
+                return;
+            }
+            mUpdateList.Clear();
+            mUpdateList.AddRange(mEntities);
+            foreach (Entity entity in mUpdateList)
+            {
+                if (entity.isDestroyed() || mMorphedEntities.Contains(entity))
+                {
+                    continue;
+                }
+                if (entity.hasToUpdate())
+                {
+                    entity.update(gameDelta);
+                }
+                if (entity.hasToUpdateSliced() && (frameIndex & GameConstants.UpateTimeSlicingMask) == entity.getSlicedUpdateId())
+                {
+                    entity.slicedUpdate(gameDelta * GameConstants.UpdateTimeSlicing);
+                }
+                if ((frameIndex & GameConstants.TickTimeSlicingMask) == entity.getTickId())
+                {
+                    entity.tick(gameDelta * GameConstants.TickTimeSlicing);
+                }
+            }
+            mState.YearTime += gameDelta;
+            if (mState.YearTime >= GameplayConstants.YearTime)
+            {
+                mState.YearTime -= GameplayConstants.YearTime;
+                mUpdateList.Clear();
+                mUpdateList.AddRange(mEntities);
+                foreach (Entity entity in mUpdateList)
+                {
+                    if (!entity.isDestroyed())
+                    {
+                        entity.yearTick();
+                    }
+                }
+            }
+            foreach (Entity entity in mMorphedEntities)
+            {
+                entity.destroy();
+            }
+            mMorphedEntities.Clear();
+        }
+
+        public void onSeasonStart(SeasonDefinition season, SeasonDefinition previousSeason)
+        {
+            foreach (Entity entity in mEntities.ToArray())
+            {
+                entity.onSeasonStart(season, previousSeason);
+            }
+        }
+
+        /// <summary>
+        /// Setting the position again drops each entity's cached nearest node.
+        /// </summary>
+        public void onNavigationGraphUpdated()
+        {
+            foreach (Entity entity in mEntities)
+            {
+                PhysicalEntity physicalEntity = entity as PhysicalEntity;
+                if (physicalEntity != null)
+                {
+                    physicalEntity.setPosition(physicalEntity.getPosition());
+                }
+            }
+        }
+
+        public void onGui()
+        {
+            Camera camera = GameCamera.CurrentInstance.getCameraComponent();
+            foreach (Entity entity in mEntities)
+            {
+                Being being = entity as Being;
+                if (being == null || !being.isActive())
+                {
+                    continue;
+                }
+                WarningSign sign = being.getWarningSign();
+                if (sign != WarningSign.Count && sign != WarningSign.None)
+                {
+                    Vector3 point = camera.WorldToScreenPoint(being.getPosition() + Vector3.up * being.getHeight());
+                    if (point.z > 0f)
+                    {
+                        GUI.DrawTexture(new Rect(point.x - WarningSignSize * 0.5f, Screen.height - point.y - WarningSignSize, WarningSignSize, WarningSignSize), GlobalResources.getWarningSign(sign));
+                    }
+                }
+            }
+        }
+
+        //---------------------------------------------------------------------------------------
+        // Counts
+
+        private int count(Predicate<Entity> predicate)
+        {
+            int result = 0;
+            foreach (Entity entity in mEntities)
+            {
+                if (predicate(entity))
+                {
+                    result++;
+                }
+            }
+            return result;
+        }
+
+        public int getResidentCount()
+        {
+            return count(e => e is Resident);
+        }
+
+        public int getAliveResidentCount()
+        {
+            return count(e => e is Resident && ((Resident)e).isAlive());
+        }
+
+        public int getAliveHumanCount(Team team)
+        {
+            return count(e => e is Human && e.getTeam() == team && ((Human)e).isAlive());
+        }
+
+        public int getEntityCount(EntityType entityType)
+        {
+            return count(e => e.getEntityType() == entityType);
+        }
+
+        public int getEntityCount(Team team, EntityType entityType)
+        {
+            return count(e => e.getEntityType() == entityType && e.getTeam() == team);
+        }
+
+        public int getAliveEntityCount(EntityType entityType)
+        {
+            return count(e => e.getEntityType() == entityType && e is Being && ((Being)e).isAlive());
+        }
+
+        public int getDeadAnimalCount(AnimalType animalType)
+        {
+            return count(e => e.getEntityType() == animalType && e is Animal && ((Animal)e).isDead());
+        }
+
+        public int getResidentAnimalCount()
+        {
+            return count(isResidentAnimal);
+        }
+
+        public int getShelteringAnimalCount()
+        {
+            return count(e => isResidentAnimal(e) && !((Animal)e).isActive());
+        }
+
+        private bool isResidentAnimal(Entity entity)
+        {
+            return entity is Animal && entity.getTeam() == Team.Player && ((Animal)entity).isAlive();
+        }
+
+        public int getAnimalCapacity()
+        {
+            int capacity = 0;
+            foreach (Entity entity in mEntities)
+            {
+                Buildable buildable = entity as Buildable;
+                if (buildable != null && buildable.isBuilt() && buildable.getTeam() == Team.Player)
+                {
+                    foreach (SlotDefinition slotDefinition in buildable.getPhysicalEntityType().getSlotDefinitions())
+                    {
+                        if (slotDefinition.SlotType == SlotType.Animal)
+                        {
+                            capacity += slotDefinition.Count * slotDefinition.Capacity;
+                        }
+                    }
+                }
+            }
+            return capacity;
+        }
+
+        public int getBuiltEntityCount(Team team, BuildableType buildableType)
+        {
+            return count(e => e.getEntityType() == buildableType && e.getTeam() == team && ((Buildable)e).isBuilt());
+        }
+
+        /// <summary>
+        /// Plain stand-in: there is no production in this build, so no recipe runs continuously.
+        /// </summary>
+        public int getContinuousRecipeCount(Recipe recipe)
+        {
+            return 0;
+        }
+
+        public bool isProductionContinuous(EntityType entityType)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Plain stand-in: the data has no dwelling capacity, so there is always room.
+        /// </summary>
+        public bool hasResidentCapacity()
+        {
+            return true;
+        }
+
+        //---------------------------------------------------------------------------------------
+        // Techs
+
+        public void unlockTech(TechType techType)
+        {
+            if (!isTechUnlocked(techType))
+            {
+                mState.UnlockedTechs.Add(techType.getId());
+            }
+        }
+
+        public bool isTechUnlocked(TechType techType)
+        {
+            return mState.UnlockedTechs.Contains(techType.getId());
+        }
+
+        public int countLockedTechs()
+        {
+            return EntityTypeManager.CurrentInstance.getTypeEntities<TechType>().FindAll(t => !isTechUnlocked((TechType)t)).Count;
+        }
+
+        /// <summary>
+        /// Types carry no requirements, so they are always met.
+        /// </summary>
+        public bool areRequirementsMet(EntityType entityType)
+        {
+            return true;
+        }
+
+        //---------------------------------------------------------------------------------------
+        // Finds
+
+        private T findNearest<T>(Vector3 position, float maxDistance, Predicate<T> predicate) where T : class
+        {
+            T nearest = null;
+            float nearestDistance = maxDistance;
+            foreach (Entity entity in mEntities)
+            {
+                T candidate = entity as T;
+                if (candidate != null && predicate(candidate))
+                {
+                    float distance = Vector3.Distance(position, ((PhysicalEntity)entity).getPosition());
+                    if (distance <= nearestDistance)
+                    {
+                        nearest = candidate;
+                        nearestDistance = distance;
+                    }
+                }
+            }
+            return nearest;
+        }
+
+        /// <summary>
+        /// The nearest entity whose type id or name is the given name.
+        /// </summary>
+        public PhysicalEntity findNearestNamed(Vector3 position, string name)
+        {
+            return findNearest<PhysicalEntity>(position, float.MaxValue, e => e.getEntityType().getId() == name || e.getName() == name);
+        }
+
+        public T findNearestActive<T>(Vector3 position, PhysicalEntityType entityType = null) where T : PhysicalEntity
+        {
+            return findNearest<T>(position, float.MaxValue, e => e.isActive() && (entityType == null || e.getEntityType() == entityType));
+        }
+
+        /// <summary>
+        /// The active human holding the nearest entity of that type, as T (null when it is not a T).
+        /// </summary>
+        public T findNearestInActiveHuman<T>(Vector3 position, PhysicalEntityType entityType) where T : PhysicalEntity
+        {
+            PhysicalEntity entity = findNearest<PhysicalEntity>(position, float.MaxValue, e => !e.isActive() && e.getEntityType() == entityType && e.getParent() is Human && e.getParent().isActive());
+            return entity != null ? entity.getParent() as T : null;
+        }
+
+        public Being findThunderTarget(Vector3 position, float radius)
+        {
+            return findNearest<Being>(position, radius, b => b.isAlive() && b.isActive());
+        }
+
+        //---------------------------------------------------------------------------------------
+        // Residents
+
+        private void forResidents(Vector3 position, float radius, Action<Resident> action)
+        {
+            foreach (Entity entity in mEntities.ToArray())
+            {
+                Resident resident = entity as Resident;
+                if (resident != null && resident.isAlive() && Vector3.Distance(position, resident.getPosition()) <= radius)
+                {
+                    action(resident);
+                }
+            }
+        }
+
+        public void offsetResidentMorale(Vector3 position, float radius, float amount)
+        {
+            forResidents(position, radius, r => r.getMorale().offset(amount));
+        }
+
+        public void setResidentVictorious(Vector3 position, float radius)
+        {
+            forResidents(position, radius, r => r.setVictorious());
+        }
+
+        //---------------------------------------------------------------------------------------
+        // Save
+
+        /// <summary>
+        /// Writes the class name of each entity, then each entity's own state (id and type id
+        /// included).
+        /// </summary>
+        public void serialize(Serializer serializer, SerializerState serializerState)
+        {
+            mState.Classes = mEntities.ConvertAll(e => e.GetType().Name).ToArray();
+            serializer.serialize(mState, serializerState);
+            Body body = new Body();
+            body.Entities = mEntities;
+            serializer.serialize(body, serializerState);
+        }
+
+        /// <summary>
+        /// Creates each saved entity by its class name, then fills it; init() initializes them.
+        /// </summary>
+        public void deserialize(Deserializer deserializer, DeserializerState deserializerState)
+        {
+            deserializer.deserialize(mState, deserializerState);
+            Body body = new Body();
+            body.Entities = new List<Entity>();
+            foreach (string className in mState.Classes)
+            {
+                body.Entities.Add((Entity)Activator.CreateInstance(Type.GetType(GameConstants.NamespaceName + "." + className)));
+            }
+            deserializer.deserialize(body, deserializerState);
+            foreach (Entity entity in body.Entities)
+            {
+                add(entity);
+                mLoadedEntities.Add(entity);
+            }
+        }
+    }
+}

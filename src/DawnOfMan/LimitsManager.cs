@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using MeldeMex;
+
+namespace DawnOfMan
+{
+    /// <summary>
+    /// The stock limits: one per food or tool sub category, per other resource type, per domestic
+    /// animal type and per transport type.
+    /// </summary>
+    public class LimitsManager : TransientSingleton<LimitsManager>, SelfSerializable
+    {
+        private class State
+        {
+            public List<Limit> Limits = new List<Limit>();
+        }
+
+        private State mState = new State();
+
+        public void initState()
+        {
+            EntityTypeManager entityTypeManager = EntityTypeManager.CurrentInstance;
+            foreach (EntityType entityType in entityTypeManager.getTypeEntities<ResourceType>())
+            {
+                SubCategory subCategory = ((ResourceType)entityType).getSubCategory();
+                if (isGrouped(subCategory))
+                {
+                    if (mState.Limits.Find(l => l.getEntityType() == null && l.getSubCategory() == subCategory) == null)
+                    {
+                        mState.Limits.Add(new Limit(subCategory));
+                    }
+                }
+                else if (entityType.hasAnyFlag(EntityFlags.Food | EntityFlags.Drink | EntityFlags.Clothing | EntityFlags.Material | EntityFlags.Tool))
+                {
+                    mState.Limits.Add(new Limit(entityType));
+                }
+            }
+            foreach (EntityType entityType in entityTypeManager.getFlaggedEntityTypes(EntityFlags.Domestic))
+            {
+                mState.Limits.Add(new Limit(entityType));
+            }
+            foreach (EntityType entityType in entityTypeManager.getTypeEntities<TransportType>())
+            {
+                mState.Limits.Add(new Limit(entityType));
+            }
+        }
+
+        private static bool isGrouped(SubCategory subCategory)
+        {
+            return Array.IndexOf(ResourceType.FoodSubCategories, subCategory) >= 0 || Array.IndexOf(ResourceType.ToolSubCategories, subCategory) >= 0;
+        }
+
+        public List<Limit> getLimits()
+        {
+            return mState.Limits;
+        }
+
+        /// <summary>
+        /// A resource of a grouped sub category has its sub category's limit; null when there is none.
+        /// </summary>
+        public Limit findLimit(EntityType entityType)
+        {
+            ResourceType resourceType = entityType as ResourceType;
+            if (resourceType != null && isGrouped(resourceType.getSubCategory()))
+            {
+                return mState.Limits.Find(l => l.getEntityType() == null && l.getSubCategory() == resourceType.getSubCategory());
+            }
+            return mState.Limits.Find(l => l.getEntityType() == entityType);
+        }
+
+        public void serialize(Serializer serializer, SerializerState serializerState)
+        {
+            serializer.serialize(mState, serializerState);
+        }
+
+        public void deserialize(Deserializer deserializer, DeserializerState deserializerState)
+        {
+            deserializer.deserialize(mState, deserializerState);
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System.Collections.Generic;
+using MeldeMex;
+using UnityEngine;
+
+namespace DawnOfMan
+{
+    /// <summary>
+    /// The entity the player clicked: a left click outside the GUI panels selects the nearest active
+    /// entity along the mouse ray (within its half size of the ray); GameUtil.FollowKey follows it
+    /// with the camera.
+    /// </summary>
+    public class Selection : TransientSingleton<Selection>
+    {
+        private EntityManager mEntityManager;
+        private PhysicalEntity mSelected;
+
+        public Selection(EntityManager entityManager, BankManager bankManager, GameGuiManager gameGuiManager)
+        {
+            mEntityManager = entityManager;
+        }
+
+        public PhysicalEntity getSelected()
+        {
+            return mSelected;
+        }
+
+        public void select(PhysicalEntity entity)
+        {
+            mSelected = entity;
+            entity.onSelected();
+        }
+
+        public void clear(bool playSound)
+        {
+            if (playSound && mSelected != null)
+            {
+                Singleton<SfxPlayer>.Instance.play2D(AudioList<AudioListGlobal>.Instance.Cancel);
+            }
+            mSelected = null;
+        }
+
+        public void update(float timeStep)
+        {
+            GameCamera camera = GameCamera.CurrentInstance;
+            if (!camera.getMode().isInteractive())
+            {
+                return;
+            }
+            Vector3 mousePosition = Input.mousePosition;
+            if (Input.GetMouseButtonDown(0) && !GuiManager.Instance.isInsideAnyPanels(new Vector2(mousePosition.x, Screen.height - mousePosition.y)))
+            {
+                PhysicalEntity entity = pick(camera.getCameraComponent().ScreenPointToRay(mousePosition));
+                if (entity != null)
+                {
+                    select(entity);
+                }
+                else
+                {
+                    clear(false);
+                }
+            }
+            if (mSelected != null && Input.GetKeyDown(GameUtil.FollowKey))
+            {
+                camera.setMode(new CameraModeFocusEntity(camera, mSelected));
+            }
+        }
+
+        private PhysicalEntity pick(Ray ray)
+        {
+            PhysicalEntity nearest = null;
+            float nearestDistance = float.MaxValue;
+            List<Entity> entities = mEntityManager.getEntities();
+            for (int i = 0; i < entities.Count; i++)
+            {
+                PhysicalEntity entity = entities[i] as PhysicalEntity;
+                if (entity == null || !entity.isActive())
+                {
+                    continue;
+                }
+                Vector3 center = entity.getPosition() + Vector3.up * (entity.getHeight() * 0.5f);
+                float distance = Vector3.Dot(center - ray.origin, ray.direction);
+                if (distance > 0f && distance < nearestDistance && Vector3.Distance(ray.origin + ray.direction * distance, center) < entity.getMaxHalfSize())
+                {
+                    nearest = entity;
+                    nearestDistance = distance;
+                }
+            }
+            return nearest;
+        }
+    }
+}

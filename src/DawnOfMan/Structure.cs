@@ -1,0 +1,10 @@
+namespace DawnOfMan
+{
+    public class Structure : Buildable
+    {
+        public StructureType getStructureType()
+        {
+            return (StructureType)getEntityType();
+        }
+    }
+}

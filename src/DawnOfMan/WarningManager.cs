@@ -1,0 +1,37 @@
+using MeldeMex;
+
+namespace DawnOfMan
+{
+    /// <summary>
+    /// Keeps whether warnings are enabled. Plain stand-in: warnings are shown by the beings' own
+    /// warning signs, so there is nothing more to deal here.
+    /// </summary>
+    public class WarningManager : TransientSingleton<WarningManager>, SelfSerializable
+    {
+        private class State
+        {
+            public bool Enabled = true;
+        }
+
+        private State mState = new State();
+
+        public void setEnabled(bool enabled)
+        {
+            mState.Enabled = enabled;
+        }
+
+        public void tick(float timeStep)
+        {
+        }
+
+        public void serialize(Serializer serializer, SerializerState serializerState)
+        {
+            serializer.serialize(mState, serializerState);
+        }
+
+        public void deserialize(Deserializer deserializer, DeserializerState deserializerState)
+        {
+            deserializer.deserialize(mState, deserializerState);
+        }
+    }
+}
