@@ -11,7 +11,7 @@ namespace Game.Tests
         /// <summary>
         /// ErrorManager keeps its first error for the life of the process; tests forget it.
         /// </summary>
-        private static void clearError()
+        internal static void clearError()
         {
             foreach (string name in new[] { "mErrorString", "mStacktrace" })
             {
