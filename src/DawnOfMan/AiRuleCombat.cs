@@ -23,16 +23,40 @@ namespace DawnOfMan
                 return false;
             }
             mHitTime -= timeStep;
-            if (goTo(being, target.getPosition(), HitDistance, timeStep) && mHitTime <= 0f)
+            Structure blocker = findBlocker(being, target);
+            PhysicalEntity goal = (PhysicalEntity)blocker ?? target;
+            if (goTo(being, goal.getPosition(), HitDistance, timeStep) && mHitTime <= 0f)
             {
                 mHitTime = HitPeriod;
-                target.getHealth().offset(-GameplayConstants.AttackDamages[getWeaponLevel(being)] / 100f);
-                if (target.getHealth().isMin())
+                float damage = GameplayConstants.AttackDamages[getWeaponLevel(being)] / 100f;
+                if (blocker != null)
                 {
-                    target.kill(DeathType.Combat, being);
+                    blocker.getCondition().offset(-damage);
+                    onBlockerHit(being, blocker);
+                }
+                else
+                {
+                    target.getHealth().offset(-damage);
+                    if (target.getHealth().isMin())
+                    {
+                        target.kill(DeathType.Combat, being);
+                    }
                 }
             }
             return true;
+        }
+
+        /// <summary>
+        /// A structure standing in the way to the target, hit first (its condition falls by the
+        /// damage); none here.
+        /// </summary>
+        protected virtual Structure findBlocker(Being being, Being target)
+        {
+            return null;
+        }
+
+        protected virtual void onBlockerHit(Being being, Structure blocker)
+        {
         }
 
         protected virtual float getReach()

@@ -5,7 +5,6 @@ namespace DawnOfMan
 
     public class AiRuleBringTransportToTown : AiRule { }
     public class AiRuleCelebrate : AiRule { }
-    public class AiRuleCombatPositions : AiRule { }
     public class AiRuleDrink : AiRule { public AiRuleDrink(float threshold) { } }
     public class AiRuleDrinkAlcohol : AiRule { }
     public class AiRuleEat : AiRule { public AiRuleEat(float threshold) { } }
@@ -20,7 +19,6 @@ namespace DawnOfMan
     public class AiRuleGoStoreResource : AiRule { }
     public class AiRuleRecoverMorale : AiRule { }
     public class AiRuleRest : AiRule { }
-    public class AiRuleShelter : AiRule { }
     public class AiRuleTaskDeliverResource : AiRule { }
     public class AiRuleTaskFinalize : AiRule { public AiRuleTaskFinalize(TaskType taskType) { } }
     public class AiRuleTaskGetResource : AiRule { }

@@ -99,7 +99,8 @@ namespace DawnOfMan
         public override void update(float timeStep)
         {
             base.update(timeStep);
-            if (isDead())
+            // Off the map (in a slot) a being does nothing.
+            if (isDead() || !isActive())
             {
                 return;
             }
@@ -318,10 +319,14 @@ namespace DawnOfMan
         {
         }
 
+        /// <summary>
+        /// By age; a being pulling a transport goes at the transport's speed factor too.
+        /// </summary>
         public virtual float getMoveSpeedFactor()
         {
             Age age = getAge();
-            return age == Age.Young ? GameplayConstants.YoungSpeedFactor : age == Age.Old ? GameplayConstants.OldSpeedFactor : 1f;
+            Transport transport = getAttachedTo() as Transport;
+            return (age == Age.Young ? GameplayConstants.YoungSpeedFactor : age == Age.Old ? GameplayConstants.OldSpeedFactor : 1f) * (transport != null ? transport.calculateSpeedFactor() : 1f);
         }
 
         /// <summary>
@@ -366,6 +371,12 @@ namespace DawnOfMan
             Vector3 position = getPosition();
             Vector3 direction = getDirection();
             float step = MoveSpeed * getMoveSpeedFactor() * timeStep;
+            // A path may start at a node behind the being (a walk asked again on the way): skip it.
+            Vector3 after = positions.Count > 1 ? positions[1] : mMoveTarget;
+            if (mPathIndex == 0 && positions.Count > 0 && Vector3.Distance(position, after) < Vector3.Distance(positions[0], after))
+            {
+                mPathIndex = 1;
+            }
             while (step > 0f && mMoving)
             {
                 // A partial or blocked path ends at its last position; a full one at the target.

@@ -18,7 +18,10 @@ namespace DawnOfMan
     public enum Team
     {
         Player,
-        One,
+        /// <summary>
+        /// The player's team by number (Transport offers recycling to Team.One).
+        /// </summary>
+        One = Player,
         Neutral,
         Hostile,
         Count
@@ -65,7 +68,9 @@ namespace DawnOfMan
         HerbivoreEdible = 1 << 9,
         PullWithRope = 1 << 10,
         PulledByAnimal = 1 << 11,
-        Untradeable = 1 << 12
+        Untradeable = 1 << 12,
+        Wall = 1 << 13,
+        Gate = 1 << 14
     }
 
     public enum Era

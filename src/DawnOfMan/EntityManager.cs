@@ -149,6 +149,10 @@ namespace DawnOfMan
                 parent.getSlotStorage().removeItem(entity);
             }
             mMessageLog.clearTarget(entity);
+            foreach (Entity other in mEntities)
+            {
+                (other as PhysicalEntity)?.detach(entity);
+            }
             entity.destroy();
             mEntities.Remove(entity);
             mEntitiesById.Remove(entity.getId());
@@ -358,7 +362,7 @@ namespace DawnOfMan
         }
 
         /// <summary>
-        /// Plain stand-in: the data has no dwelling capacity, so there is always room.
+        /// Plain stand-in: shelters don't limit the population, so there is always room.
         /// </summary>
         public bool hasResidentCapacity()
         {

@@ -32,6 +32,16 @@ namespace DawnOfMan
         private Vector3 mReferencePosition;
         private Quaternion mReferenceRotation;
 
+        /// <summary>
+        /// The camera object exists from the start, as the scene's camera does: a disaster rebuilt
+        /// on load reads it before init.
+        /// </summary>
+        public GameCamera()
+        {
+            mGameObject = new GameObject("GameCamera");
+            mCamera = mGameObject.AddComponent<Camera>();
+        }
+
         public void initState(Vector3 startPosition)
         {
             mState.Position = startPosition - Vector3.forward * StartDistance;
@@ -42,8 +52,6 @@ namespace DawnOfMan
         {
             mBoundsMin = boundsMin;
             mBoundsMax = boundsMax;
-            mGameObject = new GameObject("GameCamera");
-            mCamera = mGameObject.AddComponent<Camera>();
             mGameObject.transform.position = mState.Position;
             mGameObject.transform.rotation = mState.Rotation;
             mInteractiveMode = new CameraModeInteractive(this);

@@ -145,7 +145,7 @@ namespace DawnOfMan
             for (int i = Mathf.Max(messages.Count - MessageCount, 0); i < messages.Count; i++)
             {
                 Message message = messages[i];
-                GuiLabel label = new GuiLabel(message.Icon, message.Count > 1 ? message.Text + " (" + message.Count + ")" : message.Text, GuiElementSize.Small);
+                GuiLabel label = new GuiLabel(message.Icon, message.Count > 1 ? (message.Log ?? message.Text) + " (" + message.Count + ")" : message.Text, GuiElementSize.Small);
                 label.setTextColor(GuiSettings.Instance.TextColor);
                 layout.add(label);
             }

@@ -84,11 +84,16 @@ namespace DawnOfMan {
         }
 
         private void showLoadMenu() {
-            GuiGridLayout layout = new GuiGridLayout(2);
+            GuiGridLayout layout = new GuiGridLayout(3);
             string[] files = Singleton<SavegameManager>.Instance.getFiles();
             if (files != null) {
+                // The file helper's folder: the user's folder, then the product's.
+                string folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Util.lowerCaseToCamelCase(Application.productName.Replace(" ", "_")), "Saves");
                 foreach (string file in files) {
-                    addEntry(layout, file, () => setGame(new GameParameters(file)));
+                    SavegameMetadata metadata = new SavegameMetadata();
+                    metadata.load(Path.Combine(folder, file));
+                    addEntry(layout, Path.GetFileNameWithoutExtension(file) + StringList.get("colon") + StringList.get("title_save_info", metadata.SettlementName, metadata.Population.ToString()) + ", " + metadata.Era + ", " + System.TimeSpan.FromSeconds(metadata.GameTime).ToString(@"h\:mm\:ss"), () => setGame(new GameParameters(file)));
+                    layout.add(new GuiButton(null, StringList.get("title_delete"), GuiElementSize.Small, () => { Singleton<SavegameManager>.Instance.deleteSave(file); showLoadMenu(); }));
                 }
             }
             addEntry(layout, StringList.get("title_back"), showMainMenu);
@@ -116,7 +121,9 @@ namespace DawnOfMan {
         private static void startNewGame(string scenarioPath) {
             string settlementName = Singleton<NameGenerator>.Instance.generateSettlement();
             Debug.Log("New game: " + scenarioPath + ", settlement " + settlementName);
-            setGame(new GameParameters(LaunchMode.NewGame, scenarioPath, 0, settlementName, GameModeType.Normal));
+            // A scenario with a save beside it ("<id>.sav") starts from that save.
+            LaunchMode launchMode = Resources.Load<TextAsset>(scenarioPath.Replace(".scn", ".sav")) != null ? LaunchMode.NewSaveScenario : LaunchMode.NewGame;
+            setGame(new GameParameters(launchMode, scenarioPath, 0, settlementName, GameModeType.Normal));
         }
 
         private static void setGame(GameParameters gameParameters) {

@@ -39,16 +39,16 @@ namespace DawnOfMan
         }
 
         /// <summary>
-        /// Null when no id is set; an unknown id throws.
+        /// Null when no id is set (empty once saved); an unknown id throws.
         /// </summary>
         public Goal Value
         {
-            get { return mId != null ? GoalManager.CurrentInstance.findGoal(mId) : null; }
+            get { return !string.IsNullOrEmpty(mId) ? GoalManager.CurrentInstance.findGoal(mId) : null; }
         }
 
         public string toString()
         {
-            return mId;
+            return mId ?? string.Empty;
         }
 
         public void fromString(string str)

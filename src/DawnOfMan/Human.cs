@@ -48,9 +48,21 @@ namespace DawnOfMan
             return mHumanSaveState.Task.Value;
         }
 
+        /// <summary>
+        /// Leaves the old task's performers and joins the new one's.
+        /// </summary>
         public void setTask(Task task)
         {
+            Task oldTask = getTask();
+            if (oldTask != null)
+            {
+                oldTask.removePerformer(this);
+            }
             mHumanSaveState.Task.Value = task;
+            if (task != null)
+            {
+                task.addPerformer(this);
+            }
         }
 
         public void clearTask()

@@ -68,6 +68,28 @@ namespace DawnOfMan
             return mState.Limits.Find(l => l.getEntityType() == entityType);
         }
 
+        /// <summary>
+        /// Whether the player has as many entities under the type's limit (its sub category's, for a
+        /// grouped resource) as the limit allows; residents produce no more of it then.
+        /// </summary>
+        public bool isLimitReached(EntityType entityType)
+        {
+            Limit limit = findLimit(entityType);
+            if (limit == null)
+            {
+                return false;
+            }
+            int count = 0;
+            foreach (Entity entity in EntityManager.CurrentInstance.getEntities())
+            {
+                if (entity.getTeam() == Team.Player && findLimit(entity.getEntityType()) == limit)
+                {
+                    count++;
+                }
+            }
+            return count >= limit.getValue();
+        }
+
         public void serialize(Serializer serializer, SerializerState serializerState)
         {
             serializer.serialize(mState, serializerState);

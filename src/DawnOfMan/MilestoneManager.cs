@@ -40,6 +40,8 @@ namespace DawnOfMan
                 if (!isMilestoneUnlocked(milestone) && milestone.getCondition().evaluate())
                 {
                     mState.UnlockedMilestones.Add(milestone.getId());
+                    // An open milestones panel shows it unlocked.
+                    GameGuiManager.CurrentInstance.requestRefresh(null);
                     Profile.Instance.completeMilestone(scenario.getId(), milestone.getId(), GameModeManager.CurrentInstance.getGameModeType());
                     Profile.Instance.save();
                     camera.setMode(new CameraModeMilestone(camera, milestone));

@@ -62,6 +62,14 @@ namespace DawnOfMan
             if (slotStorage != null)
             {
                 slotStorage.preInit(this, getPhysicalEntityType().getSlotDefinitions(), getPhysicalEntityType().getStorageRestrictions());
+                // The stored entities' back references are not saved.
+                for (int i = 0; i < slotStorage.getSlotCount(); i++)
+                {
+                    for (int j = 0; j < slotStorage.getSlot(i).getAmount(); j++)
+                    {
+                        slotStorage.getSlot(i).getEntity(j).mContainer = slotStorage.getSlot(i);
+                    }
+                }
             }
             for (int i = 0; i < getAttachmentCount(); i++)
             {
@@ -270,6 +278,14 @@ namespace DawnOfMan
             }
             mPhysicalEntitySaveState.AttachedEntities.add(entity);
             entity.mAttachedTo = this;
+        }
+
+        public void detach(PhysicalEntity entity)
+        {
+            if (getAttachmentCount() > 0)
+            {
+                mPhysicalEntitySaveState.AttachedEntities.remove(entity);
+            }
         }
 
         public void detachAll()

@@ -127,6 +127,7 @@ namespace DawnOfMan
         private void onSeasonStart(SeasonDefinition season, SeasonDefinition previousSeason)
         {
             Debug.Log("Season start: " + season.Id);
+            EntityManager.CurrentInstance.onSeasonStart(season, previousSeason);
         }
 
         /// <summary>

@@ -199,6 +199,12 @@ namespace DawnOfMan
                 }
             }
             tickBirths(gameDeltaCoef);
+            // Residents lose the running disaster's morale per second.
+            Disaster disaster = DisasterManager.CurrentInstance.getCurrentDisaster();
+            if (disaster != null)
+            {
+                EntityManager.CurrentInstance.offsetResidentMorale(getSettlementPositon(), float.MaxValue, -disaster.getMoraleDecrease() * gameDeltaCoef);
+            }
         }
 
         public void onGui()
@@ -276,18 +282,32 @@ namespace DawnOfMan
                 Pregnancy pregnancy = mState.Pregnancies[i];
                 Resident mother = pregnancy.Mother.Value;
                 pregnancy.Time -= timeStep;
-                if (mother == null || mother.isDead())
+                if (mother != null && mother.isAlive() && (pregnancy.Time > 0f || !mother.canGiveBirth()))
                 {
-                    mState.Pregnancies.RemoveAt(i);
+                    continue;
                 }
-                else if (pregnancy.Time <= 0f && mother.canGiveBirth())
+                mState.Pregnancies.RemoveAt(i);
+                if (mother != null && mother.isAlive())
                 {
-                    mState.Pregnancies.RemoveAt(i);
                     Resident child = entityManager.spawn<Resident>(mother.getEntityType(), new EntityParameters(mother.getPosition()));
                     child.setAge(Age.Young);
                     child.onBirth();
                 }
+                // The mother leaves the shelter she gave birth (or died) in.
+                if (mother != null && !mother.isActive())
+                {
+                    mother.getParent().getSlotStorage().removeItem(mother);
+                }
             }
+        }
+
+        /// <summary>
+        /// A pregnant resident whose time has come: she gives birth once off the map, in a shelter
+        /// (AiRuleShelter).
+        /// </summary>
+        public bool isDueToGiveBirth(Being being)
+        {
+            return mState.Pregnancies.Find(p => p.Mother.Value == being && p.Time <= 0f) != null;
         }
 
         private static HumanType getHumanType()

@@ -18,7 +18,8 @@ namespace DawnOfMan
 
         protected override bool canPerform(Human human)
         {
-            return human.hasTool(ResourceAttribute.Butchering, false);
+            // No one butchers while the meat in stock is at its limit.
+            return human.hasTool(ResourceAttribute.Butchering, false) && !LimitsManager.CurrentInstance.isLimitReached(EntityTypeManager.CurrentInstance.findById(MeatTypeId));
         }
 
         public override void update(float timeStep)

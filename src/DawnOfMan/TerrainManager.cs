@@ -33,6 +33,7 @@ namespace DawnOfMan
         private int mHeightMapSize;
         private int mLoadedRows;
         private float mTransitionTime;
+        private SfxDefinitionAmbient mAmbientSound;
         // Hills: direction x, direction z, wavelength, amplitude, phase of each.
         private float[,] mHills;
 
@@ -197,8 +198,21 @@ namespace DawnOfMan
             mTransitionTime -= timeStep;
         }
 
+        /// <summary>
+        /// Plays the current disaster's ambience, looping while it lasts.
+        /// </summary>
         public void update(float timeStep)
         {
+            SfxDefinitionAmbient sound = DisasterManager.CurrentInstance.getAmbientSound();
+            if (sound != mAmbientSound)
+            {
+                SfxPlayer.Instance.stop(mAmbientSound);
+                if (sound != null)
+                {
+                    SfxPlayer.Instance.play3D(sound, GameCamera.CurrentInstance.getPosition(), AudioFlags.None, 1f);
+                }
+                mAmbientSound = sound;
+            }
         }
 
         public void tick()

@@ -43,6 +43,11 @@ namespace MeldeMex
             }
         }
 
+        public void stop(object sound)
+        {
+            mLoopingSounds.Remove(sound);
+        }
+
         public void stopAllLoopingSounds()
         {
             mLoopingSounds.Clear();

@@ -34,6 +34,8 @@ public static class Program
             }
         }
 
+        // Unity's user has a documents folder; FileHelperGeneric keeps the game's files there.
+        Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.DoNotVerify));
         start();
         string screen = string.Empty;
         for (int frame = 0; (frames < 0 || frame < frames) && !Application.isQuitRequested; frame++)

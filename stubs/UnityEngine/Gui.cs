@@ -16,8 +16,13 @@ namespace UnityEngine
             public Rect Rect;
             public string Text;
             public string Tooltip;
+            /// <summary>
+            /// The content's image and the style's normal background (e.g. a pressed toggle's), or null.
+            /// </summary>
+            public string Image;
+            public string Background;
 
-            public override string ToString() { return Kind + " " + Rect + " \"" + Text + "\""; }
+            public override string ToString() { return Kind + " " + Rect + " \"" + Text + "\"" + (Image != null && Image != Text ? " image \"" + Image + "\"" : string.Empty); }
         }
 
         /// <summary>
@@ -73,7 +78,7 @@ namespace UnityEngine
         /// <summary>
         /// Records the control on Repaint and picks up its tooltip when the mouse is over it.
         /// </summary>
-        private static void control(string kind, Rect position, GUIContent content)
+        private static void control(string kind, Rect position, GUIContent content, GUIStyle style)
         {
             string contentTooltip = content != null ? content.tooltip : null;
             if (!string.IsNullOrEmpty(contentTooltip) && Event.current != null && position.Contains(Event.current.mousePosition))
@@ -82,7 +87,8 @@ namespace UnityEngine
             }
             if (isEvent(EventType.Repaint))
             {
-                Drawn.Add(new DrawRecord { Kind = kind, Rect = position, Text = textOf(content), Tooltip = contentTooltip ?? string.Empty });
+                Drawn.Add(new DrawRecord { Kind = kind, Rect = position, Text = textOf(content), Tooltip = contentTooltip ?? string.Empty,
+                                       Image = content != null && content.image != null ? content.image.name : null, Background = style != null && style.normal.background != null ? style.normal.background.name : null });
             }
         }
 
@@ -91,7 +97,7 @@ namespace UnityEngine
         public static void Label(Rect position, Texture image) { Label(position, new GUIContent(image), skin.label); }
         public static void Label(Rect position, Texture image, GUIStyle style) { Label(position, new GUIContent(image), style); }
         public static void Label(Rect position, GUIContent content) { Label(position, content, skin.label); }
-        public static void Label(Rect position, GUIContent content, GUIStyle style) { control("label", position, content); }
+        public static void Label(Rect position, GUIContent content, GUIStyle style) { control("label", position, content, style); }
 
         public static bool Button(Rect position, string text) { return Button(position, new GUIContent(text), skin.button); }
         public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, new GUIContent(text), style); }
@@ -104,7 +110,7 @@ namespace UnityEngine
         /// </summary>
         public static bool Button(Rect position, GUIContent content, GUIStyle style)
         {
-            control("button", position, content);
+            control("button", position, content, style);
             if (enabled && isEvent(EventType.MouseDown) && position.Contains(Event.current.mousePosition))
             {
                 Event.current.Use();
@@ -117,7 +123,7 @@ namespace UnityEngine
 
         public static string TextArea(Rect position, string text, GUIStyle style)
         {
-            control("textarea", position, new GUIContent(text));
+            control("textarea", position, new GUIContent(text), style);
             return text;
         }
 

@@ -185,7 +185,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Lines are "child/path" or "child/path: Full.Type.Name"; an empty path is the root.
+        /// Lines are "child/path" or "child/path: Full.Type.Name"; an empty path is the root. An
+        /// anchor's local position may follow its path: "child/path @ x y z".
         /// </summary>
         private static GameObject loadPrefab(string path, string name)
         {
@@ -205,6 +206,8 @@ namespace UnityEngine
                 int colon = line.IndexOf(':');
                 string childPath = (colon >= 0 ? line.Substring(0, colon) : line).Trim();
                 string typeName = colon >= 0 ? line.Substring(colon + 1).Trim() : string.Empty;
+                string[] at = childPath.Split('@');
+                childPath = at[0].Trim();
                 GameObject target = root;
                 foreach (string part in childPath.Split('/', StringSplitOptions.RemoveEmptyEntries))
                 {
@@ -215,6 +218,11 @@ namespace UnityEngine
                         child.SetParent(target.transform, false);
                     }
                     target = child.gameObject;
+                }
+                if (at.Length > 1)
+                {
+                    float[] xyz = at[1].Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    target.transform.localPosition = new Vector3(xyz[0], xyz[1], xyz[2]);
                 }
                 if (typeName.Length > 0)
                 {

@@ -76,6 +76,14 @@ namespace Game.Tests
             Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
         }
 
+        /// <summary>
+        /// Gives RandomGenerator.Instance a fixed seed, so what follows repeats.
+        /// </summary>
+        public static void seed(int seed)
+        {
+            typeof(Singleton<RandomGenerator>).GetField("mInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new RandomGenerator(seed));
+        }
+
         public string state()
         {
             return GameManager.Instance.getCurrentGameStateId();

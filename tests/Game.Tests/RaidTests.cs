@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DawnOfMan;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class RaidTests
+    {
+        private static List<T> all<T>() where T : Entity
+        {
+            return EntityManager.CurrentInstance.getEntities().OfType<T>().Where(e => !(e is Being being) || being.isAlive()).ToList();
+        }
+
+        private static PhysicalEntityType type(string id)
+        {
+            return (PhysicalEntityType)EntityTypeManager.CurrentInstance.findById(id);
+        }
+
+        /// <summary>
+        /// A point on the ground at this offset from the start location.
+        /// </summary>
+        private static Vector3 at(float x, float z)
+        {
+            return GameUtil.floorPosition(SettlementManager.CurrentInstance.getStartLocation() + new Vector3(x, 0f, z));
+        }
+
+        private static Raider spawnRaider(float x, float z)
+        {
+            return EntityManager.CurrentInstance.spawn<Raider>(type("human"), new EntityParameters(at(x, z), Team.Hostile));
+        }
+
+        private static void setRaid(Era era, int min, int max, int extraPerPopulation)
+        {
+            TimeValue years = new TimeValue(0.5f, TimeUnit.GameYear);
+            AttackManager.CurrentInstance.setRaidParameters(era, years, new[] { new EntityTypeRef<PhysicalEntityType>(type("human")) }, min, max, extraPerPopulation, years, years, new TimeValue(0.1f, TimeUnit.GameYear));
+        }
+
+        [Fact]
+        public void ARaidComesAfterTheGracePeriodThenEachPeriodWithTheCurrentErasSize()
+        {
+            using (var game = new GameRunner())
+            {
+                GameRunner.seed(1);
+                game.newGame();
+                AttackManager attacks = AttackManager.CurrentInstance;
+                // The scenario's SetRaider: grace and period half a year (2400 s) ± 480 s, 2 to 3 raiders.
+                attacks.tick(2399);
+                Assert.Empty(all<Raider>());
+                attacks.tick(1);
+                List<Raider> raiders = all<Raider>();
+                Assert.InRange(raiders.Count, 2, 3);
+                Assert.All(raiders, r => Assert.True(Mathf.Abs(r.getPosition().x - 512) > 240 || Mathf.Abs(r.getPosition().z - 512) > 240));
+                Assert.All(raiders, r => Assert.Equal(Team.Hostile, r.getTeam()));
+                Assert.Equal("Raiders are coming", MessageLog.CurrentInstance.getMessages().Last().Text);
+
+                // One more per 2 residents; a later era's raids wait for that era.
+                setRaid(Era.Paleolithic, 1, 1, 2);
+                setRaid(Era.Neolithic, 7, 7, 0);
+                attacks.tick(1919);
+                Assert.Equal(raiders.Count, all<Raider>().Count);
+                attacks.tick(962);
+                Assert.Equal(raiders.Count + 1 + EntityManager.CurrentInstance.getAliveResidentCount() / 2, all<Raider>().Count);
+                KnowledgeManager.CurrentInstance.setEra(Era.Neolithic);
+                int count = all<Raider>().Count;
+                attacks.tick(2881);
+                Assert.Equal(count + 7, all<Raider>().Count);
+            }
+        }
+
+        [Fact]
+        public void OnAlertResidentsGatherThenRaidersApproachAndAttackAndResidentsFightBack()
+        {
+            using (var game = new GameRunner())
+            {
+                GameRunner.seed(2);
+                game.newGame();
+                Resident away = all<Resident>()[0];
+                away.setPosition(at(40, 0));
+                game.run(2, "0 key F6");
+                game.click("Alert: people take up arms");
+                Assert.Equal(AlertLevel.Alert, SettlementManager.CurrentInstance.getAlertLevel());
+                game.run(1, "0 key Alpha4");
+                game.runUntil(() => Vector3.Distance(away.getPosition(), at(0, 0)) <= 11, 400);
+
+                AttackManager.CurrentInstance.tick(2400);
+                game.runUntil(() => all<Resident>().Any(r => r.getHealth().getValue() < 1) && all<Raider>().Any(r => r.getHealth().getValue() < 1), 2000);
+            }
+        }
+
+        [Fact]
+        public void AFightToTheDeathPostsTheAttackersNameAndTheLastRaidersDeathMakesTheVictors()
+        {
+            using (var game = new GameRunner())
+            {
+                GameRunner.seed(3);
+                game.newGame();
+                List<Resident> residents = all<Resident>();
+                Resident victim = residents[0];
+                victim.setPosition(at(40, 0));
+                victim.getHealth().set(0.1f);
+                residents[1].setPosition(at(37, 2));
+                residents[2].setPosition(at(37, -2));
+                for (int i = 3; i < residents.Count; i++)
+                {
+                    residents[i].setPosition(at(40, -70));
+                }
+                residents.ForEach(r => r.getMorale().set(0.5f));
+                Raider raider = spawnRaider(44, 0);
+                game.run(1, "0 key Alpha4");
+
+                game.runUntil(() => victim.isDead(), 200);
+                Assert.True(raider.isAlive());
+                Assert.Contains(MessageLog.CurrentInstance.getMessages(), m => m.Text == victim.getName() + " was killed by " + raider.getName());
+                Assert.Equal(0.3f, residents[1].getMorale().getValue(), 0.01f);
+                Assert.Equal(0.5f, residents[3].getMorale().getValue(), 0.01f);
+
+                game.runUntil(() => raider.isDead(), 400);
+                Assert.Equal(1, KnowledgeManager.CurrentInstance.getKilledRaiderCount());
+                Assert.Equal(0.55f, residents[1].getMorale().getValue(), 0.01f);
+                Assert.Equal(0.5f, residents[3].getMorale().getValue(), 0.01f);
+                Assert.True(residents[1].isVictorious() && residents[2].isVictorious());
+                Assert.False(residents[3].isVictorious());
+            }
+        }
+
+        [Fact]
+        public void ARaidersDeathWhileOthersLiveTakesItsClothingAndLiftsMoraleWithin30()
+        {
+            using (var game = new GameRunner())
+            {
+                game.newGame();
+                List<Resident> residents = all<Resident>();
+                residents[0].setPosition(at(29, 0));
+                residents[1].setPosition(at(31, 0));
+                residents.ForEach(r => r.getMorale().set(0.5f));
+                Raider raider = spawnRaider(0, 0);
+                spawnRaider(100, 0);
+                PhysicalEntity outfit = EntityManager.CurrentInstance.spawn(type("skins_outfit"), new EntityParameters(at(0, 0)));
+                raider.getSlotStorage().addItem(outfit);
+
+                raider.kill(DeathType.Combat, residents[0]);
+                Assert.True(outfit.isDestroyed());
+                Assert.Null(raider.findItem(EntityFlags.Clothing));
+                Assert.Equal(1, KnowledgeManager.CurrentInstance.getKilledRaiderCount());
+                Assert.Equal(0.75f, residents[0].getMorale().getValue());
+                Assert.Equal(0.5f, residents[1].getMorale().getValue());
+                Assert.DoesNotContain(residents, r => r.isVictorious());
+            }
+        }
+
+        [Fact]
+        public void ARaiderAttacksTheWallOrClosedGateInItsWayAndItsPenaltiesDecayToTheTimeStep()
+        {
+            using (var game = new GameRunner())
+            {
+                game.newGame();
+                List<Resident> residents = all<Resident>();
+                residents.ForEach(r => r.setPosition(at(200, 200)));
+                Resident target = residents[0];
+                target.setPosition(at(60, 0));
+                Structure wall = EntityManager.CurrentInstance.spawn<Structure>(type("palisade"), new EntityParameters(at(45, 0)));
+                Structure gate = EntityManager.CurrentInstance.spawn<Structure>(type("palisade_gate"), new EntityParameters(at(50, 1)));
+                Raider raider = spawnRaider(30, 0);
+                Action<int> run = steps => { for (int i = 0; i < steps; i++) raider.update(0.1f); };
+
+                // The gates are open: only the wall is in the way.
+                run(70);
+                Assert.InRange(wall.getCondition().getValue(), 0.1f, 0.7f);
+                Assert.Equal(1f, gate.getCondition().getValue());
+                Assert.Equal(1f, target.getHealth().getValue());
+                float wallPenalty = raider.getWallDistancePenalty();
+                Assert.True(wallPenalty >= 50);
+
+                // Closed, the gate blocks too and is nearer than the wall by penalty.
+                SettlementManager.CurrentInstance.setGatesOpen(false);
+                run(40);
+                Assert.True(gate.getCondition().getValue() < 1f);
+                Assert.True(raider.getGateDistancePenalty() >= 25);
+                Assert.Equal(wallPenalty, raider.getWallDistancePenalty());
+                Assert.Equal(1f, target.getHealth().getValue());
+
+                raider.tick(2f);
+                Assert.Equal(wallPenalty - 2f, raider.getWallDistancePenalty());
+                for (int i = 0; i < 100; i++)
+                {
+                    raider.tick(1f);
+                }
+                Assert.Equal(1f, raider.getWallDistancePenalty());
+                Assert.Equal(1f, raider.getGateDistancePenalty());
+            }
+        }
+    }
+}
