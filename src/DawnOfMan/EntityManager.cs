@@ -237,6 +237,10 @@ namespace DawnOfMan
 
         public void onGui()
         {
+            if (!WarningManager.CurrentInstance.isEnabled())
+            {
+                return;
+            }
             Camera camera = GameCamera.CurrentInstance.getCameraComponent();
             foreach (Entity entity in mEntities)
             {

@@ -3,8 +3,7 @@ using MeldeMex;
 namespace DawnOfMan
 {
     /// <summary>
-    /// Keeps whether warnings are enabled. Plain stand-in: warnings are shown by the beings' own
-    /// warning signs, so there is nothing more to deal here.
+    /// Keeps whether warnings are enabled; the beings' warning signs are drawn only while they are.
     /// </summary>
     public class WarningManager : TransientSingleton<WarningManager>, SelfSerializable
     {
@@ -18,6 +17,11 @@ namespace DawnOfMan
         public void setEnabled(bool enabled)
         {
             mState.Enabled = enabled;
+        }
+
+        public bool isEnabled()
+        {
+            return mState.Enabled;
         }
 
         public void tick(float timeStep)
