@@ -6,7 +6,7 @@ namespace DawnOfMan
     /// An entity type saved as its id. The id is resolved through EntityTypeManager on first use,
     /// so a reference may be read before the types are loaded.
     /// </summary>
-    public class EntityTypeRef<T> : StringSerializable where T : EntityType
+    public struct EntityTypeRef<T> : StringSerializable where T : EntityType
     {
         private string mId;
         private T mValue;

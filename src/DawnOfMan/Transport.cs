@@ -489,14 +489,14 @@ namespace DawnOfMan
             // minimum.
             if (getAttachedHuman() == null && mCondition.isMin())
             {
-                startRecycling();
-
                 // With continuous production a replacement follows, so the decay message is not
                 // posted.
                 if (!EntityManager.CurrentInstance.isProductionContinuous(getTransportType()))
                 {
                     MessageLog.CurrentInstance.add(StringList.get("message_transport_decay", getName()), GlobalResources.getIcon(Icon.Decay), getIcon(), this, MessageFlags.Condensable);
                 }
+
+                startRecycling();
             }
         }
 
