@@ -7,7 +7,8 @@ namespace DawnOfMan
     /// <summary>
     /// The entity the player clicked: a left click outside the GUI panels selects the nearest active
     /// entity along the mouse ray (within its half size of the ray); GameUtil.FollowKey follows it
-    /// with the camera.
+    /// with the camera. A click on a dead animal while a resident is selected orders that resident
+    /// to butcher it.
     /// </summary>
     public class Selection : TransientSingleton<Selection>
     {
@@ -50,7 +51,12 @@ namespace DawnOfMan
             if (Input.GetMouseButtonDown(0) && !GuiManager.Instance.isInsideAnyPanels(new Vector2(mousePosition.x, Screen.height - mousePosition.y)))
             {
                 PhysicalEntity entity = pick(camera.getCameraComponent().ScreenPointToRay(mousePosition));
-                if (entity != null)
+                Animal animal = entity as Animal;
+                if (mSelected is Resident && animal != null && animal.isDead())
+                {
+                    ((Resident)mSelected).addButcherTask(animal);
+                }
+                else if (entity != null)
                 {
                     select(entity);
                 }

@@ -197,7 +197,13 @@ namespace Game.Tests
                 DawnOfMan.Task gather = tasks.createEntityTask<TaskGather>(goat);
                 residents.Take(4).ToList().ForEach(r => r.setTask(gather));
 
-                residents[3].addButcherTask(goat);
+                // The player orders it: a selected resident, then a click on the dead animal.
+                goat.setPosition(goat.getPosition() + new Vector3(8f, 0f, 0f));
+                Selection.CurrentInstance.select(residents[3]);
+                Vector3 point = GameCamera.CurrentInstance.getCameraComponent().WorldToScreenPoint(goat.getPosition() + Vector3.up * 0.5f);
+                game.run(2, "0 click " + point.x + " " + (Screen.height - point.y));
+                Assert.Same(residents[3], Selection.CurrentInstance.getSelected());
+                Assert.IsType<TaskButcher>(residents[0].getTask());
                 residents[3].addButcherTask(goat);
                 Assert.True(gather.isDestroyed());
                 DawnOfMan.Task butcher = residents[0].getTask();
@@ -213,7 +219,7 @@ namespace Game.Tests
                 tasks.tick(1f);
                 Assert.Equal(new[] { goat.getId(), goat.getId(), other.getId(), 0, 0 }, targets());
                 game.runUntil(() => goat.isDestroyed() && other.isDestroyed(), 2000);
-                Assert.Equal(2, all<Resource>().Count(r => r.getResourceType().getId() == "meat" && r.getPosition() == goat.getPosition()));
+                Assert.Equal(2, all<Resource>().Count(r => r.getResourceType().getId() == "meat" && (r.getPosition() == goat.getPosition() || r.getPosition() == other.getPosition())));
             }
         }
 
