@@ -22,15 +22,10 @@ namespace DawnOfMan {
 
         public void load() {
             mIsReady = false;
-            GameApi.Instance.getFileHelper().load(Folder, FileName, onLoaded);
-        }
-
-        private void onLoaded(FileOpResult result, byte[] data) {
-            mState = new State();
-            if (result == FileOpResult.Success) {
-                Deserializer.deserializeData(data, FileName, mState);
-            }
-            mIsReady = true;
+            UserFile.load<State>(Folder, FileName, state => {
+                mState = state;
+                mIsReady = true;
+            });
         }
 
         public bool isReady() {
@@ -38,10 +33,7 @@ namespace DawnOfMan {
         }
 
         public void save() {
-            Serializer serializer = new Serializer();
-            serializer.serialize(mState);
-            serializer.close();
-            GameApi.Instance.getFileHelper().save(Folder, FileName, serializer.getData(), null);
+            UserFile.save(Folder, FileName, mState);
         }
 
         /// <summary>
