@@ -39,7 +39,6 @@ namespace DawnOfMan
         protected BeingSaveState mBeingSaveState = new BeingSaveState();
 
         private AiRuleList mAiRules;
-        private AStar mAStar;
         private NavigationPath mPath;
         private int mPathIndex;
         private Vector3 mMoveTarget;
@@ -334,13 +333,14 @@ namespace DawnOfMan
         /// </summary>
         public void moveTo(Vector3 target)
         {
-            if (mAStar == null || mAStar.isBusy())
+            AStar aStar = EntityManager.CurrentInstance.getAStar();
+            while (aStar.isBusy())
             {
-                mAStar = new AStar();
+                aStar.update();
             }
             mMoveTarget = target;
             mPathIndex = 0;
-            mPath = mAStar.calculatePath(GetType().Name, EntityManager.CurrentInstance.getNavigationGraph(), getPosition(), null, target, null, PathingFlags.None);
+            mPath = aStar.calculatePath(GetType().Name, EntityManager.CurrentInstance.getNavigationGraph(), getPosition(), null, target, null, PathingFlags.None);
             mMoving = true;
             mIdle = false;
         }
@@ -362,9 +362,10 @@ namespace DawnOfMan
             {
                 return;
             }
+            // A search still running is this being's own: any other finishes it before starting.
             if (!mPath.isComputed())
             {
-                mAStar.update();
+                EntityManager.CurrentInstance.getAStar().update();
                 return;
             }
             List<Vector3> positions = mPath.getPositions();

@@ -31,6 +31,7 @@ namespace DawnOfMan
 
         private Header mState = new Header();
         private NavigationGraph mNavigationGraph;
+        private AStar mAStar = new AStar();
         private MessageLog mMessageLog;
         private List<Entity> mEntities = new List<Entity>();
         private List<Entity> mUpdateList = new List<Entity>();
@@ -75,6 +76,14 @@ namespace DawnOfMan
         public NavigationGraph getNavigationGraph()
         {
             return mNavigationGraph;
+        }
+
+        /// <summary>
+        /// The one A* every being searches with: its marks live on the graph's shared nodes.
+        /// </summary>
+        public AStar getAStar()
+        {
+            return mAStar;
         }
 
         public List<Entity> getEntities()

@@ -98,12 +98,16 @@ namespace DawnOfMan
             return mState.Goals.TrueForAll(data => data.Completed || !data.Goal.Value.hasToShowStatus());
         }
 
+        /// <summary>
+        /// Goals are checked only while the camera is the player's, as MilestoneManager.tick does.
+        /// </summary>
         public void update()
         {
+            bool interactive = GameCamera.CurrentInstance.getMode().isInteractive();
             foreach (GoalData data in mState.Goals)
             {
                 Goal goal = data.Goal.Value;
-                if (!data.Completed && goal.hasToShowStatus() && goal.Condition.evaluate())
+                if (interactive && !data.Completed && goal.hasToShowStatus() && goal.Condition.evaluate())
                 {
                     data.Completed = true;
                     mPanelDirty = true;

@@ -103,6 +103,7 @@ namespace DawnOfMan
         private void onTimeScaleChanged()
         {
             Singleton<SfxPlayer>.Instance.onTimeScaleChanged(getTimeScale());
+            ParticleManager.CurrentInstance.onTimeScaleChanged(getTimeScale());
         }
     }
 }

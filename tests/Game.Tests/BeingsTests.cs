@@ -47,6 +47,44 @@ namespace Game.Tests
             }
         }
 
+        private static NavigationPath pathOf(Being being)
+        {
+            return (NavigationPath)typeof(Being).GetField("mPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(being);
+        }
+
+        [Fact]
+        public void BeingsAskingForPathsInOneFrameEachGetAFullShortPath()
+        {
+            using (var game = new GameRunner())
+            {
+                game.newGame();
+                List<Resident> residents = all<Resident>();
+                Vector3 start = SettlementManager.CurrentInstance.getStartLocation();
+                Vector3[] targets = { start + new Vector3(300f, 0f, 40f), start + new Vector3(-40f, 0f, 300f), start + new Vector3(-300f, 0f, -200f) };
+                for (int i = 0; i < targets.Length; i++)
+                {
+                    residents[i].moveTo(targets[i]);
+                }
+                AStar aStar = EntityManager.CurrentInstance.getAStar();
+                while (aStar.isBusy())
+                {
+                    aStar.update();
+                }
+                for (int i = 0; i < targets.Length; i++)
+                {
+                    NavigationPath path = pathOf(residents[i]);
+                    List<Vector3> positions = path.getPositions();
+                    float length = flatDistance(residents[i].getPosition(), positions[0]) + flatDistance(positions[positions.Count - 1], targets[i]);
+                    for (int p = 1; p < positions.Count; p++)
+                    {
+                        length += flatDistance(positions[p - 1], positions[p]);
+                    }
+                    Assert.Equal(NavigationPath.Status.Full, path.getStatus());
+                    Assert.True(length < flatDistance(residents[i].getPosition(), targets[i]) * 1.2f + 64f);
+                }
+            }
+        }
+
         [Fact]
         public void MigrantsComeByTheParametersWalkToTheSettlementAndBecomeResidentsInPlace()
         {

@@ -165,6 +165,11 @@ namespace Game.Tests
                 disasters.update(10f);
                 Assert.Equal(new Vector3(400f, 50f, 300f) + camera.getDirection() * 20f, snow.transform.position);
                 Assert.Equal(5f, snow.emission.rateOverTime.constant, 3);
+                // The game's speed reaches the snow: 8 at the highest speed, 0 while paused.
+                game.run(2, "0 key Alpha4");
+                Assert.Equal(8f, snow.main.simulationSpeed);
+                game.run(2, "0 key Space");
+                Assert.Equal(0f, snow.main.simulationSpeed);
 
                 disasters.update(1000f);
                 Assert.Equal(Weather.Sunny, TerrainManager.CurrentInstance.getWeather());

@@ -71,9 +71,20 @@ namespace Game.Tests
                 EventManager.CurrentInstance.onLoadGame();
                 Assert.Equal(1, markersAt(540));
 
-                game.run(100, Enumerable.Range(0, 90).Select(i => i + " key W").ToArray());
-                Assert.Contains("Completed", GameRunner.screen());
+                // Eight people complete the second goal and show the milestone; the camera that
+                // shows it and goes back moves no goal.
+                for (int i = 0; i < 3; i++)
+                {
+                    EntityManager.CurrentInstance.spawn(EntityTypeManager.CurrentInstance.findById("human"), new EntityParameters(SettlementManager.CurrentInstance.getStartLocation(), Team.Player));
+                }
+                game.runUntil(() => GameCamera.CurrentInstance.getMode() is CameraModeMilestone, 64);
+                game.runUntil(() => GameCamera.CurrentInstance.getMode().isInteractive(), 1000);
+                game.run(64);
+                Assert.Single(GameRunner.screen(), s => s == "Completed");
                 Assert.Single(GameRunner.screen(), s => s == "Pending");
+
+                game.run(100, Enumerable.Range(0, 90).Select(i => i + " key W").ToArray());
+                Assert.Equal(2, GameRunner.screen().Count(s => s == "Completed"));
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
 using Xunit;
@@ -22,7 +23,9 @@ namespace Game.Tests
             var emission = prefab.AddComponent<ParticleSystem>().emission;
             emission.rateOverTime = 10f;
             var manager = new ParticleManager();
-            manager.onTimeScaleChanged(9f);
+            // The game's speed reaches the effects through TimeManager.
+            var time = new TimeManager();
+            time.setTimeScale(9f);
             ParticleWrapper full = manager.create(prefab, Vector3.zero, ParticleTimeScale.Full, "fire");
             ParticleWrapper partial = manager.create(prefab, Vector3.one, Vector3.forward, ParticleTimeScale.Partial);
             ParticleSystem fullSystem = systemOf(full);
@@ -30,9 +33,9 @@ namespace Game.Tests
             Assert.Equal("Particles", fullSystem.transform.parent.name);
             Assert.Equal(9f, fullSystem.main.simulationSpeed);
             Assert.Equal(3f, partialSystem.main.simulationSpeed);
-            manager.onTimeScaleChanged(0.5f);
+            time.setTimeScale(0.5f);
             Assert.Equal(0.5f, partialSystem.main.simulationSpeed);
-            manager.onTimeScaleChanged(4f);
+            time.setTimeScale(4f);
             Assert.Equal(4f, fullSystem.main.simulationSpeed);
             Assert.Equal(2f, partialSystem.main.simulationSpeed);
 
@@ -51,7 +54,7 @@ namespace Game.Tests
             Assert.True(fullSystem.gameObject == null);
             Assert.True(partialSystem.gameObject != null);
             // The destroyed effect has left the manager and no longer follows the time scale.
-            manager.onTimeScaleChanged(2f);
+            time.setTimeScale(2f);
             Assert.Equal(4f, fullSystem.main.simulationSpeed);
 
             GameObject root = partialSystem.transform.parent.gameObject;

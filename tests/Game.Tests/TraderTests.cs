@@ -38,6 +38,8 @@ namespace Game.Tests
             game.runUntil(() => traders().Count > 0, 2000);
             SettlementManager.CurrentInstance.setTraderPeriod(new TimeValue(0, TimeUnit.Seconds));
             game.runUntil(() => traders().All(t => t.hasArrivedSettlement() && t.isIdle()), 5000);
+            // A sliced update shows the trade sign.
+            game.run(GameConstants.UpdateTimeSlicing);
             return traders().Single(t => t.getParentTrader() == null);
         }
 
