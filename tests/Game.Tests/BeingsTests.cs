@@ -4,16 +4,12 @@ using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
     public class BeingsTests
     {
-        private static List<T> all<T>() where T : Entity
-        {
-            return EntityManager.CurrentInstance.getEntities().OfType<T>().ToList();
-        }
-
         private static int posted(string text)
         {
             return MessageLog.CurrentInstance.getMessages().Where(m => m.Text == text).Sum(m => m.Count);
@@ -255,8 +251,7 @@ namespace Game.Tests
                 Resident resident = all<Resident>()[0];
                 // Away from the goods piled at the start, which would be in front of it.
                 resident.setPosition(GameUtil.floorPosition(resident.getPosition() + new Vector3(15f, 0f, 0f)));
-                Vector3 point = GameCamera.CurrentInstance.getCameraComponent().WorldToScreenPoint(resident.getPosition() + Vector3.up * resident.getHeight() * 0.5f);
-                game.run(2, "0 click " + (int)point.x + " " + (int)(Screen.height - point.y));
+                game.clickOn(resident);
                 Assert.Same(resident, Selection.CurrentInstance.getSelected());
 
                 game.run(2, "0 key C");

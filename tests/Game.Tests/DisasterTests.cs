@@ -4,26 +4,19 @@ using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
     public class DisasterTests
     {
-        private static string saved(DisasterManager disasters)
-        {
-            Serializer serializer = new Serializer();
-            serializer.serialize(disasters);
-            serializer.close();
-            return Encoding.UTF8.GetString(serializer.getData());
-        }
-
         private static int thunderCount()
         {
             return GameObject.Find("Thunder").transform.childCount;
         }
 
         [Fact]
-        public void aStormComesAfterItsPeriodStrikesKillsAndClears()
+        public void AStormComesAfterItsPeriodStrikesKillsAndClears()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -82,7 +75,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void intensityRampsInAndOutOverTheFadeTime()
+        public void IntensityRampsInAndOutOverTheFadeTime()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -104,7 +97,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void disastersWaitForTheirSeasonAndNoTransitionAndOneRunsAtATime()
+        public void DisastersWaitForTheirSeasonAndNoTransitionAndOneRunsAtATime()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -141,7 +134,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void aBlizzardChillsSnowsAroundTheCameraAndClears()
+        public void ABlizzardChillsSnowsAroundTheCameraAndClears()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -180,7 +173,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void anActiveDisasterSurvivesASaveAndIsRebuiltOnLoad()
+        public void AnActiveDisasterSurvivesASaveAndIsRebuiltOnLoad()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -196,9 +189,7 @@ namespace Game.Tests
 
                 GameManager.Instance.setState(new GameStateTitle());
                 game.toTitle();
-                game.click("Load game");
-                game.click("quick1");
-                game.runUntil(() => game.state() == "GameStateGame" && TerrainManager.CurrentInstance != null && !GameRunner.shows("Loading"));
+                game.loadFromTitle("quick1");
                 DisasterManager disasters = DisasterManager.CurrentInstance;
                 Assert.Equal(state, saved(disasters));
                 Assert.IsType<DisasterBlizzard>(disasters.getCurrentDisaster());

@@ -7,6 +7,7 @@ using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
@@ -38,27 +39,13 @@ namespace Game.Tests
             return readEvent("conditions = [ " + conditions + " ]").Conditions.Select(c => c.evaluate(reason)).ToArray();
         }
 
-        /// <summary>
-        /// The managers' states as a save writes them.
-        /// </summary>
-        private static string saved(params SelfSerializable[] managers)
-        {
-            Serializer serializer = new Serializer();
-            foreach (SelfSerializable manager in managers)
-            {
-                serializer.serialize(manager);
-            }
-            serializer.close();
-            return Encoding.UTF8.GetString(serializer.getData());
-        }
-
         private static int markersAt(int x)
         {
             return Regex.Matches(saved(MarkerManager.CurrentInstance), "\tposition = " + x + " ").Count;
         }
 
         [Fact]
-        public void newGameRunsStartEventsOnceAndShowsGoalsCompleted()
+        public void NewGameRunsStartEventsOnceAndShowsGoalsCompleted()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -89,7 +76,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void everyActionRunsFromScenarioData()
+        public void EveryActionRunsFromScenarioData()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -151,7 +138,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void logicConditionsPassTheReasonToTheirParts()
+        public void LogicConditionsPassTheReasonToTheirParts()
         {
             string conditions = "Not { condition = NewGame { } } And { conditions = [ InitGame { } Not { condition = NewGame { } } ] } Or { conditions = [ NewGame { } Not { condition = InitGame { } } ] }";
             Assert.Equal(new[] { true, false, true }, evaluate(conditions, EventReason.Update));
@@ -160,7 +147,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void valueConditionsReadTheGame()
+        public void ValueConditionsReadTheGame()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -177,7 +164,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void eventsRunOnceUnlessRepeatedAndTimesElapse()
+        public void EventsRunOnceUnlessRepeatedAndTimesElapse()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -197,7 +184,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void countConditionsCompareEntityCounts()
+        public void CountConditionsCompareEntityCounts()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -212,7 +199,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void milestoneAndAchievementUnlockWhenTheSettlementGrows()
+        public void MilestoneAndAchievementUnlockWhenTheSettlementGrows()
         {
             using (GameRunner game = new GameRunner())
             {

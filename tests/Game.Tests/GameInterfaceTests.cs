@@ -3,21 +3,12 @@ using System.Linq;
 using DawnOfMan;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
     public class GameInterfaceTests
     {
-        private static List<T> all<T>() where T : Entity
-        {
-            return EntityManager.CurrentInstance.getEntities().OfType<T>().ToList();
-        }
-
-        private static T spawn<T>(string id, Team team = Team.Player) where T : PhysicalEntity, new()
-        {
-            return EntityManager.CurrentInstance.spawn<T>(EntityTypeManager.CurrentInstance.findById(id), new EntityParameters(SettlementManager.CurrentInstance.getStartLocation(), team));
-        }
-
         /// <summary>
         /// The text of the drawn label or button whose tooltip is the given one.
         /// </summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
@@ -124,6 +125,70 @@ namespace Game.Tests
             toTitle();
             click("New game");
             runUntil(() => state() == "GameStateGame" && GameGuiManager.CurrentInstance != null && !shows("Loading"));
+        }
+
+        public static List<T> all<T>() where T : Entity
+        {
+            return EntityManager.CurrentInstance.getEntities().OfType<T>().ToList();
+        }
+
+        public static T type<T>(string id) where T : EntityType
+        {
+            return (T)EntityTypeManager.CurrentInstance.findById(id);
+        }
+
+        /// <summary>
+        /// An entity of that type at the start location; Team.Count keeps the class's own team.
+        /// </summary>
+        public static T spawn<T>(string id, Team team = Team.Count) where T : PhysicalEntity, new()
+        {
+            return EntityManager.CurrentInstance.spawn<T>(type<EntityType>(id), new EntityParameters(SettlementManager.CurrentInstance.getStartLocation(), team));
+        }
+
+        /// <summary>
+        /// Clicks the middle of the entity where the camera shows it.
+        /// </summary>
+        public void clickOn(PhysicalEntity entity)
+        {
+            Vector3 point = GameCamera.CurrentInstance.getCameraComponent().WorldToScreenPoint(entity.getPosition() + Vector3.up * entity.getHeight() * 0.5f);
+            run(2, "0 click " + (int)point.x + " " + (int)(Screen.height - point.y));
+        }
+
+        /// <summary>
+        /// The objects as a save writes them.
+        /// </summary>
+        public static string saved(params object[] objects)
+        {
+            Serializer serializer = new Serializer();
+            foreach (object item in objects)
+            {
+                serializer.serialize(item);
+            }
+            serializer.close();
+            return Encoding.UTF8.GetString(serializer.getData());
+        }
+
+        /// <summary>
+        /// Where FileHelperGeneric keeps the game's saves.
+        /// </summary>
+        public static string savePath(string name)
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Game", "Saves", name);
+        }
+
+        public static string saveText(string name)
+        {
+            return Encoding.UTF8.GetString(Util.decompressData(File.ReadAllBytes(savePath(name))));
+        }
+
+        /// <summary>
+        /// From the title, loads the save listed under that entry.
+        /// </summary>
+        public void loadFromTitle(string entry)
+        {
+            click("Load game");
+            click(entry);
+            runUntil(() => state() == "GameStateGame" && !shows("Loading") || ErrorManager.hasErrorOcurred(), 400);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void drawsPanelsToastsAfterTheirDelayAndTooltips()
+        public void DrawsPanelsToastsAfterTheirDelayAndTooltips()
         {
             EngineHost.reset();
             GuiManager guiManager = GuiManager.Instance;
@@ -68,7 +68,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void modalPanelTakesInputAloneAndCloseButtonRemovesIt()
+        public void ModalPanelTakesInputAloneAndCloseButtonRemovesIt()
         {
             EngineHost.reset();
             GuiManager guiManager = GuiManager.Instance;
@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void gridLayoutSizesColumnsAndRowsByTheirLargestElements()
+        public void GridLayoutSizesColumnsAndRowsByTheirLargestElements()
         {
             EngineHost.reset();
             GuiManager.Instance.loadSkin("Gui");

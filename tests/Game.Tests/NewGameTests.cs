@@ -20,7 +20,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void newGameRunsEveryStageInOrderWithRisingProgressAndStartsTheMusic()
+        public void NewGameRunsEveryStageInOrderWithRisingProgressAndStartsTheMusic()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -55,7 +55,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void timeRunsAtTheChosenSpeedAndStopsWhilePaused()
+        public void TimeRunsAtTheChosenSpeedAndStopsWhilePaused()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -89,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void seasonsAndTemperatureFollowTheTimeOfYear()
+        public void SeasonsAndTemperatureFollowTheTimeOfYear()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -121,7 +121,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void cameraMovesZoomsAndRotatesWithKeysInsideItsBoundsAboveTheGround()
+        public void CameraMovesZoomsAndRotatesWithKeysInsideItsBoundsAboveTheGround()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -150,7 +150,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void escapeQuitsToTheTitleTearsEveryManagerDownAndANewGameLoadsAgain()
+        public void EscapeQuitsToTheTitleTearsEveryManagerDownAndANewGameLoadsAgain()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -172,15 +172,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void aSavegameSeedThatDoesNotMatchTheScenarioThrows()
+        public void ASavegameSeedThatDoesNotMatchTheScenarioThrows()
         {
             using (GameRunner game = new GameRunner())
             {
                 GameApi.Instance.getFileHelper().save("Saves", "moved.sav", Encoding.UTF8.GetBytes("state = { scenario_path = \"Main/Scenarios/valley.scn\" seed = 99 }"), (result, error) => { });
                 game.toTitle();
-                game.click("Load game");
-                game.click("moved");
-                game.runUntil(() => ErrorManager.hasErrorOcurred(), 100);
+                game.loadFromTitle("moved");
                 Assert.True(GameRunner.shows("Savegame seed: 99, doesn't match scenario: 1234"));
             }
         }

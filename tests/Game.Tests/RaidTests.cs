@@ -4,19 +4,15 @@ using System.Linq;
 using DawnOfMan;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
     public class RaidTests
     {
-        private static List<T> all<T>() where T : Entity
+        private static List<T> alive<T>() where T : Entity
         {
             return EntityManager.CurrentInstance.getEntities().OfType<T>().Where(e => !(e is Being being) || being.isAlive()).ToList();
-        }
-
-        private static PhysicalEntityType type(string id)
-        {
-            return (PhysicalEntityType)EntityTypeManager.CurrentInstance.findById(id);
         }
 
         /// <summary>
@@ -29,13 +25,13 @@ namespace Game.Tests
 
         private static Raider spawnRaider(float x, float z)
         {
-            return EntityManager.CurrentInstance.spawn<Raider>(type("human"), new EntityParameters(at(x, z), Team.Hostile));
+            return EntityManager.CurrentInstance.spawn<Raider>(type<PhysicalEntityType>("human"), new EntityParameters(at(x, z), Team.Hostile));
         }
 
         private static void setRaid(Era era, int min, int max, int extraPerPopulation)
         {
             TimeValue years = new TimeValue(0.5f, TimeUnit.GameYear);
-            AttackManager.CurrentInstance.setRaidParameters(era, years, new[] { new EntityTypeRef<PhysicalEntityType>(type("human")) }, min, max, extraPerPopulation, years, years, new TimeValue(0.1f, TimeUnit.GameYear));
+            AttackManager.CurrentInstance.setRaidParameters(era, years, new[] { new EntityTypeRef<PhysicalEntityType>(type<PhysicalEntityType>("human")) }, min, max, extraPerPopulation, years, years, new TimeValue(0.1f, TimeUnit.GameYear));
         }
 
         [Fact]
@@ -48,9 +44,9 @@ namespace Game.Tests
                 AttackManager attacks = AttackManager.CurrentInstance;
                 // The scenario's SetRaider: grace and period half a year (2400 s) ± 480 s, 2 to 3 raiders.
                 attacks.tick(2399);
-                Assert.Empty(all<Raider>());
+                Assert.Empty(alive<Raider>());
                 attacks.tick(1);
-                List<Raider> raiders = all<Raider>();
+                List<Raider> raiders = alive<Raider>();
                 Assert.InRange(raiders.Count, 2, 3);
                 Assert.All(raiders, r => Assert.True(Mathf.Abs(r.getPosition().x - 512) > 240 || Mathf.Abs(r.getPosition().z - 512) > 240));
                 Assert.All(raiders, r => Assert.Equal(Team.Hostile, r.getTeam()));
@@ -60,13 +56,13 @@ namespace Game.Tests
                 setRaid(Era.Paleolithic, 1, 1, 2);
                 setRaid(Era.Neolithic, 7, 7, 0);
                 attacks.tick(1919);
-                Assert.Equal(raiders.Count, all<Raider>().Count);
+                Assert.Equal(raiders.Count, alive<Raider>().Count);
                 attacks.tick(962);
-                Assert.Equal(raiders.Count + 1 + EntityManager.CurrentInstance.getAliveResidentCount() / 2, all<Raider>().Count);
+                Assert.Equal(raiders.Count + 1 + EntityManager.CurrentInstance.getAliveResidentCount() / 2, alive<Raider>().Count);
                 KnowledgeManager.CurrentInstance.setEra(Era.Neolithic);
-                int count = all<Raider>().Count;
+                int count = alive<Raider>().Count;
                 attacks.tick(2881);
-                Assert.Equal(count + 7, all<Raider>().Count);
+                Assert.Equal(count + 7, alive<Raider>().Count);
             }
         }
 
@@ -77,7 +73,7 @@ namespace Game.Tests
             {
                 GameRunner.seed(2);
                 game.newGame();
-                Resident away = all<Resident>()[0];
+                Resident away = alive<Resident>()[0];
                 away.setPosition(at(40, 0));
                 game.run(2, "0 key F6");
                 game.click("Alert: people take up arms");
@@ -86,7 +82,7 @@ namespace Game.Tests
                 game.runUntil(() => Vector3.Distance(away.getPosition(), at(0, 0)) <= 11, 400);
 
                 AttackManager.CurrentInstance.tick(2400);
-                game.runUntil(() => all<Resident>().Any(r => r.getHealth().getValue() < 1) && all<Raider>().Any(r => r.getHealth().getValue() < 1), 2000);
+                game.runUntil(() => alive<Resident>().Any(r => r.getHealth().getValue() < 1) && alive<Raider>().Any(r => r.getHealth().getValue() < 1), 2000);
             }
         }
 
@@ -97,7 +93,7 @@ namespace Game.Tests
             {
                 GameRunner.seed(3);
                 game.newGame();
-                List<Resident> residents = all<Resident>();
+                List<Resident> residents = alive<Resident>();
                 Resident victim = residents[0];
                 victim.setPosition(at(40, 0));
                 victim.getHealth().set(0.1f);
@@ -132,13 +128,13 @@ namespace Game.Tests
             using (var game = new GameRunner())
             {
                 game.newGame();
-                List<Resident> residents = all<Resident>();
+                List<Resident> residents = alive<Resident>();
                 residents[0].setPosition(at(29, 0));
                 residents[1].setPosition(at(31, 0));
                 residents.ForEach(r => r.getMorale().set(0.5f));
                 Raider raider = spawnRaider(0, 0);
                 spawnRaider(100, 0);
-                PhysicalEntity outfit = EntityManager.CurrentInstance.spawn(type("skins_outfit"), new EntityParameters(at(0, 0)));
+                PhysicalEntity outfit = EntityManager.CurrentInstance.spawn(type<PhysicalEntityType>("skins_outfit"), new EntityParameters(at(0, 0)));
                 raider.getSlotStorage().addItem(outfit);
 
                 raider.kill(DeathType.Combat, residents[0]);
@@ -157,12 +153,12 @@ namespace Game.Tests
             using (var game = new GameRunner())
             {
                 game.newGame();
-                List<Resident> residents = all<Resident>();
+                List<Resident> residents = alive<Resident>();
                 residents.ForEach(r => r.setPosition(at(200, 200)));
                 Resident target = residents[0];
                 target.setPosition(at(60, 0));
-                Structure wall = EntityManager.CurrentInstance.spawn<Structure>(type("palisade"), new EntityParameters(at(45, 0)));
-                Structure gate = EntityManager.CurrentInstance.spawn<Structure>(type("palisade_gate"), new EntityParameters(at(50, 1)));
+                Structure wall = EntityManager.CurrentInstance.spawn<Structure>(type<PhysicalEntityType>("palisade"), new EntityParameters(at(45, 0)));
+                Structure gate = EntityManager.CurrentInstance.spawn<Structure>(type<PhysicalEntityType>("palisade_gate"), new EntityParameters(at(50, 1)));
                 Raider raider = spawnRaider(30, 0);
                 Action<int> run = steps => { for (int i = 0; i < steps; i++) raider.update(0.1f); };
 

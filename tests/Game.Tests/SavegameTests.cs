@@ -8,25 +8,13 @@ using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
     public class SavegameTests
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-        /// <summary>
-        /// Where FileHelperGeneric keeps the game's saves.
-        /// </summary>
-        private static string savePath(string name)
-        {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Game", "Saves", name);
-        }
-
-        private static string saveText(string name)
-        {
-            return Encoding.UTF8.GetString(Util.decompressData(File.ReadAllBytes(savePath(name))));
-        }
 
         /// <summary>
         /// Writes a save through the file helper and lists the saves again, as a save in the game does.
@@ -55,15 +43,8 @@ namespace Game.Tests
             game.runUntil(() => GameRunner.shows("Game saved: " + name), 100);
         }
 
-        private static void loadFromTitle(GameRunner game, string entry)
-        {
-            game.click("Load game");
-            game.click(entry);
-            game.runUntil(() => game.state() == "GameStateGame" && !GameRunner.shows("Loading") || ErrorManager.hasErrorOcurred(), 400);
-        }
-
         [Fact]
-        public void quickSavesCycleThreeSlotsNamedSavesTakeTheNextNameAndAutosaveFollows15MinutesOfPlay()
+        public void QuickSavesCycleThreeSlotsNamedSavesTakeTheNextNameAndAutosaveFollows15MinutesOfPlay()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -101,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void saveNamesReuseTheOldestSlotCountUpEndlessNamesAndKeepTheSingleSave()
+        public void SaveNamesReuseTheOldestSlotCountUpEndlessNamesAndKeepTheSingleSave()
         {
             Assert.Equal("quick1.sav", SavegameManager.getRecurringSaveName(null, SaveType.Quick, 3));
             Assert.Equal("quick3.sav", SavegameManager.getRecurringSaveName(new[] { "quick2.sav", "quick1.sav" }, SaveType.Quick, 3));
@@ -124,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void aQuickSaveLoadedFromTheTitleRestoresTheWholeGame()
+        public void AQuickSaveLoadedFromTheTitleRestoresTheWholeGame()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -156,7 +137,7 @@ namespace Game.Tests
 
                 game.click("Quit to the title screen");
                 game.toTitle();
-                loadFromTitle(game, "quick1");
+                game.loadFromTitle("quick1");
                 Assert.False(ErrorManager.hasErrorOcurred());
                 Assert.Equal(saved, liveState());
                 Assert.Equal(settlement, SettlementManager.CurrentInstance.getSettlementName());
@@ -176,7 +157,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void theLoadListShowsEachSavesMetadataAndDeletesASave()
+        public void TheLoadListShowsEachSavesMetadataAndDeletesASave()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -198,7 +179,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void aSaveOfAChangedScenarioRefusesToLoadAndAnInvalidVersionShowsTheWarning()
+        public void ASaveOfAChangedScenarioRefusesToLoadAndAnInvalidVersionShowsTheWarning()
         {
             string[][] cases = { new[] { "30", "999", "Savegame seed: 999, doesn't match scenario: 1234" }, new[] { "27", "1234", "Invalid savegame version: 27" } };
             foreach (string[] c in cases)
@@ -207,14 +188,14 @@ namespace Game.Tests
                 {
                     game.toTitle();
                     writeSave("quick1.sav", "version = " + c[0] + "\nstate = {\n\tscenario_path = \"Main/Scenarios/valley.scn\"\n\tseed = " + c[1] + "\n}");
-                    loadFromTitle(game, "quick1");
+                    game.loadFromTitle("quick1");
                     Assert.True(GameRunner.shows(c[2]));
                 }
             }
         }
 
         [Fact]
-        public void aScenarioWithASaveBesideItStartsFromThatSave()
+        public void AScenarioWithASaveBesideItStartsFromThatSave()
         {
             string root = Resources.RootPath;
             // The data is copied, so the save beside the scenario is seen by this test alone.

@@ -12,7 +12,7 @@ namespace Game.Tests
     public class StartupTests
     {
         [Fact]
-        public void startRunsTheInitStagesTheIntroAndTheTitleWhoseEntriesWork()
+        public void StartRunsTheInitStagesTheIntroAndTheTitleWhoseEntriesWork()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -48,7 +48,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void aClickSkipsTheIntroButALongFrameDoesNot()
+        public void AClickSkipsTheIntroButALongFrameDoesNot()
         {
             using (GameRunner game = new GameRunner())
             {
@@ -64,7 +64,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void settingsProfileAndSavesLoadThroughTheFileHelperWithDefaultsAndRoundTrip()
+        public void SettingsProfileAndSavesLoadThroughTheFileHelperWithDefaultsAndRoundTrip()
         {
             string language = Path.Combine(Resources.RootPath, "Strings", "zz");
             using (GameRunner game = new GameRunner())
@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void namesJoinTheirPartsDroppingARepeatedLetter()
+        public void NamesJoinTheirPartsDroppingARepeatedLetter()
         {
             using (TempHome home = new TempHome())
             {
@@ -127,7 +127,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void anExceptionInAStateShowsTheCrashScreenInsteadOfEndingTheProgram()
+        public void AnExceptionInAStateShowsTheCrashScreenInsteadOfEndingTheProgram()
         {
             using (GameRunner game = new GameRunner())
             {

@@ -7,26 +7,12 @@ using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
     public class StorageTests
     {
-        private static T type<T>(string id) where T : EntityType
-        {
-            return (T)EntityTypeManager.CurrentInstance.findById(id);
-        }
-
-        private static T spawn<T>(string id) where T : PhysicalEntity
-        {
-            return (T)EntityManager.CurrentInstance.spawn(type<EntityType>(id), new EntityParameters(SettlementManager.CurrentInstance.getStartLocation()));
-        }
-
-        private static List<T> all<T>() where T : Entity
-        {
-            return EntityManager.CurrentInstance.getEntities().OfType<T>().ToList();
-        }
-
         private static int[] amounts(SlotStorage storage)
         {
             return Enumerable.Range(0, storage.getSlotCount()).Select(i => storage.getSlot(i).getAmount()).ToArray();
@@ -141,16 +127,14 @@ namespace Game.Tests
                 game.runUntil(() => GameRunner.shows("Game saved: quick1"), 100);
 
                 // The save holds one meat a slot, and a third slot in the hut.
-                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Game", "Saves", "quick1.sav");
-                string text = Encoding.UTF8.GetString(Util.decompressData(File.ReadAllBytes(path)));
+                string path = savePath("quick1.sav");
+                string text = saveText("quick1.sav");
                 text = withSlots(text, "stockpile", meat.Select(m => m.getId()).ToArray());
                 text = withSlots(text, "hut", residents.Take(3).Select(r => r.getId()).ToArray());
                 File.WriteAllBytes(path, Util.compressData(Encoding.UTF8.GetBytes(text)));
                 game.click("Quit to the title screen");
                 game.toTitle();
-                game.click("Load game");
-                game.click("quick1");
-                game.runUntil(() => game.state() == "GameStateGame" && !GameRunner.shows("Loading") || ErrorManager.hasErrorOcurred(), 400);
+                game.loadFromTitle("quick1");
                 Assert.False(ErrorManager.hasErrorOcurred(), string.Join("\n", GameRunner.screen()));
 
                 Func<Entity, PhysicalEntity> loaded = e => (PhysicalEntity)EntityManager.CurrentInstance.findEntity(e.getId());
@@ -200,8 +184,7 @@ namespace Game.Tests
                 // The player orders it: a selected resident, then a click on the dead animal.
                 goat.setPosition(goat.getPosition() + new Vector3(8f, 0f, 0f));
                 Selection.CurrentInstance.select(residents[3]);
-                Vector3 point = GameCamera.CurrentInstance.getCameraComponent().WorldToScreenPoint(goat.getPosition() + Vector3.up * 0.5f);
-                game.run(2, "0 click " + point.x + " " + (Screen.height - point.y));
+                game.clickOn(goat);
                 Assert.Same(residents[3], Selection.CurrentInstance.getSelected());
                 Assert.IsType<TaskButcher>(residents[0].getTask());
                 residents[3].addButcherTask(goat);
@@ -277,12 +260,10 @@ namespace Game.Tests
             new EntityTypeManager().load();
             Holder holder = new Holder { Cooldown = new StructureMoraleCooldown(type<StructureType>("totem")) };
             Assert.False(holder.Cooldown.update(300f));
-            Serializer serializer = new Serializer();
-            serializer.serialize(holder);
-            serializer.close();
-            Assert.Contains("cooldown = { structure_type = \"totem\" cooldown = 60 }", Encoding.UTF8.GetString(serializer.getData()));
+            string text = saved(holder);
+            Assert.Contains("cooldown = { structure_type = \"totem\" cooldown = 60 }", text);
             Holder loaded = new Holder { Cooldown = new StructureMoraleCooldown() };
-            Deserializer.deserializeData(serializer.getData(), "test", loaded);
+            Deserializer.deserializeData(Encoding.UTF8.GetBytes(text), "test", loaded);
             Assert.Same(type<StructureType>("totem"), loaded.Cooldown.getStructureType());
             Assert.True(loaded.Cooldown.update(60f));
             EntityTypeManager.CurrentInstance.destroy();

@@ -5,6 +5,7 @@ using DawnOfMan;
 using MeldeMex;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.GameRunner;
 
 namespace Game.Tests
 {
@@ -13,11 +14,6 @@ namespace Game.Tests
         private static List<Trader> traders()
         {
             return EntityManager.CurrentInstance.getEntities().OfType<Trader>().ToList();
-        }
-
-        private static T type<T>(string id) where T : EntityType
-        {
-            return (T)EntityTypeManager.CurrentInstance.findById(id);
         }
 
         private static Trader spawnTrader()
@@ -46,12 +42,6 @@ namespace Game.Tests
         private static int playerGoods()
         {
             return EntityManager.CurrentInstance.getEntities().OfType<Resource>().Count(r => r.getTeam() == Team.Player);
-        }
-
-        private static void clickOn(GameRunner game, PhysicalEntity entity)
-        {
-            Vector3 point = GameCamera.CurrentInstance.getCameraComponent().WorldToScreenPoint(entity.getPosition() + Vector3.up * entity.getHeight() * 0.5f);
-            game.run(2, "0 click " + (int)point.x + " " + (int)(Screen.height - point.y));
         }
 
         [Fact]
@@ -129,7 +119,7 @@ namespace Game.Tests
                 int units = Enumerable.Range(0, products.getCount()).Where(i => products.getType(i) is ResourceType).Sum(i => products.getAmount(i));
                 int price = Mathf.CeilToInt(Enumerable.Range(0, products.getCount()).Sum(i => products.getAmount(i)) * (1f + main.getCommissionValue()));
                 int goods = playerGoods();
-                clickOn(game, main);
+                game.clickOn(main);
                 game.click("Trade");
                 Assert.Equal(goods - price + units, playerGoods());
                 Assert.False(GameRunner.shows("Commission"));
