@@ -9,9 +9,12 @@ namespace DawnOfMan
     public abstract class AiRule
     {
         private const float RetryTime = 2f;
+        private const float TakeDistance = 2f;
 
         private float mRetryTime;
         private Vector3 mTarget;
+        private float mRecoveryTime;
+        private PhysicalEntity mTargetEntity;
 
         /// <summary>
         /// Returns true when the rule acts this update, which stops the rules after it.
@@ -43,6 +46,80 @@ namespace DawnOfMan
                 being.moveTo(target);
             }
             return false;
+        }
+
+        /// <summary>
+        /// Starts a recovery of time seconds, which updateRecovery runs.
+        /// </summary>
+        protected void startRecovery(Being being, float time)
+        {
+            being.stopMoving();
+            mRecoveryTime = time;
+            being.setRecovering(true);
+        }
+
+        /// <summary>
+        /// Runs a started recovery: the stat rises by amount over its time, and the being's needs
+        /// don't decay meanwhile. Returns false when none runs.
+        /// </summary>
+        protected bool updateRecovery(Being being, Stat stat, float amount, float time, float timeStep)
+        {
+            if (mRecoveryTime <= 0f)
+            {
+                return false;
+            }
+            float step = Mathf.Min(timeStep, mRecoveryTime);
+            stat.offset(amount * step / time);
+            mRecoveryTime -= step;
+            being.setRecovering(mRecoveryTime > 0f);
+            return true;
+        }
+
+        /// <summary>
+        /// Keeps the entity this rule goes for, marked targeted so that no other being goes for it;
+        /// null lets the kept one go.
+        /// </summary>
+        protected void setTarget(PhysicalEntity target)
+        {
+            if (mTargetEntity != null)
+            {
+                mTargetEntity.removeTargeter();
+            }
+            mTargetEntity = target;
+            if (target != null)
+            {
+                target.addTargeter();
+            }
+        }
+
+        protected PhysicalEntity getTarget()
+        {
+            return mTargetEntity;
+        }
+
+        /// <summary>
+        /// Walks the being to the target, or to the structure storing it, and on arrival takes it
+        /// out of that structure and lets it go: returns true then. A target used up or carried
+        /// off meanwhile is let go, to be looked for again.
+        /// </summary>
+        protected bool goTake(Being being, float timeStep)
+        {
+            PhysicalEntity parent = mTargetEntity.getParent();
+            if (mTargetEntity.isDestroyed() || parent is Being)
+            {
+                setTarget(null);
+                return false;
+            }
+            if (!goTo(being, parent != null ? parent.getPosition() : mTargetEntity.getPosition(), TakeDistance, timeStep))
+            {
+                return false;
+            }
+            if (parent != null)
+            {
+                parent.getSlotStorage().removeItem(mTargetEntity);
+            }
+            setTarget(null);
+            return true;
         }
     }
 }

@@ -5,19 +5,14 @@ namespace DawnOfMan
 
     public class AiRuleBringTransportToTown : AiRule { }
     public class AiRuleCelebrate : AiRule { }
-    public class AiRuleDrink : AiRule { public AiRuleDrink(float threshold) { } }
     public class AiRuleDrinkAlcohol : AiRule { }
-    public class AiRuleEat : AiRule { public AiRuleEat(float threshold) { } }
     public class AiRuleGoGetBetterItems : AiRule { }
-    public class AiRuleGoGetDefaultItems : AiRule { }
     public class AiRuleGoGetOutfit : AiRule { }
-    public class AiRuleGoGetResourceToEat : AiRule { public AiRuleGoGetResourceToEat(float threshold) { } }
     public class AiRuleGoGetResourceToStore : AiRule { }
     public class AiRuleGoGetTransport : AiRule { }
     public class AiRuleGoGetWeapons : AiRule { public AiRuleGoGetWeapons(ResourceAttribute attribute) { } }
     public class AiRuleGoReturnWarmOutfit : AiRule { }
     public class AiRuleGoStoreResource : AiRule { }
-    public class AiRuleRecoverMorale : AiRule { }
     public class AiRuleRest : AiRule { }
     public class AiRuleTaskDeliverResource : AiRule { }
     public class AiRuleTaskFinalize : AiRule { public AiRuleTaskFinalize(TaskType taskType) { } }

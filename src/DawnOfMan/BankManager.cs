@@ -1,21 +1,60 @@
+using System.Collections.Generic;
 using MeldeMex;
 using UnityEngine;
 
 namespace DawnOfMan
 {
     /// <summary>
-    /// Plain stand-in: the banks of rivers and lakes. The shipped terrain has no water, so there
-    /// are no banks and findNearest finds none.
+    /// The banks of the location's water: the dry, active navigation nodes next to a water node,
+    /// found once at init.
     /// </summary>
     public class BankManager : TransientSingleton<BankManager>
     {
+        private List<Bank> mBanks = new List<Bank>();
+
         public Bank findNearest(Vector3 position)
         {
-            return null;
+            Bank nearest = null;
+            float nearestDistance = float.MaxValue;
+            for (int i = 0; i < mBanks.Count; i++)
+            {
+                float distance = Vector3.Distance(position, mBanks[i].getPosition().Value);
+                if (distance < nearestDistance)
+                {
+                    nearest = mBanks[i];
+                    nearestDistance = distance;
+                }
+            }
+            return nearest;
         }
 
         public void init()
         {
+            NavigationGraph graph = EntityManager.CurrentInstance.getNavigationGraph();
+            TerrainManager terrain = TerrainManager.CurrentInstance;
+            float spacing = terrain.getTerrainSize().x / (terrain.getHeightMapSize() - 1);
+            List<NavigationNode> banks = new List<NavigationNode>();
+            for (int z = 0; z < terrain.getHeightMapSize(); z++)
+            {
+                for (int x = 0; x < terrain.getHeightMapSize(); x++)
+                {
+                    NavigationNode node = graph.findNearestAnyNode(new Vector3(x * spacing, 0f, z * spacing));
+                    if (!node.isActive() || node.hasAnyFlag(NodeFlags.Water) || banks.Contains(node))
+                    {
+                        continue;
+                    }
+                    List<NavigationLink> links = node.getLinks();
+                    for (int i = 0; i < links.Count; i++)
+                    {
+                        if (links[i].Node.hasAnyFlag(NodeFlags.Water))
+                        {
+                            banks.Add(node);
+                            mBanks.Add(new Bank(node.getPosition()));
+                            break;
+                        }
+                    }
+                }
+            }
         }
 
         public void tick(float timeStep)
@@ -26,6 +65,11 @@ namespace DawnOfMan
     public class Bank
     {
         private Vector3 mPosition;
+
+        public Bank(Vector3 position)
+        {
+            mPosition = position;
+        }
 
         public Vector3? getPosition()
         {

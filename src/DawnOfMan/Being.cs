@@ -62,6 +62,8 @@ namespace DawnOfMan
         public override void init()
         {
             base.init();
+            // A recovery is run by its rule: rules start afresh, and so does a loaded being.
+            mBeingSaveState.Recovering = false;
             mAiRules = new AiRuleList();
             createAiRules(mAiRules);
         }

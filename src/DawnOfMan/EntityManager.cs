@@ -456,6 +456,36 @@ namespace DawnOfMan
             return entity != null ? entity.getParent() as T : null;
         }
 
+        /// <summary>
+        /// The nearest resource with any of the flags that nobody targets and that is not locked,
+        /// lying on the ground or stored in a structure.
+        /// </summary>
+        public Resource findNearestFreeResource(Vector3 position, EntityFlags flags)
+        {
+            Resource nearest = null;
+            float nearestDistance = float.MaxValue;
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                Resource resource = mEntities[i] as Resource;
+                if (resource == null || !resource.hasAnyFlag(flags) || resource.getTargeterCount() > 0 || resource.isLocked())
+                {
+                    continue;
+                }
+                PhysicalEntity parent = resource.getParent();
+                if (parent != null && !(parent is Structure))
+                {
+                    continue;
+                }
+                float distance = Vector3.Distance(position, parent != null ? parent.getPosition() : resource.getPosition());
+                if (distance < nearestDistance)
+                {
+                    nearest = resource;
+                    nearestDistance = distance;
+                }
+            }
+            return nearest;
+        }
+
         public Being findThunderTarget(Vector3 position, float radius)
         {
             return findNearest<Being>(position, radius, b => b.isAlive() && b.isActive());

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using MeldeMex;
 using UnityEngine;
 
@@ -5,8 +6,45 @@ namespace DawnOfMan
 {
 	public class Resident : Human
 	{
+		public class ResidentSaveState
+		{
+			public List<StructureMoraleCooldown> MoraleCooldowns = new List<StructureMoraleCooldown> ();
+		}
+
+		private ResidentSaveState mResidentSaveState = new ResidentSaveState ();
+
 		public Resident ()
 		{
+			mHumanSaveState.DerivedState = mResidentSaveState;
+		}
+
+		/// <summary>
+		/// Morale restore cooldowns count down and are dropped when done.
+		/// </summary>
+		public override void tick (float timeStep)
+		{
+			base.tick (timeStep);
+			List<StructureMoraleCooldown> cooldowns = mResidentSaveState.MoraleCooldowns;
+			for (int i = cooldowns.Count - 1; i >= 0; i--) {
+				if (cooldowns [i].update (timeStep)) {
+					cooldowns.RemoveAt (i);
+				}
+			}
+		}
+
+		public bool hasMoraleCooldown (StructureType structureType)
+		{
+			for (int i = 0; i < mResidentSaveState.MoraleCooldowns.Count; i++) {
+				if (mResidentSaveState.MoraleCooldowns [i].getStructureType () == structureType) {
+					return true;
+				}
+			}
+			return false;
+		}
+
+		public void addMoraleCooldown (StructureType structureType)
+		{
+			mResidentSaveState.MoraleCooldowns.Add (new StructureMoraleCooldown (structureType));
 		}
 		
 		/// <summary>

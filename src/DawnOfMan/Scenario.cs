@@ -88,7 +88,8 @@ namespace DawnOfMan
     }
 
     /// <summary>
-    /// A place the scenario may be played on: its terrain is shaped from the seed.
+    /// A place the scenario may be played on: its terrain is shaped from the seed, and the terrain
+    /// below the water level (0: none) lies under water.
     /// </summary>
     public class ScenarioLocation
     {
@@ -96,6 +97,7 @@ namespace DawnOfMan
         public int Seed;
         public float TerrainSize = 1024f;
         public int HeightMapSize = 65;
+        public float WaterLevel;
     }
 
     /// <summary>

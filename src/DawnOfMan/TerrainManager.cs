@@ -7,8 +7,9 @@ namespace DawnOfMan
 {
     /// <summary>
     /// The location's terrain: a heightmap shaped from the location's seed on a Unity Terrain (layer
-    /// Terrain), built a few rows per loading update; weather and wind. Rendering, vegetation and
-    /// water are plain stand-ins: there are no trees, details or minables.
+    /// Terrain), built a few rows per loading update, and a flat water plane (layer Water) at the
+    /// location's water level; weather and wind. Rendering and vegetation are plain stand-ins:
+    /// there are no trees, details or minables.
     /// </summary>
     public class TerrainManager : TransientSingleton<TerrainManager>, SelfSerializable
     {
@@ -29,6 +30,7 @@ namespace DawnOfMan
         private State mState = new State();
         private GameTerrain mTerrain = new GameTerrain();
         private GameObject mGameObject;
+        private GameObject mWater;
         private TerrainData mTerrainData;
         private int mHeightMapSize;
         private int mLoadedRows;
@@ -54,6 +56,15 @@ namespace DawnOfMan
             mGameObject = new GameObject("Terrain");
             mGameObject.layer = TerrainConstants.TerrainLayerIndex;
             mGameObject.AddComponent<Terrain>().terrainData = mTerrainData;
+            if (location.WaterLevel > 0f)
+            {
+                mWater = new GameObject("Water");
+                mWater.layer = TerrainConstants.WaterPlaneLayerIndex;
+                mWater.transform.position = new Vector3(0f, location.WaterLevel, 0f);
+                TerrainData waterData = new TerrainData();
+                waterData.size = mTerrainData.size;
+                mWater.AddComponent<Terrain>().terrainData = waterData;
+            }
 
             System.Random random = new System.Random(location.Seed);
             mHills = new float[4, 5];
@@ -226,6 +237,7 @@ namespace DawnOfMan
         public override void destroy()
         {
             UnityEngine.Object.Destroy(mGameObject);
+            UnityEngine.Object.Destroy(mWater);
             base.destroy();
         }
 

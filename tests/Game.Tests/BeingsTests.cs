@@ -122,16 +122,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NeedsDecayToAPressingNeedAndResidentsWithoutAToolShowTheToolsSign()
+        public void EveryGrownUpTakesAToolWhileToolsLastAndNeedsDecayToAPressingNeed()
         {
             using (var game = new GameRunner())
             {
                 game.newGame();
-                game.run(10);
-                Assert.Equal(5, GUI.Drawn.Count(d => d.Text == "warning_tools"));
                 List<Resident> residents = all<Resident>();
+                // Five tools lie at the start for six grown-ups and a child, who needs none.
+                residents[3].setAge(Age.Young);
+                spawn<Resident>("human");
+                spawn<Resident>("human");
+                game.run(64 * 10);
+                Assert.Equal(5, all<Resident>().Count(r => r.containsAny(EntityFlags.Tool)));
+                Assert.False(residents[3].containsAny(EntityFlags.Tool));
+                Assert.Single(GUI.Drawn, d => d.Text == "warning_tools");
+
                 Resident resident = residents[0];
                 residents[1].setRecovering(true);
+                float hydration = residents[1].getHydration().getValue();
                 for (int second = 0; second < 1500; second++)
                 {
                     resident.tick(1f);
@@ -144,16 +152,7 @@ namespace Game.Tests
                 Assert.True(resident.getHydration().isMin() && resident.anyMinStats());
                 Assert.InRange(resident.getNutrition().getValue(), 0.16f, 0.18f);
                 // A recovering resident's needs don't decay.
-                Assert.True(residents[1].getHydration().isMax());
-
-                // A tool, or being a child, takes the sign away.
-                Resource spear = all<Resource>().First(r => r.getEntityType().getId() == "spear");
-                Assert.True(residents[2].getSlotStorage().addItem(spear));
-                residents[3].setAge(Age.Young);
-                game.run(10);
-                Assert.Equal(WarningSign.Count, residents[2].getWarningSign());
-                Assert.Equal(WarningSign.Count, residents[3].getWarningSign());
-                Assert.Equal(3, GUI.Drawn.Count(d => d.Text == "warning_tools"));
+                Assert.Equal(hydration, residents[1].getHydration().getValue());
             }
         }
 
@@ -251,6 +250,8 @@ namespace Game.Tests
                 Resident resident = all<Resident>()[0];
                 // Away from the goods piled at the start, which would be in front of it.
                 resident.setPosition(GameUtil.floorPosition(resident.getPosition() + new Vector3(15f, 0f, 0f)));
+                // Standing still, its rules paused, so the orbit keeps its distance.
+                resident.setIdle(AnimationType.Count, 60f);
                 game.clickOn(resident);
                 Assert.Same(resident, Selection.CurrentInstance.getSelected());
 
@@ -275,6 +276,8 @@ namespace Game.Tests
             {
                 start(game);
                 Resident resident = all<Resident>()[0];
+                // Holding a tool, it has no other errand.
+                resident.getSlotStorage().addItem(spawn<Resource>("knife"));
                 Vector3 from = resident.getNearestActiveNode().getPosition();
                 resident.setPosition(from);
                 NavigationGraph graph = EntityManager.CurrentInstance.getNavigationGraph();

@@ -83,7 +83,8 @@ namespace Game.Tests
                 game.newGame();
                 readEvent(@"actions = [
                     ClearGoals { } SetGoal { id = ""grow_settlement"" } SetGoalsHint { value = ""hint_x"" }
-                    ClearLocationMarkers { } ClearUiMarkers { } SetLocationMarker { marker_type = Position position = 600 500 }
+                    ClearLocationMarkers { } ClearUiMarkers { } SetLocationMarker { marker_type = NearestBank }
+                    SetLocationMarker { marker_type = Position position = 600 500 }
                     FocusCamera { location = LastMarker distance = 30 }
                     HideUi { hide_quick_panels = true } SetUiLocked { lock_flags = Camera|Panels }
                     SetAnimalPopulation { animal_type = ""wild_goat"" min = 7 max = 9 }
@@ -110,6 +111,8 @@ namespace Game.Tests
                 }
                 Assert.DoesNotContain("move_camera", state);
                 Assert.Single(Regex.Matches(state, "\tposition = 600 "));
+                Vector3 bank = BankManager.CurrentInstance.findNearest(SettlementManager.CurrentInstance.getSettlementPositon()).getPosition().Value;
+                Assert.Equal(1, markersAt((int)bank.x));
                 Assert.False(KnowledgeManager.CurrentInstance.isKnowledgeEnabled() || KnowledgeManager.CurrentInstance.getShowTechConfirmMessages());
                 Assert.Equal(2.5f, KnowledgeManager.CurrentInstance.getTechCostMultiplier());
                 Assert.Equal(GameplayFlags.NoMigration | GameplayFlags.NoTraders, SettlementManager.CurrentInstance.getGameplayFlags());

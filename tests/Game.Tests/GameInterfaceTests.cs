@@ -29,7 +29,7 @@ namespace Game.Tests
             {
                 game.newGame();
                 game.run(2, "0 key F1");
-                Assert.Equal(new[] { "10", "30", "30", "2", "0" }, new[] { "Meat", "Wood", "Stone", "Spear", "Knife" }.Select(labelOf));
+                Assert.Equal(new[] { "10", "30", "30", "2", "3" }, new[] { "Meat", "Wood", "Stone", "Spear", "Knife" }.Select(labelOf));
                 spawn<Resource>("wood");
                 game.run(1);
                 Assert.Equal("31", labelOf("Wood"));

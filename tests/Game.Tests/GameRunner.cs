@@ -182,6 +182,15 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Saves quickly with F9, under the name given (quick1, quick2, ...).
+        /// </summary>
+        public void quickSave(string name)
+        {
+            run(2, "0 key F9");
+            runUntil(() => shows("Game saved: " + name), 100);
+        }
+
+        /// <summary>
         /// From the title, loads the save listed under that entry.
         /// </summary>
         public void loadFromTitle(string entry)

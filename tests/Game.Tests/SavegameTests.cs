@@ -37,12 +37,6 @@ namespace Game.Tests
             return Encoding.UTF8.GetString(serializer.getData()).Split('\n').Select(l => l.Trim()).ToArray();
         }
 
-        private static void quickSave(GameRunner game, string name)
-        {
-            game.run(2, "0 key F9");
-            game.runUntil(() => GameRunner.shows("Game saved: " + name), 100);
-        }
-
         [Fact]
         public void QuickSavesCycleThreeSlotsNamedSavesTakeTheNextNameAndAutosaveFollows15MinutesOfPlay()
         {
@@ -52,7 +46,7 @@ namespace Game.Tests
                 SavegameManager saves = SavegameManager.Instance;
                 foreach (string name in new[] { "quick1", "quick2", "quick3", "quick1" })
                 {
-                    quickSave(game, name);
+                    game.quickSave(name);
                 }
                 // Newest first: quick1 was written again over the oldest slot.
                 Assert.Equal(new[] { "quick1.sav", "quick3.sav", "quick2.sav" }, saves.getFiles());
@@ -96,7 +90,7 @@ namespace Game.Tests
                 game.newGame();
                 // A single-save mode writes its one save whatever the key or button.
                 GameModeManager.CurrentInstance.initState(GameModeType.Hardcore);
-                quickSave(game, "hardcore2");
+                game.quickSave("hardcore2");
                 DateTime written = File.GetLastWriteTimeUtc(savePath("hardcore2.sav"));
                 game.click("Save game");
                 game.runUntil(() => File.GetLastWriteTimeUtc(savePath("hardcore2.sav")) > written, 100);
@@ -118,7 +112,7 @@ namespace Game.Tests
                 KnowledgeManager.CurrentInstance.addKnowledge(7);
                 DisasterManager.CurrentInstance.trigger(DisasterManager.CurrentInstance.getDisasterIndex("storm"));
                 Resident resident = entities.getEntities().OfType<Resident>().First();
-                resident.getNutrition().set(0.3f);
+                resident.getNutrition().set(0.6f);
                 List<Resource> resources = entities.getEntities().OfType<Resource>().Take(2).ToList();
                 resident.attach(resources[0]);
                 resident.attach(resources[1]);
@@ -129,7 +123,7 @@ namespace Game.Tests
                 Task task = TaskManager.CurrentInstance.createEntityTask<TaskButcher>(animal);
                 resident.setTask(task);
                 string settlement = SettlementManager.CurrentInstance.getSettlementName();
-                quickSave(game, "quick1");
+                game.quickSave("quick1");
                 string text = saveText("quick1.sav");
                 string[] saved = text.Substring(text.IndexOf("\nstate = {") + 11).Split('\n').Select(l => l.Trim()).SkipLast(1).ToArray();
                 Assert.Contains("time_of_year = 0.6", text);
@@ -206,7 +200,7 @@ namespace Game.Tests
                 {
                     game.newGame();
                     string settlement = SettlementManager.CurrentInstance.getSettlementName();
-                    quickSave(game, "quick1");
+                    game.quickSave("quick1");
                     foreach (string file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
                     {
                         string target = Path.Combine(copy, Path.GetRelativePath(root, file));

@@ -63,6 +63,8 @@ namespace Game.Tests
                 Transport sledge = spawn<Transport>("sledge");
                 sledge.setBuilt();
                 Resident puller = all<Resident>()[0];
+                // Holding a tool, it has no other errand.
+                puller.getSlotStorage().addItem(spawn<Resource>("knife"));
                 sledge.attachHuman(puller);
                 Assert.Equal(2.5f, sledge.getPullDistance());
                 puller.moveTo(puller.getPosition() + new Vector3(20f, 0f, 0f));
@@ -123,8 +125,7 @@ namespace Game.Tests
                 residents.Take(2).ToList().ForEach(r => hut.getSlotStorage().addItem(r));
                 Resource spear = spawn<Resource>("spear");
                 residents[3].getSlotStorage().addItem(spear);
-                game.run(2, "0 key F9");
-                game.runUntil(() => GameRunner.shows("Game saved: quick1"), 100);
+                game.quickSave("quick1");
 
                 // The save holds one meat a slot, and a third slot in the hut.
                 string path = savePath("quick1.sav");
@@ -175,6 +176,7 @@ namespace Game.Tests
                 game.newGame();
                 TaskManager tasks = TaskManager.CurrentInstance;
                 List<Resident> residents = all<Resident>();
+                all<Resource>().Where(r => r.hasAnyFlag(EntityFlags.Tool)).ToList().ForEach(r => EntityManager.CurrentInstance.destroyPhysicalEntity(r));
                 residents.Take(3).ToList().ForEach(r => r.getSlotStorage().addItem(spawn<Resource>("knife")));
                 Animal goat = spawn<Animal>("wild_goat");
                 goat.kill(DeathType.Combat);
@@ -246,27 +248,6 @@ namespace Game.Tests
             Assert.Equal("0", loaded.toString());
             Assert.Throws<Exception>(() => loaded.fromString("x"));
             tasks.destroy();
-        }
-
-        private class Holder
-        {
-            public StructureMoraleCooldown Cooldown;
-        }
-
-        [Fact]
-        public void AMoraleRestoreCooldownCountsDownAndIsSavedOnOneLine()
-        {
-            EngineHost.reset();
-            new EntityTypeManager().load();
-            Holder holder = new Holder { Cooldown = new StructureMoraleCooldown(type<StructureType>("totem")) };
-            Assert.False(holder.Cooldown.update(300f));
-            string text = saved(holder);
-            Assert.Contains("cooldown = { structure_type = \"totem\" cooldown = 60 }", text);
-            Holder loaded = new Holder { Cooldown = new StructureMoraleCooldown() };
-            Deserializer.deserializeData(Encoding.UTF8.GetBytes(text), "test", loaded);
-            Assert.Same(type<StructureType>("totem"), loaded.Cooldown.getStructureType());
-            Assert.True(loaded.Cooldown.update(60f));
-            EntityTypeManager.CurrentInstance.destroy();
         }
     }
 }

@@ -1,0 +1,33 @@
+namespace DawnOfMan
+{
+    /// <summary>
+    /// A grown-up human with no tool takes the nearest free tool, on the ground or in a store,
+    /// into its Tool slot (children need none: Resident.calculateWarningSign).
+    /// </summary>
+    public class AiRuleGoGetDefaultItems : AiRule
+    {
+        public override bool update(Being being, float timeStep)
+        {
+            Human human = (Human)being;
+            if (human.containsAny(EntityFlags.Tool) || human.getAge() == Age.Young)
+            {
+                setTarget(null);
+                return false;
+            }
+            if (getTarget() == null)
+            {
+                setTarget(EntityManager.CurrentInstance.findNearestFreeResource(being.getPosition(), EntityFlags.Tool));
+                if (getTarget() == null)
+                {
+                    return false;
+                }
+            }
+            PhysicalEntity tool = getTarget();
+            if (goTake(being, timeStep))
+            {
+                human.getSlotStorage().addItem(tool, SlotType.Tool);
+            }
+            return true;
+        }
+    }
+}

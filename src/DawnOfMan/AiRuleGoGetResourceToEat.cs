@@ -1,0 +1,42 @@
+namespace DawnOfMan
+{
+    /// <summary>
+    /// A being whose nutrition is under the threshold (a whole meal fitting under full), with no
+    /// food on it and room for some, walks to the nearest free Food resource, on the ground or in
+    /// a store, and takes it into its slots; AiRuleEat eats it.
+    /// </summary>
+    public class AiRuleGoGetResourceToEat : AiRule
+    {
+        private float mThreshold;
+
+        public AiRuleGoGetResourceToEat(float threshold)
+        {
+            mThreshold = threshold;
+        }
+
+        public override bool update(Being being, float timeStep)
+        {
+            float nutrition = being.getNutrition().getValue();
+            SlotStorage storage = being.getSlotStorage();
+            if (nutrition >= mThreshold || nutrition + GameplayConstants.NutritionRecoveryPerMeal > 1f || storage.countOfType(EntityFlags.Food) > 0 || !storage.anyEmptySlots())
+            {
+                setTarget(null);
+                return false;
+            }
+            if (getTarget() == null)
+            {
+                setTarget(EntityManager.CurrentInstance.findNearestFreeResource(being.getPosition(), EntityFlags.Food));
+                if (getTarget() == null)
+                {
+                    return false;
+                }
+            }
+            PhysicalEntity food = getTarget();
+            if (goTake(being, timeStep))
+            {
+                storage.addItem(food);
+            }
+            return true;
+        }
+    }
+}
