@@ -486,6 +486,26 @@ namespace DawnOfMan
             return nearest;
         }
 
+        /// <summary>
+        /// The nearest built structure of the team with room for the type.
+        /// </summary>
+        public Structure findNearestStore(Vector3 position, Team team, PhysicalEntityType entityType)
+        {
+            Structure nearest = null;
+            float nearestDistance = float.MaxValue;
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                Structure structure = mEntities[i] as Structure;
+                if (structure != null && structure.isBuilt() && structure.getTeam() == team && structure.canStoreEntity(entityType) &&
+                    Vector3.Distance(position, structure.getPosition()) < nearestDistance)
+                {
+                    nearest = structure;
+                    nearestDistance = Vector3.Distance(position, structure.getPosition());
+                }
+            }
+            return nearest;
+        }
+
         public Being findThunderTarget(Vector3 position, float radius)
         {
             return findNearest<Being>(position, radius, b => b.isAlive() && b.isActive());

@@ -12,6 +12,7 @@ namespace DawnOfMan
 		}
 
 		private ResidentSaveState mResidentSaveState = new ResidentSaveState ();
+		private PhysicalEntity mCommandTarget;
 
 		public Resident ()
 		{
@@ -45,6 +46,20 @@ namespace DawnOfMan
 		public void addMoraleCooldown (StructureType structureType)
 		{
 			mResidentSaveState.MoraleCooldowns.Add (new StructureMoraleCooldown (structureType));
+		}
+
+		/// <summary>
+		/// What the player's command sends the resident to (Selection); the Command rules carry it
+		/// out, and the resident's chores wait meanwhile.
+		/// </summary>
+		public PhysicalEntity getCommandTarget ()
+		{
+			return mCommandTarget;
+		}
+
+		public void setCommandTarget (PhysicalEntity target)
+		{
+			mCommandTarget = target;
 		}
 		
 		/// <summary>

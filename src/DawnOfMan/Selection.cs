@@ -8,7 +8,8 @@ namespace DawnOfMan
     /// The entity the player clicked: a left click outside the GUI panels selects the nearest active
     /// entity along the mouse ray (within its half size of the ray); GameUtil.FollowKey follows it
     /// with the camera. A click on a dead animal while a resident is selected orders that resident
-    /// to butcher it.
+    /// to butcher it, a click on a free transport to get it. The key of a context action of the
+    /// selected entity runs it.
     /// </summary>
     public class Selection : TransientSingleton<Selection>
     {
@@ -52,9 +53,14 @@ namespace DawnOfMan
             {
                 PhysicalEntity entity = pick(camera.getCameraComponent().ScreenPointToRay(mousePosition));
                 Animal animal = entity as Animal;
+                Transport transport = entity as Transport;
                 if (mSelected is Resident && animal != null && animal.isDead())
                 {
                     ((Resident)mSelected).addButcherTask(animal);
+                }
+                else if (mSelected is Resident && transport != null && transport.isFree())
+                {
+                    ((Resident)mSelected).setCommandTarget(transport);
                 }
                 else if (entity != null)
                 {
@@ -68,6 +74,17 @@ namespace DawnOfMan
             if (mSelected != null && Input.GetKeyDown(GameUtil.FollowKey))
             {
                 camera.setMode(new CameraModeFocusEntity(camera, mSelected));
+            }
+            // Entities without actions give none (null).
+            List<ContextAction> actions = mSelected != null ? mSelected.getContextActions() : null;
+            for (int i = 0; actions != null && i < actions.Count; i++)
+            {
+                if (actions[i].getType() == ContextActionType.Recycle && Input.GetKeyDown(GameUtil.getKey(actions[i].getGameAction())))
+                {
+                    ((Buildable)mSelected).startRecycling();
+                    clear(false);
+                    return;
+                }
             }
         }
 

@@ -51,7 +51,8 @@ namespace DawnOfMan
         }
 
         /// <summary>
-        /// Plain form: the animal is removed and one meat resource is left where it lay.
+        /// Plain form: the animal is removed and one meat resource, counted as produced, is left where
+        /// it lay.
         /// </summary>
         private void butcher(PhysicalEntity target)
         {
@@ -61,6 +62,7 @@ namespace DawnOfMan
             if (meatType != null)
             {
                 EntityManager.CurrentInstance.spawn(meatType, new EntityParameters(position));
+                KnowledgeManager.CurrentInstance.onResourceProduced((ResourceType)meatType);
             }
             destroy();
         }

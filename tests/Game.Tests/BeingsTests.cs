@@ -276,8 +276,8 @@ namespace Game.Tests
             {
                 start(game);
                 Resident resident = all<Resident>()[0];
-                // Holding a tool, it has no other errand.
-                resident.getSlotStorage().addItem(spawn<Resource>("knife"));
+                // Its rules paused, it walks only where it is sent.
+                resident.setIdle(AnimationType.Count, 1000f);
                 Vector3 from = resident.getNearestActiveNode().getPosition();
                 resident.setPosition(from);
                 NavigationGraph graph = EntityManager.CurrentInstance.getNavigationGraph();

@@ -131,7 +131,9 @@ namespace Game.Tests
                 prey.kill(DeathType.Combat);
                 resident.addButcherTask(prey);
                 Task task = TaskManager.CurrentInstance.findById(1);
-                game.runUntil(() => resident.isIdle(), 200);
+                // Idle once the starting goods are stored.
+                game.run(1, "0 key Alpha4");
+                game.runUntil(() => resident.isIdle(), 3000);
                 TaskManager.CurrentInstance.tick(1f);
                 Assert.Equal(0, task.getPerformers().Count);
 

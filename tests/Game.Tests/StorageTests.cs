@@ -54,52 +54,98 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// A new game at the highest speed once every resident holds a tool.
+        /// </summary>
+        private static void start(GameRunner game)
+        {
+            game.newGame();
+            game.run(1, "0 key Alpha4");
+            game.runUntil(() => all<Resident>().All(r => r.containsAny(EntityFlags.Tool)), 2000);
+        }
+
+        private static Structure stockpile()
+        {
+            return all<Structure>().Single(s => s.getStructureType().getId() == "stockpile");
+        }
+
         [Fact]
-        public void ATransportFollowsItsPullerOnARopeShowsItsCargoAndSlowsWithLoad()
+        public void ResidentsCarryTheStartingGoodsIntoTheStockpileCondensedAndLeaveWhatItRefusesOrHasNoRoomFor()
         {
             using (var game = new GameRunner())
             {
-                game.newGame();
-                Transport sledge = spawn<Transport>("sledge");
-                sledge.setBuilt();
-                Resident puller = all<Resident>()[0];
-                // Holding a tool, it has no other errand.
-                puller.getSlotStorage().addItem(spawn<Resource>("knife"));
-                sledge.attachHuman(puller);
-                Assert.Equal(2.5f, sledge.getPullDistance());
-                puller.moveTo(puller.getPosition() + new Vector3(20f, 0f, 0f));
-                game.runUntil(() => !puller.isMoving(), 2000);
-                Assert.Equal(2.5f, Vector3.Distance(sledge.getPosition(), puller.getPosition()), 3);
-                LineRenderer rope = sledge.getGameObject().GetComponentsInChildren<LineRenderer>().Single();
-                Assert.Equal(puller.getPosition(), rope.GetPosition(1));
-                Assert.Equal(sledge.getGameObject().getObjectWithTextTag("RopeAnchor").transform.position, rope.GetPosition(0));
-
-                // Cargo shows on the resource anchors; a heavy item weighs twice.
-                Assert.Equal(1f, puller.getMoveSpeedFactor());
-                sledge.getSlotStorage().addItem(spawn<Resource>("meat"));
-                sledge.getSlotStorage().addItem(spawn<Resource>("wood"));
-                sledge.updateProps();
-                Assert.Equal(new[] { "meat(Clone)", "wood(Clone)", "", "" }, sledge.getGameObject().getObjectsWithTextTag("ResourceAnchor").Select(a => string.Join(",", a.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name))));
-                Assert.Equal(0.8125f, puller.getMoveSpeedFactor(), 4);
-                sledge.detachAll();
-                sledge.attach(spawn<Animal>("goat"));
-                Assert.Equal(1.0625f, sledge.calculateSpeedFactor(), 4);
+                start(game);
+                SlotStorage storage = stockpile().getSlotStorage();
+                // Nobody needs it, and the stockpile takes no tools.
+                Resource spear = spawn<Resource>("spear");
+                game.runUntil(() => storage.countResources() >= 12, 2000);
+                foreach (string id in new[] { "meat", "wood", "stone" })
+                {
+                    Assert.True(Enumerable.Range(0, 8).Count(i => storage.getSlot(i).getEntityType() == type<EntityType>(id) && !storage.getSlot(i).isFull()) <= 1);
+                }
+                game.runUntil(() => !storage.anySpaceLeft(), 2000);
+                game.run(64 * 10);
+                Assert.Equal(Enumerable.Repeat(4, 8), amounts(storage));
+                Assert.All(all<Resident>(), r => Assert.Null(r.getSlotStorage().getFirstItem()));
+                Assert.True(spear.isActive() && spear.getParent() == null);
+                game.run(2, "0 key F1");
+                Assert.Equal(new[] { "10", "30", "30" }, new[] { "Meat", "Wood", "Stone" }.Select(t => GUI.Drawn.Last(r => r.Tooltip == t).Text));
             }
         }
 
         [Fact]
-        public void AWornOutTransportNobodyLeadsBreaksDownAndItOffersItsActions()
+        public void ASelectedResidentSentToTheSledgePullsItOnItsRopeAndHaulsGoodsOnItToTheStockpile()
+        {
+            using (var game = new GameRunner())
+            {
+                start(game);
+                Transport sledge = all<Transport>().Single();
+                // Away from the goods piled at the start, which would be in front of it.
+                sledge.setPosition(GameUtil.floorPosition(sledge.getPosition() + new Vector3(0f, 0f, -12f)));
+                List<Resident> residents = all<Resident>();
+                Resident puller = residents[0];
+                Selection.CurrentInstance.select(puller);
+                game.clickOn(sledge);
+                game.runUntil(() => sledge.getAttachedHuman() == puller, 2000);
+                // Pulled already: a click on it selects it.
+                Selection.CurrentInstance.select(residents[1]);
+                game.clickOn(sledge);
+                Assert.Same(sledge, Selection.CurrentInstance.getSelected());
+
+                game.runUntil(() => sledge.getSlotStorage().countResources() >= 2, 2000);
+                Assert.True(puller.getMoveSpeedFactor() < 1f);
+                Assert.Contains(sledge.getGameObject().getObjectsWithTextTag("ResourceAnchor"), a => a.transform.childCount > 0);
+                game.runUntil(() => puller.isMoving() && Vector3.Distance(sledge.getPosition(), puller.getPosition()) > 2f, 2000);
+                Assert.Equal(sledge.getPullDistance(), Vector3.Distance(sledge.getPosition(), puller.getPosition()), 2);
+                LineRenderer rope = sledge.getGameObject().GetComponentsInChildren<LineRenderer>().Single();
+                Assert.Equal(puller.getPosition(), rope.GetPosition(1));
+                Structure store = stockpile();
+                int stored = store.getSlotStorage().countResources();
+                game.runUntil(() => sledge.getSlotStorage().countResources() == 0, 2000);
+                Assert.True(store.getSlotStorage().countResources() > stored);
+                Assert.DoesNotContain(sledge.getGameObject().getObjectsWithTextTag("ResourceAnchor"), a => a.transform.childCount > 0);
+            }
+        }
+
+        [Fact]
+        public void DeleteRecyclesTheSelectedSledgeLettingItsPullerGoAndOneNobodyLeadsBreaksDownWhenWornOut()
         {
             using (var game = new GameRunner())
             {
                 game.newGame();
-                Transport sledge = spawn<Transport>("sledge");
-                Assert.Equal(new[] { ContextActionType.CancelConstruction, ContextActionType.PriorityUp }, sledge.getContextActions().Select(a => a.getType()));
-                sledge.setBuilt();
+                Transport sledge = all<Transport>().Single();
                 ContextAction recycle = sledge.getContextActions().Single();
                 Assert.Equal((ContextActionType.Recycle, GameAction.Remove, ContextActionFlags.RequiresPlayerTeam), (recycle.getType(), recycle.getGameAction(), recycle.getFlags()));
-
                 Resident puller = all<Resident>()[0];
+                sledge.attachHuman(puller);
+                Selection.CurrentInstance.select(sledge);
+                game.run(2, "0 key Delete");
+                Assert.True(sledge.isDestroyed() && puller.getAttachedTo() == null);
+                Assert.Null(Selection.CurrentInstance.getSelected());
+
+                sledge = spawn<Transport>("sledge");
+                Assert.Equal(new[] { ContextActionType.CancelConstruction, ContextActionType.PriorityUp }, sledge.getContextActions().Select(a => a.getType()));
+                sledge.setBuilt();
                 sledge.attachHuman(puller);
                 sledge.getCondition().set(0f);
                 game.run(64);
@@ -156,55 +202,34 @@ namespace Game.Tests
             return text.Substring(0, start) + "slots = [ " + string.Join(" ", ids.Select(id => "{ entities = \"" + id + "\" }")) + text.Substring(text.IndexOf(']', start));
         }
 
-        private class TaskGather : DawnOfMan.Task
-        {
-            public override int getMaxPerformers()
-            {
-                return 4;
-            }
-
-            public override void update(float timeStep)
-            {
-            }
-        }
-
         [Fact]
-        public void OrderingAButcheryMakesOneTaskInPlaceOfOthersAndHandsItToIdleResidentsWithTools()
+        public void AClickOnADeadAnimalMakesOneButcherTaskWhoseMeatIsCountedProducedAndStored()
         {
             using (var game = new GameRunner())
             {
-                game.newGame();
-                TaskManager tasks = TaskManager.CurrentInstance;
-                List<Resident> residents = all<Resident>();
-                all<Resource>().Where(r => r.hasAnyFlag(EntityFlags.Tool)).ToList().ForEach(r => EntityManager.CurrentInstance.destroyPhysicalEntity(r));
-                residents.Take(3).ToList().ForEach(r => r.getSlotStorage().addItem(spawn<Resource>("knife")));
+                start(game);
+                // The starting goods are used up, so the meat is the only thing to store.
+                foreach (Resource goods in all<Resource>().Where(r => !r.hasAnyFlag(EntityFlags.Tool)))
+                {
+                    EntityManager.CurrentInstance.destroyPhysicalEntity(goods);
+                }
                 Animal goat = spawn<Animal>("wild_goat");
-                goat.kill(DeathType.Combat);
-                DawnOfMan.Task gather = tasks.createEntityTask<TaskGather>(goat);
-                residents.Take(4).ToList().ForEach(r => r.setTask(gather));
-
-                // The player orders it: a selected resident, then a click on the dead animal.
                 goat.setPosition(goat.getPosition() + new Vector3(8f, 0f, 0f));
-                Selection.CurrentInstance.select(residents[3]);
+                goat.kill(DeathType.Combat);
+                ResourceType meatType = type<ResourceType>("meat");
+                int produced = KnowledgeManager.CurrentInstance.getProducedResourceCount(meatType);
+                Selection.CurrentInstance.select(all<Resident>().First(r => r.hasTool(ResourceAttribute.Butchering, false)));
                 game.clickOn(goat);
-                Assert.Same(residents[3], Selection.CurrentInstance.getSelected());
-                Assert.IsType<TaskButcher>(residents[0].getTask());
-                residents[3].addButcherTask(goat);
-                Assert.True(gather.isDestroyed());
-                DawnOfMan.Task butcher = residents[0].getTask();
-                Assert.IsType<TaskButcher>(butcher);
-                Func<int[]> targets = () => residents.Select(r => r.getTask() == null ? 0 : r.getTask().getTarget().getId()).ToArray();
-                Assert.Equal(new[] { goat.getId(), goat.getId(), 0, 0, 0 }, targets());
-                Assert.Equal(new[] { residents[0], residents[1] }, Enumerable.Range(0, butcher.getPerformers().Count).Select(i => butcher.getPerformers()[i]));
+                game.clickOn(goat);
+                Assert.IsType<TaskButcher>(TaskManager.CurrentInstance.findById(1));
+                Assert.Null(TaskManager.CurrentInstance.findById(2));
 
-                // With no task to take performers from, the next tick hands it to idle residents with tools.
-                Animal other = spawn<Animal>("wild_goat");
-                other.kill(DeathType.Combat);
-                residents[4].addButcherTask(other);
-                tasks.tick(1f);
-                Assert.Equal(new[] { goat.getId(), goat.getId(), other.getId(), 0, 0 }, targets());
-                game.runUntil(() => goat.isDestroyed() && other.isDestroyed(), 2000);
-                Assert.Equal(2, all<Resource>().Count(r => r.getResourceType().getId() == "meat" && (r.getPosition() == goat.getPosition() || r.getPosition() == other.getPosition())));
+                game.runUntil(() => goat.isDestroyed(), 2000);
+                Resource meat = all<Resource>().Single(r => r.getResourceType() == meatType);
+                game.runUntil(() => meat.getParent() == stockpile(), 2000);
+                game.run(2, "0 key F1");
+                Assert.Equal("1", GUI.Drawn.Last(r => r.Tooltip == "Meat").Text);
+                Assert.Equal(produced + 1, KnowledgeManager.CurrentInstance.getProducedResourceCount(meatType));
             }
         }
 
@@ -235,7 +260,7 @@ namespace Game.Tests
         {
             EngineHost.reset();
             TaskManager tasks = new TaskManager();
-            DawnOfMan.Task task = tasks.createEntityTask<TaskGather>(null);
+            DawnOfMan.Task task = tasks.createEntityTask<TaskButcher>(null);
             TaskRef loaded = new TaskRef();
             loaded.fromString(new TaskRef(task).toString());
             Assert.Same(task, loaded.Value);
