@@ -338,6 +338,14 @@ namespace DawnOfMan
 
         public int getAnimalCapacity()
         {
+            return getCapacity(SlotType.Animal);
+        }
+
+        /// <summary>
+        /// What the slots of that type in the player's built structures hold.
+        /// </summary>
+        private int getCapacity(SlotType slotType)
+        {
             int capacity = 0;
             foreach (Entity entity in mEntities)
             {
@@ -346,7 +354,7 @@ namespace DawnOfMan
                 {
                     foreach (SlotDefinition slotDefinition in buildable.getPhysicalEntityType().getSlotDefinitions())
                     {
-                        if (slotDefinition.SlotType == SlotType.Animal)
+                        if (slotDefinition.SlotType == slotType)
                         {
                             capacity += slotDefinition.Count * slotDefinition.Capacity;
                         }
@@ -374,12 +382,9 @@ namespace DawnOfMan
             return false;
         }
 
-        /// <summary>
-        /// Plain stand-in: shelters don't limit the population, so there is always room.
-        /// </summary>
         public bool hasResidentCapacity()
         {
-            return true;
+            return getAliveResidentCount() < getCapacity(SlotType.Human);
         }
 
         //---------------------------------------------------------------------------------------

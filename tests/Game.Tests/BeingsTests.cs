@@ -216,11 +216,10 @@ namespace Game.Tests
                 residents.ForEach(r => r.setGender(Gender.Male));
                 Resident mother = residents[0];
                 mother.setGender(Gender.Female);
-                Structure hut = all<Structure>().Single(s => s.getEntityType().getId() == "hut");
-                EntityManager.CurrentInstance.destroyPhysicalEntity(hut);
 
                 // A year gives a woman one pregnancy on average: she conceives and is due at once.
                 settlement.tick(GameplayConstants.YearTime, 1f);
+                all<Structure>().Where(s => s.getEntityType().getId() == "hut").ToList().ForEach(EntityManager.CurrentInstance.destroyPhysicalEntity);
                 Assert.True(settlement.isDueToGiveBirth(mother));
                 Assert.False(settlement.isDueToGiveBirth(residents[1]));
                 // Without a shelter she can't give birth.
@@ -228,7 +227,7 @@ namespace Game.Tests
                 Assert.True(mother.isActive() && settlement.isDueToGiveBirth(mother));
                 Assert.Equal(5, all<Resident>().Count);
 
-                hut = EntityManager.CurrentInstance.spawn<Structure>(EntityTypeManager.CurrentInstance.findById("hut"), new EntityParameters(mother.getPosition() + new Vector3(20f, 0f, 0f)));
+                Structure hut = EntityManager.CurrentInstance.spawn<Structure>(EntityTypeManager.CurrentInstance.findById("hut"), new EntityParameters(mother.getPosition() + new Vector3(20f, 0f, 0f)));
                 hut.setBuilt();
                 game.runUntil(() => !mother.isActive(), 1000);
                 Assert.Same(hut, mother.getParent());

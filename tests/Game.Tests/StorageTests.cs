@@ -118,7 +118,7 @@ namespace Game.Tests
                 Structure stockpile = spawn<Structure>("stockpile");
                 List<Resource> meat = Enumerable.Range(0, 5).Select(i => spawn<Resource>("meat")).ToList();
                 meat.ForEach(m => stockpile.getSlotStorage().addItem(m));
-                Structure hut = spawn<Structure>("hut");
+                Structure hut = all<Structure>().First(s => s.getEntityType().getId() == "hut");
                 List<Resident> residents = all<Resident>();
                 residents.Take(2).ToList().ForEach(r => hut.getSlotStorage().addItem(r));
                 Resource spear = spawn<Resource>("spear");
