@@ -33,6 +33,7 @@ namespace DawnOfMan
             public Stat Morale = new Stat();
             public bool Dead;
             public bool Recovering;
+            public float ConditionTime;
             public object DerivedState;
         }
 
@@ -164,6 +165,11 @@ namespace DawnOfMan
             }
             bool starving = nutrition && state.Nutrition.isMin();
             bool dehydrated = hydration && state.Hydration.isMin();
+            if (state.ConditionTime > 0f)
+            {
+                state.ConditionTime -= timeStep;
+                state.Health.offset(-GameplayConstants.ConditionHealthDecrease * timeStep);
+            }
             if (starving || dehydrated)
             {
                 state.Health.decay(timeStep, GameplayConstants.HealthDecayTime);
@@ -173,7 +179,7 @@ namespace DawnOfMan
                     return;
                 }
             }
-            else
+            else if (state.ConditionTime <= 0f)
             {
                 state.Health.recover(timeStep, GameplayConstants.HealthRecoveryTime);
             }
@@ -251,6 +257,15 @@ namespace DawnOfMan
         public void setRecovering(bool recovering)
         {
             mBeingSaveState.Recovering = recovering;
+        }
+
+        /// <summary>
+        /// Ill for ConditionTime give or take ConditionTimeVariance seconds: health drains meanwhile
+        /// instead of recovering.
+        /// </summary>
+        public void fallIll()
+        {
+            mBeingSaveState.ConditionTime = GameplayConstants.ConditionTime + RandomGenerator.Instance.range(-GameplayConstants.ConditionTimeVariance, GameplayConstants.ConditionTimeVariance);
         }
 
         public Age getAge()

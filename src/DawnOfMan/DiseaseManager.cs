@@ -1,10 +1,12 @@
+using System.Collections.Generic;
 using MeldeMex;
 
 namespace DawnOfMan
 {
     /// <summary>
-    /// Keeps the disease parameters the scenario sets (seconds; no period means no disease).
-    /// Plain stand-in for the outbreaks themselves: none happen in this build.
+    /// Outbreaks by the disease parameters the scenario sets (seconds; no period means no disease):
+    /// each alive resident falls ill with the individual chance, LowStatsDiseaseChance times that
+    /// with a pressing need.
     /// </summary>
     public class DiseaseManager : TransientSingleton<DiseaseManager>, SelfSerializable
     {
@@ -13,6 +15,7 @@ namespace DawnOfMan
             public float Period;
             public float Variance;
             public float IndividualDiseaseChance;
+            public float OutbreakTime;
         }
 
         private State mState = new State();
@@ -34,6 +37,25 @@ namespace DawnOfMan
 
         public void tick(float timeStep)
         {
+            if (mState.Period <= 0f)
+            {
+                return;
+            }
+            mState.OutbreakTime += timeStep;
+            if (mState.OutbreakTime < mState.Period)
+            {
+                return;
+            }
+            mState.OutbreakTime = RandomGenerator.Instance.range(-mState.Variance, mState.Variance);
+            List<Entity> entities = EntityManager.CurrentInstance.getEntities();
+            for (int i = 0; i < entities.Count; i++)
+            {
+                Resident resident = entities[i] as Resident;
+                if (resident != null && resident.isAlive() && RandomGenerator.Instance.randomBool(resident.anyMinStats() ? mState.IndividualDiseaseChance * GameplayConstants.LowStatsDiseaseChance : mState.IndividualDiseaseChance))
+                {
+                    resident.fallIll();
+                }
+            }
         }
 
         public void serialize(Serializer serializer, SerializerState serializerState)

@@ -44,5 +44,42 @@ namespace Game.Tests
                 Assert.Equal(8, conceive());
             }
         }
+
+        [Fact]
+        public void ADiseasePeriodBringsAnOutbreakAndTheIllLoseHealthForTheConditionTimeThenRecover()
+        {
+            using (var game = new GameRunner())
+            {
+                game.newGame();
+                game.run(1, "0 key Alpha4");
+                Resident resident = all<Resident>()[0];
+                // A minute at the highest speed is 480 frames.
+                DiseaseManager.CurrentInstance.setDiseaseParameters(60f, 0f, 1f);
+                game.run(400);
+                Assert.True(resident.getHealth().isMax());
+                game.runUntil(() => !resident.getHealth().isMax(), 200);
+                DiseaseManager.CurrentInstance.setDiseaseParameters(0f, 0f, 0f);
+                game.run(1200);
+                Assert.InRange(resident.getHealth().getValue(), 0.7f, 0.75f);
+                // Ill for 7 minutes at most (3360 frames).
+                game.run(2200);
+                float health = resident.getHealth().getValue();
+                game.run(64);
+                Assert.True(resident.getHealth().getValue() > health);
+            }
+        }
+
+        [Fact]
+        public void WithoutADiseasePeriodNoResidentFallsIll()
+        {
+            using (var game = new GameRunner())
+            {
+                game.newGame();
+                game.run(1, "0 key Alpha4");
+                DiseaseManager.CurrentInstance.setDiseaseParameters(0f, 0f, 1f);
+                game.run(2000);
+                Assert.True(all<Resident>().TrueForAll(r => r.getHealth().isMax()));
+            }
+        }
     }
 }
