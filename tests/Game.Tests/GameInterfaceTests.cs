@@ -140,7 +140,7 @@ namespace Game.Tests
                 game.click(">");
                 Assert.Equal("25", labelOf("Meat limit: 25"));
                 TaskManager.CurrentInstance.tick(1f);
-                Assert.Same(resident, task.getPerformers()[0]);
+                Assert.True(task.getPerformers()[0].hasTool(ResourceAttribute.Butchering, false));
             }
         }
 
