@@ -8,7 +8,6 @@ namespace DawnOfMan
     public class AiRuleList
     {
         private List<AiRule> mRules = new List<AiRule>();
-        private AiRule mActiveRule;
 
         public void add(AiRule rule)
         {
@@ -17,21 +16,14 @@ namespace DawnOfMan
 
         public bool update(Being being, float timeStep)
         {
-            mActiveRule = null;
             for (int i = 0; i < mRules.Count; i++)
             {
                 if (mRules[i].update(being, timeStep))
                 {
-                    mActiveRule = mRules[i];
                     return true;
                 }
             }
             return false;
-        }
-
-        public AiRule getActiveRule()
-        {
-            return mActiveRule;
         }
     }
 }

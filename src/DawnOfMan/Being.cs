@@ -47,7 +47,6 @@ namespace DawnOfMan
         private bool mIdle = true;
         private float mIdleTime;
         private WarningSign mWarningSign = WarningSign.Count;
-        private Color mWarningColor;
 
         public Being()
         {
@@ -126,7 +125,9 @@ namespace DawnOfMan
         public override void slicedUpdate(float timeStep)
         {
             base.slicedUpdate(timeStep);
-            mWarningSign = calculateWarningSign(ref mWarningColor);
+            // Only the sign is kept: it is drawn as its texture, without the colour.
+            Color color = default(Color);
+            mWarningSign = calculateWarningSign(ref color);
         }
 
         /// <summary>
@@ -221,11 +222,6 @@ namespace DawnOfMan
             return mBeingSaveState.Health;
         }
 
-        public Stat getStamina()
-        {
-            return mBeingSaveState.Stamina;
-        }
-
         public Stat getNutrition()
         {
             return mBeingSaveState.Nutrition;
@@ -284,11 +280,6 @@ namespace DawnOfMan
         public Gender getGender()
         {
             return mBeingSaveState.Gender;
-        }
-
-        public void setGender(Gender gender)
-        {
-            mBeingSaveState.Gender = gender;
         }
 
         public virtual bool canGetPregnant()
@@ -456,11 +447,6 @@ namespace DawnOfMan
         public WarningSign getWarningSign()
         {
             return mWarningSign;
-        }
-
-        public Color getWarningColor()
-        {
-            return mWarningColor;
         }
     }
 }

@@ -122,7 +122,6 @@ namespace DawnOfMan
     public enum LockFlags
     {
         None = 0,
-        Camera = 1,
         Speed = 2,
         Panels = 4
     }

@@ -11,16 +11,14 @@ namespace DawnOfMan {
         private string mSettlementName;
         private GameModeType mGameModeType;
         private string mSavegameName;
-        private string[] mLoadingScreens;
 
-        public GameParameters(LaunchMode launchMode, string scenarioPath, int locationIndex, string settlementName, GameModeType gameModeType, string savegameName = null, string[] loadingScreens = null) {
+        public GameParameters(LaunchMode launchMode, string scenarioPath, int locationIndex, string settlementName, GameModeType gameModeType, string savegameName = null) {
             mLaunchMode = launchMode;
             mScenarioPath = scenarioPath;
             mLocationIndex = locationIndex;
             mSettlementName = settlementName;
             mGameModeType = gameModeType;
             mSavegameName = savegameName;
-            mLoadingScreens = loadingScreens;
         }
 
         /// <summary>
@@ -54,10 +52,10 @@ namespace DawnOfMan {
         }
 
         /// <summary>
-        /// Names under Main/LoadingScreens; null gives the default screen.
+        /// Names under Main/LoadingScreens: none are given, so the default screen shows.
         /// </summary>
         public string[] getLoadingScreens() {
-            return mLoadingScreens;
+            return null;
         }
     }
 }

@@ -20,11 +20,6 @@ namespace DawnOfMan
             mState.Stats[(int)stat] += amount;
         }
 
-        public int getStat(GameStat stat)
-        {
-            return mState.Stats[(int)stat];
-        }
-
         public void serialize(Serializer serializer, SerializerState serializerState)
         {
             serializer.serialize(mState, serializerState);

@@ -45,11 +45,6 @@ namespace DawnOfMan
             return mState.Era;
         }
 
-        public void setEra(Era era)
-        {
-            mState.Era = era;
-        }
-
         public SuperEra getSuperEra()
         {
             return mState.Era >= Era.BronzeAge ? SuperEra.MetalAge : SuperEra.StoneAge;
@@ -80,19 +75,9 @@ namespace DawnOfMan
             mState.TechCostMultiplier = techCostMultiplier;
         }
 
-        public float getTechCostMultiplier()
-        {
-            return mState.TechCostMultiplier;
-        }
-
         public void setShowTechConfirmMessages(bool show)
         {
             mState.ShowTechConfirmMessages = show;
-        }
-
-        public bool getShowTechConfirmMessages()
-        {
-            return mState.ShowTechConfirmMessages;
         }
 
         public void onNewResident(Human human)
@@ -119,24 +104,10 @@ namespace DawnOfMan
             return mState.KilledRaiders;
         }
 
-        public void onAnimalHunted(AnimalType animalType)
-        {
-            mState.HuntedAnimals.add(animalType, 1);
-            onEntityProgress(animalType, getHuntedAnimalCount(animalType));
-        }
-
         public void onResourceProduced(ResourceType resourceType)
         {
             mState.ProducedResources.add(resourceType, 1);
             onEntityProgress(resourceType, getProducedResourceCount(resourceType));
-        }
-
-        /// <summary>
-        /// Call after a buildable of the player is built.
-        /// </summary>
-        public void onBuilt(BuildableType buildableType)
-        {
-            onEntityProgress(buildableType, EntityManager.CurrentInstance.getBuiltEntityCount(Team.Player, buildableType));
         }
 
         /// <summary>

@@ -30,15 +30,5 @@ namespace DawnOfMan
             mTransform = transform;
             mBox = box;
         }
-
-        public Transform getTransform()
-        {
-            return mTransform;
-        }
-
-        public BoundingBox getBox()
-        {
-            return mBox;
-        }
     }
 }

@@ -32,10 +32,15 @@ namespace DawnOfMan {
 
         public void load() {
             mIsReady = false;
-            UserFile.load<State>(Folder, FileName, state => {
-                mState = state;
-                mIsReady = true;
-            });
+            GameApi.Instance.getFileHelper().load(Folder, FileName, onLoaded);
+        }
+
+        private void onLoaded(FileOpResult result, byte[] data) {
+            mState = new State();
+            if (result == FileOpResult.Success) {
+                Deserializer.deserializeData(data, FileName, mState);
+            }
+            mIsReady = true;
         }
 
         public bool isReady() {
@@ -43,7 +48,10 @@ namespace DawnOfMan {
         }
 
         public void save() {
-            UserFile.save(Folder, FileName, mState);
+            Serializer serializer = new Serializer();
+            serializer.serialize(mState);
+            serializer.close();
+            GameApi.Instance.getFileHelper().save(Folder, FileName, serializer.getData(), null);
         }
 
         public void completeScenario(string scenarioId, GameModeType gameModeType) {

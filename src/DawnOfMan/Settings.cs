@@ -22,18 +22,19 @@ namespace DawnOfMan {
 
         public void load() {
             mIsReady = false;
-            UserFile.load<State>(Folder, FileName, state => {
-                mState = state;
-                mIsReady = true;
-            });
+            GameApi.Instance.getFileHelper().load(Folder, FileName, onLoaded);
+        }
+
+        private void onLoaded(FileOpResult result, byte[] data) {
+            mState = new State();
+            if (result == FileOpResult.Success) {
+                Deserializer.deserializeData(data, FileName, mState);
+            }
+            mIsReady = true;
         }
 
         public bool isReady() {
             return mIsReady;
-        }
-
-        public void save() {
-            UserFile.save(Folder, FileName, mState);
         }
 
         /// <summary>

@@ -151,16 +151,6 @@ namespace DawnOfMan
             return mHeightMapSize;
         }
 
-        public Weather getWeather()
-        {
-            return mState.Weather;
-        }
-
-        public Wind getWind()
-        {
-            return mState.Wind;
-        }
-
         public void setWeather(Weather weather)
         {
             if (weather != mState.Weather)

@@ -15,10 +15,5 @@ namespace MeldeMex
         {
             mTracks.Add(track);
         }
-
-        public AudioClip getTrack(int index)
-        {
-            return mTracks[index];
-        }
     }
 }

@@ -212,9 +212,9 @@ namespace Game.Tests
                 SettlementManager settlement = SettlementManager.CurrentInstance;
                 settlement.setGameplayFlags(GameplayFlags.NoMigration | GameplayFlags.NoTraders, null);
                 List<Resident> residents = all<Resident>();
-                residents.ForEach(r => r.setGender(Gender.Male));
+                residents.ForEach(r => setGender(r, Gender.Male));
                 Resident mother = residents[0];
-                mother.setGender(Gender.Female);
+                setGender(mother, Gender.Female);
 
                 // A year gives a woman one pregnancy on average: she conceives and is due at once.
                 settlement.tick(GameplayConstants.YearTime, 1f);
@@ -234,7 +234,6 @@ namespace Game.Tests
                 Resident child = all<Resident>().Last();
                 Assert.Equal(Age.Young, child.getAge());
                 Assert.Equal(1, posted("A child has been born"));
-                Assert.Equal(1, GameStatsManager.CurrentInstance.getStat(GameStat.HumanBirths));
                 Assert.True(mother.isActive() && !settlement.isDueToGiveBirth(mother));
                 Assert.True(hut.getSlotStorage().anySpaceLeft(SlotType.Human));
             }

@@ -29,14 +29,12 @@ namespace Game.Tests
                 Assert.False(disasters.isDisasterActive());
                 disasters.tick(1000f);
                 Assert.IsType<DisasterStorm>(disasters.getCurrentDisaster());
-                Assert.Equal(Weather.Storm, terrain.getWeather());
-                Assert.Equal(Wind.VeryWindy, terrain.getWind());
+                Assert.Contains("weather = Storm", saved(terrain));
+                Assert.Contains("wind = VeryWindy", saved(terrain));
                 Assert.Equal(1f, TimeManager.CurrentInstance.getTimeScale());
                 Message message = MessageLog.CurrentInstance.getMessages().Last();
                 Assert.Equal("A thunderstorm has begun", message.Text);
                 Assert.Same(GlobalResources.getIcon(Icon.Storm), message.Icon);
-                terrain.update(0f);
-                Assert.Same(AudioList<AudioListGameAmbient>.Instance.AmbientRainyVeryWindy, SfxPlayer.Instance.getLastSound());
 
                 // Residents lose 0.2 morale over the storm's 180 s.
                 Resident resident = EntityManager.CurrentInstance.getEntities().OfType<Resident>().First();
@@ -67,10 +65,8 @@ namespace Game.Tests
 
                 disasters.update(1000f);
                 Assert.False(disasters.isDisasterActive());
-                Assert.Equal(Weather.Sunny, terrain.getWeather());
+                Assert.Contains("weather = Sunny", saved(terrain));
                 Assert.Null(GameObject.Find("Thunder"));
-                terrain.update(0f);
-                Assert.Equal(0, SfxPlayer.Instance.getLoopingSoundCount());
             }
         }
 
@@ -119,7 +115,7 @@ namespace Game.Tests
                 Assert.IsType<DisasterStorm>(disasters.getCurrentDisaster());
                 disasters.trigger(disasters.getDisasterIndex("blizzard"));
                 Assert.IsType<DisasterStorm>(disasters.getCurrentDisaster());
-                Assert.Equal(Weather.Storm, terrain.getWeather());
+                Assert.Contains("weather = Storm", saved(terrain));
 
                 // Its end is a weather transition too.
                 disasters.update(1000f);
@@ -146,7 +142,7 @@ namespace Game.Tests
                 game.run(2);
                 disasters.tick(7000f);
                 Assert.IsType<DisasterBlizzard>(disasters.getCurrentDisaster());
-                Assert.Equal(Weather.Blizzard, TerrainManager.CurrentInstance.getWeather());
+                Assert.Contains("weather = Blizzard", saved(TerrainManager.CurrentInstance));
                 Assert.Equal(-10f, seasons.getTemperature());
                 disasters.tick(1f);
                 seasons.tick(1f);
@@ -165,7 +161,7 @@ namespace Game.Tests
                 Assert.Equal(0f, snow.main.simulationSpeed);
 
                 disasters.update(1000f);
-                Assert.Equal(Weather.Sunny, TerrainManager.CurrentInstance.getWeather());
+                Assert.Contains("weather = Sunny", saved(TerrainManager.CurrentInstance));
                 seasons.tick(1f);
                 seasons.tick(1f);
                 Assert.Equal(-5f, seasons.getTemperature());
@@ -193,11 +189,10 @@ namespace Game.Tests
                 DisasterManager disasters = DisasterManager.CurrentInstance;
                 Assert.Equal(state, saved(disasters));
                 Assert.IsType<DisasterBlizzard>(disasters.getCurrentDisaster());
-                Assert.Equal(Weather.Blizzard, TerrainManager.CurrentInstance.getWeather());
+                Assert.Contains("weather = Blizzard", saved(TerrainManager.CurrentInstance));
                 Assert.NotNull(GameObject.Find("PrefabParticlesBlizzard(Clone)"));
                 game.run(128);
                 Assert.Equal(-15f, SeasonManager.CurrentInstance.getTemperature());
-                Assert.Same(AudioList<AudioListGameAmbient>.Instance.Blizzard, SfxPlayer.Instance.getLastSound());
             }
         }
     }

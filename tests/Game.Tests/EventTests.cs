@@ -86,7 +86,7 @@ namespace Game.Tests
                     ClearLocationMarkers { } ClearUiMarkers { } SetLocationMarker { marker_type = NearestBank }
                     SetLocationMarker { marker_type = Position position = 600 500 }
                     FocusCamera { location = LastMarker distance = 30 }
-                    HideUi { hide_quick_panels = true } SetUiLocked { lock_flags = Camera|Panels }
+                    HideUi { hide_quick_panels = true } SetUiLocked { lock_flags = Panels }
                     SetAnimalPopulation { animal_type = ""wild_goat"" min = 7 max = 9 }
                     SetBirthParameters { decrease_start_population = 71 decrease_halfing_population = 72 }
                     SetDiseaseParameters { period = { amount = 73 unit = Seconds } individual_disease_chance = 0.25 }
@@ -113,8 +113,8 @@ namespace Game.Tests
                 Assert.Single(Regex.Matches(state, "\tposition = 600 "));
                 Vector3 bank = BankManager.CurrentInstance.findNearest(SettlementManager.CurrentInstance.getSettlementPositon()).getPosition().Value;
                 Assert.Equal(1, markersAt((int)bank.x));
-                Assert.False(KnowledgeManager.CurrentInstance.isKnowledgeEnabled() || KnowledgeManager.CurrentInstance.getShowTechConfirmMessages());
-                Assert.Equal(2.5f, KnowledgeManager.CurrentInstance.getTechCostMultiplier());
+                Assert.False(KnowledgeManager.CurrentInstance.isKnowledgeEnabled());
+                Assert.Contains("show_tech_confirm_messages = false\ntech_cost_multiplier = 2.5", saved(KnowledgeManager.CurrentInstance));
                 Assert.Equal(GameplayFlags.NoMigration | GameplayFlags.NoTraders, SettlementManager.CurrentInstance.getGameplayFlags());
                 Assert.True(EntityManager.CurrentInstance.getNavigationGraph().findNearestAnyNode(new Vector3(300, 0, 300)).hasAnyFlag(NodeFlags.ShallowWater));
                 Assert.Equal(0.5f, SeasonManager.CurrentInstance.getTimeOfYear());
@@ -159,7 +159,7 @@ namespace Game.Tests
                     "ValueReached { int_value = Population value = 5 } ValueReached { int_value = Population value = 6 } ValueReached { float_value = CameraDistanceMoved value = 20 } " +
                     "EraUnlocked { era = Neolithic } TechUnlocked { tech = \"animal_domestication\" } IsAlive { entity_name = \"human\" }";
                 Assert.Equal(new[] { true, false, true, false, false, false, false, true }, evaluate(conditions));
-                KnowledgeManager.CurrentInstance.setEra(Era.Neolithic);
+                loadEra(Era.Neolithic);
                 EntityManager.CurrentInstance.unlockTech((TechType)EntityTypeManager.CurrentInstance.findById("animal_domestication"));
                 GameCamera.CurrentInstance.setPosition(GameCamera.CurrentInstance.getPosition() + new Vector3(30, 0, 0));
                 Assert.Equal(new[] { true, true, true, false, true, true, true, true }, evaluate(conditions));

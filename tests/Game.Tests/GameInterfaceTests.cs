@@ -44,7 +44,7 @@ namespace Game.Tests
                 Structure stables = spawn<Structure>("stables");
                 stables.setBuilt();
                 Animal goat = spawn<Animal>("goat");
-                goat.setGender(Gender.Female);
+                setGender(goat, Gender.Female);
                 goat.setAge(Age.Old);
                 spawn<Animal>("goat", Team.Neutral);
                 game.run(1);

@@ -146,6 +146,24 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Gives the being that gender, which the game only draws at random.
+        /// </summary>
+        public static void setGender(Being being, Gender gender)
+        {
+            object state = typeof(Being).GetField("mBeingSaveState", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(being);
+            state.GetType().GetField("Gender").SetValue(state, gender);
+        }
+
+        /// <summary>
+        /// Puts the game in that era, as a save of it would.
+        /// </summary>
+        public static void loadEra(Era era)
+        {
+            KnowledgeManager knowledge = KnowledgeManager.CurrentInstance;
+            Deserializer.deserializeData(Encoding.UTF8.GetBytes(saved(knowledge).Replace("era = " + knowledge.getEra(), "era = " + era)), "save", knowledge);
+        }
+
+        /// <summary>
         /// Clicks the middle of the entity where the camera shows it.
         /// </summary>
         public void clickOn(PhysicalEntity entity)

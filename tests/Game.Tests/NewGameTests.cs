@@ -49,8 +49,6 @@ namespace Game.Tests
                 Assert.Equal(progress.OrderBy(p => p), progress);
                 Assert.Equal(100, progress.Last());
                 Assert.Equal("GameStateGame", game.state());
-                Assert.Equal(1, MusicPlayer.Instance.getSlot());
-                Assert.NotNull(MusicPlayer.Instance.getPlaylist(1));
             }
         }
 

@@ -59,7 +59,7 @@ namespace Game.Tests
                 Assert.Equal(raiders.Count, alive<Raider>().Count);
                 attacks.tick(962);
                 Assert.Equal(raiders.Count + 1 + EntityManager.CurrentInstance.getAliveResidentCount() / 2, alive<Raider>().Count);
-                KnowledgeManager.CurrentInstance.setEra(Era.Neolithic);
+                loadEra(Era.Neolithic);
                 int count = alive<Raider>().Count;
                 attacks.tick(2881);
                 Assert.Equal(count + 7, alive<Raider>().Count);

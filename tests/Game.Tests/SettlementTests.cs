@@ -13,7 +13,7 @@ namespace Game.Tests
         /// </summary>
         private static int conceive()
         {
-            all<Resident>().ForEach(r => r.setGender(Gender.Female));
+            all<Resident>().ForEach(r => setGender(r, Gender.Female));
             SettlementManager.CurrentInstance.tick(GameplayConstants.YearTime, 1f);
             return all<Resident>().Count(r => SettlementManager.CurrentInstance.isDueToGiveBirth(r));
         }

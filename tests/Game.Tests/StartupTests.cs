@@ -96,10 +96,6 @@ namespace Game.Tests
                         Profile.Instance.getTotalMilestones(GameModeType.Normal), Profile.Instance.getTotalMilestones(GameModeType.Hardcore) });
 
                     File.Delete(settings);
-                    Settings.Instance.save();
-                    Settings.Instance.load();
-                    Assert.Equal(CameraRotationMode.Orbit, Settings.Instance.getCameraRotationMode());
-                    File.Delete(settings);
                     Settings.Instance.load();
                     Assert.Equal(CameraRotationMode.Regular, Settings.Instance.getCameraRotationMode());
                 }

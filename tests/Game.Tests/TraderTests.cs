@@ -162,7 +162,7 @@ namespace Game.Tests
                 };
                 Assert.EndsWith("Skins", outfit(14.9f));
                 Assert.EndsWith("Leather", outfit(15f));
-                KnowledgeManager.CurrentInstance.setEra(Era.BronzeAge);
+                loadEra(Era.BronzeAge);
                 Assert.EndsWith("Wool", outfit(-5f));
                 Assert.EndsWith("Linen", outfit(24f));
                 Assert.Same(type<HumanType>("human").getOutfitColorSet(Era.BronzeAge).Trader, trader.getOutfitColors());
