@@ -9,32 +9,23 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         private bool mPlaying;
-        private bool mPaused;
 
-        public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public float spatialBlend { get; set; }
         public float time { get; set; }
 
-        public bool isPlaying { get { return mPlaying && !mPaused; } }
+        public bool isPlaying { get { return mPlaying; } }
 
         public void Play()
         {
             mPlaying = true;
-            mPaused = false;
             time = 0f;
         }
 
         public void Stop()
         {
             mPlaying = false;
-            mPaused = false;
         }
-
-        public void Pause() { mPaused = true; }
-
-        public void UnPause() { mPaused = false; }
     }
 }

@@ -327,18 +327,6 @@ namespace UnityEngine
             }
             return new Vector2(width + padding.horizontal, height + padding.vertical);
         }
-
-        public float CalcHeight(GUIContent content, float width)
-        {
-            float charWidth = 0.55f * effectiveFontSize;
-            int perLine = Math.Max(1, (int)((width - padding.horizontal) / charWidth));
-            int count = 0;
-            foreach (string line in linesOf(content))
-            {
-                count += wordWrap ? Math.Max(1, (line.Length + perLine - 1) / perLine) : 1;
-            }
-            return 1.3f * effectiveFontSize * count + padding.vertical;
-        }
     }
 
     public class GUISkin : ScriptableObject
@@ -348,6 +336,5 @@ namespace UnityEngine
         public GUIStyle button { get; set; } = new GUIStyle { padding = new RectOffset(6, 6, 3, 3), alignment = TextAnchor.MiddleCenter };
         public GUIStyle box { get; set; } = new GUIStyle { padding = new RectOffset(4, 4, 4, 4), alignment = TextAnchor.UpperCenter };
         public GUIStyle textArea { get; set; } = new GUIStyle { padding = new RectOffset(3, 3, 3, 3), wordWrap = true };
-        public GUIStyle textField { get; set; } = new GUIStyle { padding = new RectOffset(3, 3, 3, 3) };
     }
 }

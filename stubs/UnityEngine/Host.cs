@@ -179,7 +179,6 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
 
         public static string persistentDataPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "UserData");
-        public static string dataPath { get; set; } = AppContext.BaseDirectory;
 
         /// <summary>
         /// Not Unity API: the last URL given to OpenURL (nothing is opened).
@@ -242,13 +241,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int sLevel = 2;
-
         public static string[] names { get { return new string[] { "Low", "Medium", "High", "Ultra" }; } }
-
-        public static int GetQualityLevel() { return sLevel; }
-
-        public static void SetQualityLevel(int index) { sLevel = index; }
     }
 
     public static class SystemInfo

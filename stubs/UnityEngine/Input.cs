@@ -21,12 +21,8 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return GetKey(mouseKey(button)); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(mouseKey(button)); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(mouseKey(button)); }
-
-        public static bool anyKeyDown { get { return sDown.Count > 0; } }
 
         public static float GetAxis(string axisName) { return sAxes.TryGetValue(axisName, out float value) ? value : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         private static KeyCode mouseKey(int button) { return KeyCode.Mouse0 + button; }
 

@@ -255,11 +255,6 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
         public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             float dot = Dot(a, b);
@@ -329,7 +324,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
         public static readonly float Epsilon = float.Epsilon;
 
         public static float Abs(float f) { return Math.Abs(f); }
@@ -350,34 +344,20 @@ namespace UnityEngine
         public static float Exp(float f) { return (float)Math.Exp(f); }
         public static float Log(float f) { return (float)Math.Log(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
-        }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
         public static float DeltaAngle(float current, float target)
         {
             float delta = Repeat(target - current, 360f);
             return delta > 180f ? delta - 360f : delta;
         }
-        public static float LerpAngle(float a, float b, float t) { return a + DeltaAngle(a, b) * Clamp01(t); }
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-        }
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
         }
     }
 
@@ -397,10 +377,8 @@ namespace UnityEngine
         public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
         public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-        public static Color grey { get { return gray; } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
         public static Color Lerp(Color a, Color b, float t)
@@ -505,8 +483,6 @@ namespace UnityEngine
         public Vector3 origin { get { return mOrigin; } set { mOrigin = value; } }
         public Vector3 direction { get { return mDirection; } set { mDirection = value.normalized; } }
 
-        public Vector3 GetPoint(float distance) { return mOrigin + mDirection * distance; }
-
         public override string ToString() { return "Origin: " + mOrigin + ", Dir: " + mDirection; }
     }
 
@@ -539,21 +515,5 @@ namespace UnityEngine
         {
             return layerName == null ? -1 : Array.IndexOf(LayerNames, layerName);
         }
-    }
-
-    public static class Random
-    {
-        private static System.Random sRandom = new System.Random();
-
-        public static void InitState(int seed) { sRandom = new System.Random(seed); }
-
-        public static float value { get { return (float)sRandom.NextDouble(); } }
-
-        /// <summary>
-        /// Integer range excludes max, as Unity's does; float range includes both ends.
-        /// </summary>
-        public static int Range(int min, int max) { return max > min ? sRandom.Next(min, max) : min; }
-
-        public static float Range(float min, float max) { return min + (float)sRandom.NextDouble() * (max - min); }
     }
 }

@@ -62,8 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj) { Destroy(obj); }
-
         internal virtual void destroyNow() { mDestroyed = true; }
 
         /// <summary>
@@ -191,8 +189,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
 
         public int layer { get; set; }
-
-        public bool activeSelf { get { return mActiveSelf; } }
 
         public bool activeInHierarchy
         {

@@ -92,22 +92,6 @@ namespace UnityEngine
         internal float minHeight { get { return mMinHeight * size.y; } }
         internal float maxHeight { get { return mMaxHeight * size.y; } }
 
-        /// <summary>
-        /// Normalized heights (0..1) indexed [y, x].
-        /// </summary>
-        public float[,] GetHeights(int xBase, int yBase, int width, int height)
-        {
-            float[,] result = new float[height, width];
-            for (int y = 0; y < height; ++y)
-            {
-                for (int x = 0; x < width; ++x)
-                {
-                    result[y, x] = mHeights[yBase + y, xBase + x];
-                }
-            }
-            return result;
-        }
-
         public void SetHeights(int xBase, int yBase, float[,] heights)
         {
             for (int y = 0; y < heights.GetLength(0); ++y)
@@ -124,14 +108,6 @@ namespace UnityEngine
                 mMinHeight = Math.Min(mMinHeight, h);
                 mMaxHeight = Math.Max(mMaxHeight, h);
             }
-        }
-
-        /// <summary>
-        /// The height in world units (without the terrain's position) at a sample.
-        /// </summary>
-        public float GetHeight(int x, int y)
-        {
-            return mHeights[Mathf.Clamp(y, 0, mResolution - 1), Mathf.Clamp(x, 0, mResolution - 1)] * size.y;
         }
 
         /// <summary>
@@ -157,15 +133,6 @@ namespace UnityEngine
 
         public TerrainData terrainData { get; set; }
 
-        public static Terrain activeTerrain
-        {
-            get
-            {
-                List<Terrain> terrains = activeTerrains;
-                return terrains.Count > 0 ? terrains[0] : null;
-            }
-        }
-
         internal static List<Terrain> activeTerrains
         {
             get { return sTerrains.FindAll(t => t.isActiveAndEnabled && t.terrainData != null && t.terrainData.size.x > 0f && t.terrainData.size.z > 0f); }
@@ -182,8 +149,6 @@ namespace UnityEngine
         internal static void clearRegistry() { sTerrains.Clear(); }
 
         public Vector3 GetPosition() { return transform.position; }
-
-        public void Flush() { }
 
         /// <summary>
         /// The surface height in world units at a world position (clamped to the terrain's edges).

@@ -13,7 +13,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private static Texture2D sWhite;
-        private static Texture2D sBlack;
 
         private Color[] mPixels;
         private readonly Color mFill;
@@ -30,11 +29,6 @@ namespace UnityEngine
         public static Texture2D whiteTexture
         {
             get { return sWhite ?? (sWhite = new Texture2D(4, 4, Color.white) { name = "WhiteTexture" }); }
-        }
-
-        public static Texture2D blackTexture
-        {
-            get { return sBlack ?? (sBlack = new Texture2D(4, 4, Color.black) { name = "BlackTexture" }); }
         }
 
         /// <summary>
@@ -56,13 +50,6 @@ namespace UnityEngine
             {
                 pixels()[y * width + x] = color;
             }
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, width - 1);
-            y = Mathf.Clamp(y, 0, height - 1);
-            return mPixels == null ? mFill : mPixels[y * width + x];
         }
 
         public void Apply() { }
@@ -112,37 +99,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private Dictionary<string, Color> mColors = new Dictionary<string, Color>();
-        private Dictionary<string, float> mFloats = new Dictionary<string, float>();
-        private Dictionary<string, Texture> mTextures = new Dictionary<string, Texture>();
-
-        public Material() { }
-
-        public Material(Material source)
-        {
-            name = source.name;
-            mColors = new Dictionary<string, Color>(source.mColors);
-            mFloats = new Dictionary<string, float>(source.mFloats);
-            mTextures = new Dictionary<string, Texture>(source.mTextures);
-        }
-
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-
-        public void SetColor(string propertyName, Color value) { mColors[propertyName] = value; }
-        public Color GetColor(string propertyName) { return mColors.TryGetValue(propertyName, out Color value) ? value : Color.white; }
-        public void SetFloat(string propertyName, float value) { mFloats[propertyName] = value; }
-        public float GetFloat(string propertyName) { return mFloats.TryGetValue(propertyName, out float value) ? value : 0f; }
-        public void SetTexture(string propertyName, Texture value) { mTextures[propertyName] = value; }
-        public Texture GetTexture(string propertyName) { return mTextures.TryGetValue(propertyName, out Texture value) ? value : null; }
-
-        internal override void onCloned()
-        {
-            mColors = new Dictionary<string, Color>(mColors);
-            mFloats = new Dictionary<string, float>(mFloats);
-            mTextures = new Dictionary<string, Texture>(mTextures);
-        }
     }
 
     public class Renderer : Component
@@ -152,8 +108,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
 
         public Material material { get { return mMaterials.Length > 0 ? mMaterials[0] : null; } set { setFirst(value); } }
-
-        public Material sharedMaterial { get { return material; } set { setFirst(value); } }
 
         public Material[] materials
         {
@@ -214,7 +168,6 @@ namespace UnityEngine
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public bool allowHDR { get; set; }
         public int cullingMask { get; set; } = -1;
