@@ -202,11 +202,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>
-        /// Not Unity API: turns the console lines off (tests); the log event is still raised.
-        /// </summary>
-        public static bool Silent { get; set; }
-
         public static void Log(object message) { write("log", message, null, LogType.Log); }
 
         public static void LogWarning(object message) { write("warning", message, null, LogType.Warning); }
@@ -225,10 +220,7 @@ namespace UnityEngine
         private static void write(string prefix, object message, string stackTrace, LogType type)
         {
             string text = message == null ? "Null" : message.ToString();
-            if (!Silent)
-            {
-                Console.Out.WriteLine("[" + prefix + "] " + text);
-            }
+            Console.Out.WriteLine("[" + prefix + "] " + text);
             Application.raiseLog(text, stackTrace ?? string.Empty, type);
         }
     }

@@ -23,7 +23,6 @@ namespace Game.Tests
         public GameRunner()
         {
             EngineHost.reset();
-            Debug.Silent = true;
             resetStatics();
             Program.start();
         }
@@ -35,7 +34,6 @@ namespace Game.Tests
                 GameManager.Instance.setState(new GameStateTitle());
             }
             mHome.Dispose();
-            Debug.Silent = false;
         }
 
         /// <summary>
