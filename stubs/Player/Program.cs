@@ -26,7 +26,7 @@ public static class Program
                 foreach (string line in File.ReadAllLines(args[i + 1]))
                 {
                     string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    if (parts.Length >= 3 && !parts[0].StartsWith("#"))
+                    if (parts.Length >= 3)
                     {
                         inputs.Add(parts);
                     }
@@ -45,7 +45,8 @@ public static class Program
             StringBuilder text = new StringBuilder();
             foreach (GUI.DrawRecord record in GUI.Drawn)
             {
-                text.AppendLine("  " + record + (record.Tooltip.Length > 0 ? " tooltip \"" + record.Tooltip + "\"" : string.Empty));
+                text.AppendLine("  " + record + (record.Background == "ButtonActive" ? " pressed" : string.Empty)
+                    + (record.Tooltip.Length > 0 ? " tooltip \"" + record.Tooltip + "\"" : string.Empty));
             }
             if (text.ToString() != screen)
             {
