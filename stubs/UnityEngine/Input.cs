@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> sHeld = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> sDown = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> sUp = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
 
         /// <summary>
@@ -17,7 +16,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return sHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return sDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return sUp.Contains(key); }
 
         public static bool GetMouseButton(int button) { return GetKey(mouseKey(button)); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(mouseKey(button)); }
@@ -29,17 +27,17 @@ namespace UnityEngine
         // Host side, not Unity API.
 
         /// <summary>
-        /// Pressing a key that was up also marks it down for this frame; releasing marks it up.
+        /// Pressing a key that was up also marks it down for this frame.
         /// </summary>
         public static void setKey(KeyCode key, bool held)
         {
-            if (held && sHeld.Add(key))
+            if (!held)
+            {
+                sHeld.Remove(key);
+            }
+            else if (sHeld.Add(key))
             {
                 sDown.Add(key);
-            }
-            else if (!held && sHeld.Remove(key))
-            {
-                sUp.Add(key);
             }
         }
 
@@ -48,19 +46,14 @@ namespace UnityEngine
         public static void setAxis(string name, float value) { sAxes[name] = value; }
 
         /// <summary>
-        /// Clears what happened this frame (keys gone down or up); held keys and axes stay.
+        /// Clears what happened this frame (keys gone down); held keys and axes stay.
         /// </summary>
-        public static void endFrame()
-        {
-            sDown.Clear();
-            sUp.Clear();
-        }
+        public static void endFrame() { sDown.Clear(); }
 
         public static void reset()
         {
             sHeld.Clear();
             sDown.Clear();
-            sUp.Clear();
             sAxes.Clear();
             mousePosition = Vector3.zero;
         }
