@@ -179,7 +179,6 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
 
         public static string persistentDataPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "UserData");
-        public static string dataPath { get; set; } = AppContext.BaseDirectory;
 
         /// <summary>
         /// Not Unity API: the last URL given to OpenURL (nothing is opened).
@@ -203,11 +202,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>
-        /// Not Unity API: turns the console lines off (tests); the log event is still raised.
-        /// </summary>
-        public static bool Silent { get; set; }
-
         public static void Log(object message) { write("log", message, null, LogType.Log); }
 
         public static void LogWarning(object message) { write("warning", message, null, LogType.Warning); }
@@ -226,10 +220,7 @@ namespace UnityEngine
         private static void write(string prefix, object message, string stackTrace, LogType type)
         {
             string text = message == null ? "Null" : message.ToString();
-            if (!Silent)
-            {
-                Console.Out.WriteLine("[" + prefix + "] " + text);
-            }
+            Console.Out.WriteLine("[" + prefix + "] " + text);
             Application.raiseLog(text, stackTrace ?? string.Empty, type);
         }
     }
@@ -242,13 +233,7 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        private static int sLevel = 2;
-
         public static string[] names { get { return new string[] { "Low", "Medium", "High", "Ultra" }; } }
-
-        public static int GetQualityLevel() { return sLevel; }
-
-        public static void SetQualityLevel(int index) { sLevel = index; }
     }
 
     public static class SystemInfo
