@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MeldeMex;
 
 namespace DawnOfMan
 {
@@ -92,8 +91,7 @@ namespace DawnOfMan
 
         private static int getWeaponLevel(Being being)
         {
-            SlotStorage slotStorage = being.getSlotStorage();
-            Resource weapon = slotStorage != null ? slotStorage.findTool(ResourceAttribute.Fighting) : null;
+            Resource weapon = being.getSlotStorage().findTool(ResourceAttribute.Fighting);
             int level = weapon != null ? weapon.getResourceType().getAttribute(ResourceAttribute.Fighting) : 0;
             return UnityEngine.Mathf.Clamp(level, 0, GameplayConstants.AttackDamages.Length - 1);
         }

@@ -35,7 +35,14 @@ namespace DawnOfMan
 
         public override bool evaluate(EventReason eventReason = EventReason.Update)
         {
-            return mState.Conditions.Exists(condition => condition.evaluate(eventReason));
+            for (int i = 0; i < mState.Conditions.Count; i++)
+            {
+                if (mState.Conditions[i].evaluate(eventReason))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public override List<PhysicalEntityType> getRelevantPhysicalEntities()
@@ -60,7 +67,14 @@ namespace DawnOfMan
 
         public override bool evaluate(EventReason eventReason = EventReason.Update)
         {
-            return mState.Conditions.TrueForAll(condition => condition.evaluate(eventReason));
+            for (int i = 0; i < mState.Conditions.Count; i++)
+            {
+                if (!mState.Conditions[i].evaluate(eventReason))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         public override List<PhysicalEntityType> getRelevantPhysicalEntities()

@@ -54,7 +54,14 @@ namespace DawnOfMan
 
         public int indexOf(T entity)
         {
-            return mEntities.FindIndex(entityRef => entityRef.Value == entity);
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                if (mEntities[i].Value == entity)
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         public void clear()
@@ -64,7 +71,12 @@ namespace DawnOfMan
 
         public string toString()
         {
-            return string.Join(",", mEntities.ConvertAll(entityRef => entityRef.toString()));
+            string[] ids = new string[mEntities.Count];
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                ids[i] = mEntities[i].toString();
+            }
+            return string.Join(",", ids);
         }
 
         public void fromString(string str)

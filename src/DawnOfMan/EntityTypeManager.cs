@@ -59,7 +59,14 @@ namespace DawnOfMan
             List<EntityType> entityTypes;
             if (!mTypeEntities.TryGetValue(typeof(T), out entityTypes))
             {
-                entityTypes = mEntityTypes.FindAll(entityType => entityType is T);
+                entityTypes = new List<EntityType>();
+                for (int i = 0; i < mEntityTypes.Count; i++)
+                {
+                    if (mEntityTypes[i] is T)
+                    {
+                        entityTypes.Add(mEntityTypes[i]);
+                    }
+                }
                 mTypeEntities[typeof(T)] = entityTypes;
             }
             return entityTypes;
@@ -67,7 +74,15 @@ namespace DawnOfMan
 
         public List<EntityType> getFlaggedEntityTypes(EntityFlags flags)
         {
-            return mEntityTypes.FindAll(entityType => entityType.hasAnyFlag(flags));
+            List<EntityType> entityTypes = new List<EntityType>();
+            for (int i = 0; i < mEntityTypes.Count; i++)
+            {
+                if (mEntityTypes[i].hasAnyFlag(flags))
+                {
+                    entityTypes.Add(mEntityTypes[i]);
+                }
+            }
+            return entityTypes;
         }
     }
 }

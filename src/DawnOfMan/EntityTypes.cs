@@ -1,4 +1,3 @@
-using System.Linq;
 using MeldeMex;
 using UnityEngine;
 
@@ -130,7 +129,12 @@ namespace DawnOfMan
 
         public int getMaxAttribute()
         {
-            return Attributes.Max();
+            int max = 0;
+            for (int i = 0; i < Attributes.Length; i++)
+            {
+                max = Mathf.Max(max, Attributes[i]);
+            }
+            return max;
         }
 
         public Era getForceTraderEra()

@@ -32,7 +32,13 @@ namespace DawnOfMan
         /// </summary>
         public void setAnimalPopulation(AnimalType animalType, int min, int max, float[] eraFactors)
         {
-            mState.Populations.RemoveAll(population => population.AnimalType.Value == animalType);
+            for (int i = mState.Populations.Count - 1; i >= 0; i--)
+            {
+                if (mState.Populations[i].AnimalType.Value == animalType)
+                {
+                    mState.Populations.RemoveAt(i);
+                }
+            }
             Population added = new Population { Min = min, Max = max, EraFactors = eraFactors };
             added.AnimalType.Value = animalType;
             mState.Populations.Add(added);

@@ -47,8 +47,7 @@ namespace DawnOfMan
             GuiGridLayout layout = new GuiGridLayout(-1);
             foreach (GuiInfoPanel infoPanel in mInfoPanels)
             {
-                GuiInfoPanel panel = infoPanel;
-                layout.add(createButton(panel.getIcon(), panel.getTitle() + " [" + GameUtil.getKey(panel.getGameAction()) + "]", delegate { mToggleRequest = panel; }));
+                layout.add(createButton(infoPanel.getIcon(), infoPanel.getTitle() + " [" + GameUtil.getKey(infoPanel.getGameAction()) + "]", infoPanel.requestToggle));
             }
             layout.add(createButton(GlobalResources.getIcon(Icon.Save), StringList.get("save_game"), save));
             layout.add(createButton(GlobalResources.getIcon(Icon.Quit), StringList.get("quit_game"), requestQuitGame));
@@ -199,6 +198,14 @@ namespace DawnOfMan
             mRefreshRequested = true;
         }
 
+        /// <summary>
+        /// The panel opens (the others close) or closes at the next update.
+        /// </summary>
+        public void requestToggle(GuiInfoPanel panel)
+        {
+            mToggleRequest = panel;
+        }
+
         public void requestShowTradePanel(Trader trader)
         {
             if (mTradePanel != null)
@@ -231,7 +238,7 @@ namespace DawnOfMan
         }
 
         /// <summary>
-        /// Speed locks the speed keys and Panels the info panels; Camera is for the camera to read.
+        /// Speed locks the speed keys and Panels the info panels.
         /// </summary>
         public void setUiLockFlags(LockFlags lockFlags)
         {

@@ -46,7 +46,6 @@ namespace DawnOfMan {
                 character.setPaused(false);
                 mCharacters.Add(character);
             }
-            Debug.Log("Title screen: " + WalkerCount + " walkers");
 
             showMainMenu();
         }
@@ -74,8 +73,8 @@ namespace DawnOfMan {
             // Scenario files are "<id>.scn"; other text assets beside them (their saves) are skipped.
             foreach (TextAsset scenario in Resources.LoadAll<TextAsset>(ScenarioFolder)) {
                 if (scenario.name.EndsWith(".scn")) {
-                    string scenarioPath = ScenarioFolder + "/" + scenario.name;
-                    addEntry(layout, StringList.get("title_new_game", Path.GetFileNameWithoutExtension(scenario.name)), () => startNewGame(scenarioPath));
+                    Entry entry = new Entry(this, ScenarioFolder + "/" + scenario.name);
+                    addEntry(layout, StringList.get("title_new_game", Path.GetFileNameWithoutExtension(scenario.name)), entry.startNewGame);
                 }
             }
             addEntry(layout, StringList.get("title_load_game"), showLoadMenu);
@@ -87,13 +86,12 @@ namespace DawnOfMan {
             GuiGridLayout layout = new GuiGridLayout(3);
             string[] files = Singleton<SavegameManager>.Instance.getFiles();
             if (files != null) {
-                // The file helper's folder: the user's folder, then the product's.
-                string folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), Util.lowerCaseToCamelCase(Application.productName.Replace(" ", "_")), "Saves");
                 foreach (string file in files) {
                     SavegameMetadata metadata = new SavegameMetadata();
-                    metadata.load(Path.Combine(folder, file));
-                    addEntry(layout, Path.GetFileNameWithoutExtension(file) + StringList.get("colon") + StringList.get("title_save_info", metadata.SettlementName, metadata.Population.ToString()) + ", " + metadata.Era + ", " + System.TimeSpan.FromSeconds(metadata.GameTime).ToString(@"h\:mm\:ss"), () => setGame(new GameParameters(file)));
-                    layout.add(new GuiButton(null, StringList.get("title_delete"), GuiElementSize.Small, () => { Singleton<SavegameManager>.Instance.deleteSave(file); showLoadMenu(); }));
+                    metadata.load(GameApi.Instance.getFileHelper().getPath("Saves", file));
+                    Entry entry = new Entry(this, file);
+                    addEntry(layout, Path.GetFileNameWithoutExtension(file) + StringList.get("colon") + StringList.get("title_save_info", metadata.SettlementName, metadata.Population.ToString()) + ", " + metadata.Era + ", " + System.TimeSpan.FromSeconds(metadata.GameTime).ToString(@"h\:mm\:ss"), entry.loadGame);
+                    layout.add(new GuiButton(null, StringList.get("title_delete"), GuiElementSize.Small, entry.deleteGame));
                 }
             }
             addEntry(layout, StringList.get("title_back"), showMainMenu);
@@ -116,6 +114,33 @@ namespace DawnOfMan {
             GuiLabel label = new GuiLabel(text, GuiElementSize.Medium);
             label.setTextColor(GuiSettings.Instance.TextColor);
             layout.add(label);
+        }
+
+        /// <summary>
+        /// What a menu entry starts, a scenario or a save: its methods are the entry's callbacks.
+        /// </summary>
+        private class Entry {
+
+            private GameStateTitle mTitle;
+            private string mPath;
+
+            public Entry(GameStateTitle title, string path) {
+                mTitle = title;
+                mPath = path;
+            }
+
+            public void startNewGame() {
+                GameStateTitle.startNewGame(mPath);
+            }
+
+            public void loadGame() {
+                setGame(new GameParameters(mPath));
+            }
+
+            public void deleteGame() {
+                Singleton<SavegameManager>.Instance.deleteSave(mPath);
+                mTitle.showLoadMenu();
+            }
         }
 
         private static void startNewGame(string scenarioPath) {

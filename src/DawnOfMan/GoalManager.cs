@@ -49,12 +49,14 @@ namespace DawnOfMan
 
         public Goal findGoal(string id)
         {
-            Goal goal = mDefinitions.Goals.Find(g => g.Id == id);
-            if (goal == null)
+            for (int i = 0; i < mDefinitions.Goals.Count; i++)
             {
-                throw new ScenarioDefinitionError("Unknown goal: " + id);
+                if (mDefinitions.Goals[i].Id == id)
+                {
+                    return mDefinitions.Goals[i];
+                }
             }
-            return goal;
+            throw new ScenarioDefinitionError("Unknown goal: " + id);
         }
 
         /// <summary>
@@ -95,7 +97,14 @@ namespace DawnOfMan
         /// </summary>
         public bool areGoalsCompleted()
         {
-            return mState.Goals.TrueForAll(data => data.Completed || !data.Goal.Value.hasToShowStatus());
+            for (int i = 0; i < mState.Goals.Count; i++)
+            {
+                if (!mState.Goals[i].Completed && mState.Goals[i].Goal.Value.hasToShowStatus())
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         /// <summary>
@@ -126,7 +135,14 @@ namespace DawnOfMan
 
         private GoalData findData(Goal goal)
         {
-            return mState.Goals.Find(data => data.Goal.Value == goal);
+            for (int i = 0; i < mState.Goals.Count; i++)
+            {
+                if (mState.Goals[i].Goal.Value == goal)
+                {
+                    return mState.Goals[i];
+                }
+            }
+            return null;
         }
 
         private void destroyPanel()

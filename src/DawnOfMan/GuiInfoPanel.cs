@@ -24,6 +24,14 @@ namespace DawnOfMan
             return null;
         }
 
+        /// <summary>
+        /// The callback of the panel's top bar button.
+        /// </summary>
+        public void requestToggle()
+        {
+            GameGuiManager.CurrentInstance.requestToggle(this);
+        }
+
         public bool isOpen()
         {
             return mPanel != null;

@@ -1,4 +1,3 @@
-using UnityEngine;
 using MeldeMex;
 
 namespace DawnOfMan
@@ -72,17 +71,17 @@ namespace DawnOfMan
 
         public PhysicalEntity findItem(EntityFlags flags)
         {
-            return getSlotStorage() != null ? getSlotStorage().findOfType(flags) : null;
+            return getSlotStorage().findOfType(flags);
         }
 
         public bool containsAny(EntityFlags flags)
         {
-            return getSlotStorage() != null && getSlotStorage().countOfType(flags) > 0;
+            return getSlotStorage().countOfType(flags) > 0;
         }
 
         public bool hasTool(ResourceAttribute attribute, bool freeOnly)
         {
-            return getSlotStorage() != null && getSlotStorage().findTool(attribute, freeOnly) != null;
+            return getSlotStorage().findTool(attribute, freeOnly) != null;
         }
 
         public bool hasArrivedSettlement()

@@ -148,7 +148,15 @@ namespace DawnOfMan
 
         private static int countSteps(int[] counts, int value)
         {
-            return Array.FindAll(counts, c => c <= value).Length;
+            int steps = 0;
+            for (int i = 0; i < counts.Length; i++)
+            {
+                if (counts[i] <= value)
+                {
+                    steps++;
+                }
+            }
+            return steps;
         }
 
         public void serialize(Serializer serializer, SerializerState serializerState)

@@ -25,7 +25,7 @@ namespace DawnOfMan
                 SubCategory subCategory = ((ResourceType)entityType).getSubCategory();
                 if (isGrouped(subCategory))
                 {
-                    if (mState.Limits.Find(l => l.getEntityType() == null && l.getSubCategory() == subCategory) == null)
+                    if (findGroupLimit(subCategory) == null)
                     {
                         mState.Limits.Add(new Limit(subCategory));
                     }
@@ -63,9 +63,28 @@ namespace DawnOfMan
             ResourceType resourceType = entityType as ResourceType;
             if (resourceType != null && isGrouped(resourceType.getSubCategory()))
             {
-                return mState.Limits.Find(l => l.getEntityType() == null && l.getSubCategory() == resourceType.getSubCategory());
+                return findGroupLimit(resourceType.getSubCategory());
             }
-            return mState.Limits.Find(l => l.getEntityType() == entityType);
+            for (int i = 0; i < mState.Limits.Count; i++)
+            {
+                if (mState.Limits[i].getEntityType() == entityType)
+                {
+                    return mState.Limits[i];
+                }
+            }
+            return null;
+        }
+
+        private Limit findGroupLimit(SubCategory subCategory)
+        {
+            for (int i = 0; i < mState.Limits.Count; i++)
+            {
+                if (mState.Limits[i].getEntityType() == null && mState.Limits[i].getSubCategory() == subCategory)
+                {
+                    return mState.Limits[i];
+                }
+            }
+            return null;
         }
 
         /// <summary>

@@ -83,7 +83,14 @@ namespace DawnOfMan
         /// </summary>
         public ScenarioDisaster findDisaster(string name)
         {
-            return mState.Disasters.Find(disaster => disaster.Name == name);
+            for (int i = 0; i < mState.Disasters.Count; i++)
+            {
+                if (mState.Disasters[i].Name == name)
+                {
+                    return mState.Disasters[i];
+                }
+            }
+            return null;
         }
     }
 

@@ -13,7 +13,14 @@ namespace DawnOfMan
 
         public bool evaluate(EventReason eventReason)
         {
-            return Conditions.TrueForAll(condition => condition.evaluate(eventReason));
+            for (int i = 0; i < Conditions.Count; i++)
+            {
+                if (!Conditions[i].evaluate(eventReason))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         public void run(Scenario scenario)

@@ -11,16 +11,16 @@ namespace DawnOfMan
     {
         public static string replace(string text, ReplacementFlags flags)
         {
-            return Regex.Replace(text, "{(\\w+)}", match =>
+            foreach (Match match in Regex.Matches(text, "{(\\w+)}"))
             {
                 GameAction action;
-                if (!Enum.TryParse(match.Groups[1].Value, out action))
+                if (Enum.TryParse(match.Groups[1].Value, out action))
                 {
-                    return match.Value;
+                    string key = GameUtil.getKey(action).ToString();
+                    text = text.Replace(match.Value, (flags & ReplacementFlags.Html) != 0 ? "<b>" + key + "</b>" : key);
                 }
-                string key = GameUtil.getKey(action).ToString();
-                return (flags & ReplacementFlags.Html) != 0 ? "<b>" + key + "</b>" : key;
-            });
+            }
+            return text;
         }
     }
 }

@@ -59,11 +59,8 @@ namespace DawnOfMan
             Vector3 position = target.getPosition();
             EntityManager.CurrentInstance.destroyPhysicalEntity(target);
             EntityType meatType = EntityTypeManager.CurrentInstance.findById(MeatTypeId);
-            if (meatType != null)
-            {
-                EntityManager.CurrentInstance.spawn(meatType, new EntityParameters(position));
-                KnowledgeManager.CurrentInstance.onResourceProduced((ResourceType)meatType);
-            }
+            EntityManager.CurrentInstance.spawn(meatType, new EntityParameters(position));
+            KnowledgeManager.CurrentInstance.onResourceProduced((ResourceType)meatType);
             destroy();
         }
     }

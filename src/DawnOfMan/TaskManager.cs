@@ -68,12 +68,26 @@ namespace DawnOfMan
 
         public Task findById(int id)
         {
-            return mTasks.Find(task => task.getId() == id && !task.isDestroyed());
+            for (int i = 0; i < mTasks.Count; i++)
+            {
+                if (mTasks[i].getId() == id && !mTasks[i].isDestroyed())
+                {
+                    return mTasks[i];
+                }
+            }
+            return null;
         }
 
         public bool anyTasksActive()
         {
-            return mTasks.Exists(task => !task.isDestroyed());
+            for (int i = 0; i < mTasks.Count; i++)
+            {
+                if (!mTasks[i].isDestroyed())
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -122,13 +136,23 @@ namespace DawnOfMan
         /// </summary>
         public void update()
         {
-            mTasks.RemoveAll(task => task.isDestroyed());
+            for (int i = mTasks.Count - 1; i >= 0; i--)
+            {
+                if (mTasks[i].isDestroyed())
+                {
+                    mTasks.RemoveAt(i);
+                }
+            }
         }
 
         public void serialize(Serializer serializer, SerializerState serializerState)
         {
             update();
-            mState.Classes = mTasks.ConvertAll(task => task.GetType().Name).ToArray();
+            mState.Classes = new string[mTasks.Count];
+            for (int i = 0; i < mTasks.Count; i++)
+            {
+                mState.Classes[i] = mTasks[i].GetType().Name;
+            }
             serializer.serialize(mState, serializerState);
             Body body = new Body();
             body.Tasks = mTasks;

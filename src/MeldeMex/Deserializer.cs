@@ -17,9 +17,9 @@ namespace MeldeMex
     {
         // Polymorphic types by data name and back; shared by all deserializers and the serializer,
         // so types registered once (LogicalCondition.addAllToDeserializer) are known everywhere.
-        internal static Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
-        internal static Dictionary<Type, string> sNames = new Dictionary<Type, string>();
-        private static Dictionary<Type, Dictionary<string, FieldInfo>> sFields = new Dictionary<Type, Dictionary<string, FieldInfo>>();
+        internal static Dictionary<string, Type> mTypes = new Dictionary<string, Type>();
+        internal static Dictionary<Type, string> mNames = new Dictionary<Type, string>();
+        private static Dictionary<Type, Dictionary<string, FieldInfo>> mFields = new Dictionary<Type, Dictionary<string, FieldInfo>>();
 
         private string mName;
         private string mText;
@@ -75,8 +75,8 @@ namespace MeldeMex
         /// </summary>
         public void registerType<T>(string name)
         {
-            sTypes[name] = typeof(T);
-            sNames[typeof(T)] = name;
+            mTypes[name] = typeof(T);
+            mNames[typeof(T)] = name;
         }
 
         /// <summary>
@@ -120,10 +120,8 @@ namespace MeldeMex
             return new GameException(mName + "(" + mText.Substring(0, mPos).Split('\n').Length + "): " + message);
         }
 
-        //-------------------------------------------------------------------------------------
         // Tokens: { } [ ] =, strings (returned with their leading quote, unescaped) and words
         // (numbers, names, true/false/null, flags joined by |).
-
         private string peek()
         {
             if (mPeekPos == mPos)
@@ -188,20 +186,18 @@ namespace MeldeMex
             return token != null && token.Length > 0 && (char.IsDigit(token[0]) || token[0] == '-' || token[0] == '.');
         }
 
-        //-------------------------------------------------------------------------------------
-
         private void readFields(object target)
         {
             Type type = target.GetType();
             Dictionary<string, FieldInfo> fields;
-            if (!sFields.TryGetValue(type, out fields))
+            if (!mFields.TryGetValue(type, out fields))
             {
                 fields = new Dictionary<string, FieldInfo>();
                 foreach (KeyValuePair<string, FieldInfo> field in Serializer.getFields(type))
                 {
                     fields[field.Key] = field.Value;
                 }
-                sFields[type] = fields;
+                mFields[type] = fields;
             }
             for (string key = peek(); key != null && key != "}"; key = peek())
             {
@@ -271,7 +267,7 @@ namespace MeldeMex
             Type valueType = type;
             if (token != "{")
             {
-                if (!sTypes.TryGetValue(token, out valueType))
+                if (!mTypes.TryGetValue(token, out valueType))
                 {
                     throw error("unknown type " + token);
                 }

@@ -30,6 +30,11 @@ namespace MeldeMex
 
         public abstract void load(string folder, string filename, LoadCallback callback);
 
+        /// <summary>
+        /// Where the file of that folder is kept.
+        /// </summary>
+        public abstract string getPath(string folder, string filename);
+
         public void delete(string folder, string filename, WriteCallback callback)
         {
             write(folder, new FileOp[1] { new FileOpDelete(filename) }, callback);

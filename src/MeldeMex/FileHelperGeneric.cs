@@ -67,7 +67,7 @@ namespace MeldeMex
 
         public override void load(string folder, string filename, LoadCallback callback)
         {
-            string path = mBasePath + Slash + folder + Slash + filename;
+            string path = getPath(folder, filename);
 
             var result = FileOpResult.Error;
             byte[] data = null;
@@ -79,6 +79,11 @@ namespace MeldeMex
             }
 
             callback.Invoke(result, data);
+        }
+
+        public override string getPath(string folder, string filename)
+        {
+            return mBasePath + Slash + folder + Slash + filename;
         }
 
         /// <summary>

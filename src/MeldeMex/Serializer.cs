@@ -14,7 +14,7 @@ namespace MeldeMex
     /// </summary>
     public class Serializer
     {
-        private static Dictionary<Type, KeyValuePair<string, FieldInfo>[]> sFields = new Dictionary<Type, KeyValuePair<string, FieldInfo>[]>();
+        private static Dictionary<Type, KeyValuePair<string, FieldInfo>[]> mFields = new Dictionary<Type, KeyValuePair<string, FieldInfo>[]>();
 
         private StringBuilder mText = new StringBuilder();
         private byte[] mData;
@@ -80,19 +80,18 @@ namespace MeldeMex
         internal static KeyValuePair<string, FieldInfo>[] getFields(Type type)
         {
             KeyValuePair<string, FieldInfo>[] fields;
-            if (!sFields.TryGetValue(type, out fields))
+            if (!mFields.TryGetValue(type, out fields))
             {
                 List<KeyValuePair<string, FieldInfo>> list = new List<KeyValuePair<string, FieldInfo>>();
+                List<KeyValuePair<string, FieldInfo>> objectFields = new List<KeyValuePair<string, FieldInfo>>();
+                // The object fields move to the end; the others keep their order.
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
                 {
-                    list.Add(new KeyValuePair<string, FieldInfo>(field.Name.camelCaseToLowerCase(), field));
+                    (field.FieldType == typeof(object) ? objectFields : list).Add(new KeyValuePair<string, FieldInfo>(field.Name.camelCaseToLowerCase(), field));
                 }
-                // The object fields move to the end; the others keep their order.
-                List<KeyValuePair<string, FieldInfo>> objectFields = list.FindAll(f => f.Value.FieldType == typeof(object));
-                list.RemoveAll(f => f.Value.FieldType == typeof(object));
                 list.AddRange(objectFields);
                 fields = list.ToArray();
-                sFields[type] = fields;
+                mFields[type] = fields;
             }
             return fields;
         }
@@ -187,7 +186,7 @@ namespace MeldeMex
             else
             {
                 string name;
-                if (value.GetType() != type && Deserializer.sNames.TryGetValue(value.GetType(), out name))
+                if (value.GetType() != type && Deserializer.mNames.TryGetValue(value.GetType(), out name))
                 {
                     mText.Append(name).Append(' ');
                 }
