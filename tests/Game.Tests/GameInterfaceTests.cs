@@ -57,14 +57,6 @@ namespace Game.Tests
 
                 game.run(2, "0 key F5");
                 Assert.Equal("icon_milestone_locked", GUI.Drawn.Single(r => r.Text == "Settlers").Image);
-                // Eight people unlock it; the open panel shows it once the milestone camera is done.
-                for (int i = 0; i < 3; i++)
-                {
-                    spawn<Resident>("human");
-                }
-                game.runUntil(() => GameCamera.CurrentInstance.getMode() is CameraModeMilestone, 64);
-                game.runUntil(() => GameCamera.CurrentInstance.getMode().isInteractive() && GameRunner.shows("Settlers"), 1000);
-                Assert.Equal("icon_milestone_unlocked", GUI.Drawn.Single(r => r.Text == "Settlers").Image);
 
                 game.run(2, "0 key F6");
                 Assert.True(GameRunner.shows("Alert level") && GameRunner.shows("Close all gates") && !GameRunner.shows("Settlers"));

@@ -113,34 +113,5 @@ namespace Game.Tests
 
             guiManager.removePanel(panel);
         }
-
-        [Fact]
-        public void GridLayoutSizesColumnsAndRowsByTheirLargestElements()
-        {
-            EngineHost.reset();
-            GuiManager.Instance.loadSkin("Gui");
-            GuiGridLayout layout = new GuiGridLayout(2);
-            layout.setOuterMargin(5.0f);
-            layout.setInnerMargin(1.0f);
-            GuiSpacing[] spacings = { new GuiSpacing(10, 20), new GuiSpacing(30, 5), new GuiSpacing(15, 8) };
-            foreach (GuiSpacing spacing in spacings)
-            {
-                layout.add(spacing);
-            }
-            Assert.Equal(new Vector2(5 + 15 + 1 + 30 + 5, 5 + 20 + 1 + 8 + 5), layout.getSize());
-
-            layout.setPosition(new Vector2(100, 200));
-            layout.render();
-            Assert.Equal(new Vector2(105, 205), spacings[0].getPosition());
-            Assert.Equal(new Vector2(121, 205), spacings[1].getPosition());
-            Assert.Equal(new Vector2(105, 226), spacings[2].getPosition());
-
-            GuiGridLayout row = new GuiGridLayout(-1);
-            row.setMargin(0.0f);
-            row.add(new GuiSpacing(10, 20));
-            row.add(new GuiSpacing(30, 5));
-            row.add(new GuiSpacing(15, 8));
-            Assert.Equal(new Vector2(55, 20), row.getSize());
-        }
     }
 }

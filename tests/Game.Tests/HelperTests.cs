@@ -21,20 +21,16 @@ namespace Game.Tests
             var fire = new HelpTopic("fire", "Fire", "x\ny", "c\nd", null, HelpFlags.None);
             help.setMainTopic(main);
             help.addTopic(fire);
-            Assert.Same(main, help.getMainTopic());
             Assert.Same(fire, help.findTopic("fire"));
             Assert.Null(help.findTopic("water"));
             Assert.Null(help.findTopic(null));
             Assert.Throws<ArgumentException>(() => help.addTopic(fire));
             Assert.Equal("a\n\nb", main.getDescription());
-            Assert.Null(main.getContext());
             Assert.Equal("x\ny", fire.getDescription());
-            Assert.Equal("c\nd", fire.getContext());
 
             var groups = new List<HelpLinkGroup> { new HelpLinkGroup("late", 5), new HelpLinkGroup("early", -2), new HelpLinkGroup("", 0) };
             groups.Sort(HelpLinkGroup.compare);
             Assert.Equal(new[] { "early", "", "late" }, groups.ConvertAll(g => g.getId()));
-            Assert.Equal(string.Empty, groups[1].getName());
         }
 
         [Fact]

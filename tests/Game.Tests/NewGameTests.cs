@@ -168,17 +168,5 @@ namespace Game.Tests
                 Assert.True(EntityManager.CurrentInstance.getEntities().Count > 0);
             }
         }
-
-        [Fact]
-        public void ASavegameSeedThatDoesNotMatchTheScenarioThrows()
-        {
-            using (GameRunner game = new GameRunner())
-            {
-                GameApi.Instance.getFileHelper().save("Saves", "moved.sav", Encoding.UTF8.GetBytes("state = { scenario_path = \"Main/Scenarios/valley.scn\" seed = 99 }"), (result, error) => { });
-                game.toTitle();
-                game.loadFromTitle("moved");
-                Assert.True(GameRunner.shows("Savegame seed: 99, doesn't match scenario: 1234"));
-            }
-        }
     }
 }

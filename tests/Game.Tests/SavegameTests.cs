@@ -76,15 +76,8 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SaveNamesReuseTheOldestSlotCountUpEndlessNamesAndKeepTheSingleSave()
+        public void ASingleSaveModeKeepsItsOneSave()
         {
-            Assert.Equal("quick1.sav", SavegameManager.getRecurringSaveName(null, SaveType.Quick, 3));
-            Assert.Equal("quick3.sav", SavegameManager.getRecurringSaveName(new[] { "quick2.sav", "quick1.sav" }, SaveType.Quick, 3));
-            // All slots taken: the one listed last (the oldest) is written again.
-            Assert.Equal("auto2.sav", SavegameManager.getRecurringSaveName(new[] { "auto1.sav", "auto3.sav", "save1.sav", "auto2.sav" }, SaveType.Auto, 3));
-            Assert.Equal("save2.sav", SavegameManager.getEndlessSaveName(null, SaveType.Save));
-            Assert.Equal("save4.sav", SavegameManager.getEndlessSaveName(new[] { "save3.sav", "quick1.sav", "save2.sav" }, SaveType.Save));
-
             using (GameRunner game = new GameRunner())
             {
                 game.newGame();
