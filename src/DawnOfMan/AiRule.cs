@@ -98,6 +98,29 @@ namespace DawnOfMan
         }
 
         /// <summary>
+        /// Walks the being to the nearest free resource with any of the flags, on the ground or in a
+        /// store, and takes it into its slots (slotType as SlotStorage.addItem takes it). Returns
+        /// false when there is none.
+        /// </summary>
+        protected bool fetch(Being being, EntityFlags flags, SlotType slotType, float timeStep)
+        {
+            if (mTargetEntity == null)
+            {
+                setTarget(EntityManager.CurrentInstance.findNearestFreeResource(being.getPosition(), flags));
+                if (mTargetEntity == null)
+                {
+                    return false;
+                }
+            }
+            PhysicalEntity resource = mTargetEntity;
+            if (goTake(being, timeStep))
+            {
+                being.getSlotStorage().addItem(resource, slotType);
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Walks the being to the target, or to the structure storing it, and on arrival takes it
         /// out of that structure and lets it go: returns true then. A target used up or carried
         /// off meanwhile is let go, to be looked for again.

@@ -14,20 +14,7 @@ namespace DawnOfMan
                 setTarget(null);
                 return false;
             }
-            if (getTarget() == null)
-            {
-                setTarget(EntityManager.CurrentInstance.findNearestFreeResource(being.getPosition(), EntityFlags.Tool));
-                if (getTarget() == null)
-                {
-                    return false;
-                }
-            }
-            PhysicalEntity tool = getTarget();
-            if (goTake(being, timeStep))
-            {
-                human.getSlotStorage().addItem(tool, SlotType.Tool);
-            }
-            return true;
+            return fetch(being, EntityFlags.Tool, SlotType.Tool, timeStep);
         }
     }
 }

@@ -23,20 +23,7 @@ namespace DawnOfMan
                 setTarget(null);
                 return false;
             }
-            if (getTarget() == null)
-            {
-                setTarget(EntityManager.CurrentInstance.findNearestFreeResource(being.getPosition(), EntityFlags.Food));
-                if (getTarget() == null)
-                {
-                    return false;
-                }
-            }
-            PhysicalEntity food = getTarget();
-            if (goTake(being, timeStep))
-            {
-                storage.addItem(food);
-            }
-            return true;
+            return fetch(being, EntityFlags.Food, SlotType.Count, timeStep);
         }
     }
 }
