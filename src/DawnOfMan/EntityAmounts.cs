@@ -5,18 +5,19 @@ namespace DawnOfMan
 {
     /// <summary>
     /// Amounts by entity type, in the order the types were first added; saved as "id:amount,...".
+    /// The types are kept as EntityTypeRefs, so a save may be read before the types are loaded.
     /// </summary>
     public class EntityAmounts : StringSerializable
     {
-        private List<EntityType> mTypes = new List<EntityType>();
+        private List<EntityTypeRef<EntityType>> mTypes = new List<EntityTypeRef<EntityType>>();
         private List<int> mAmounts = new List<int>();
 
         public void add(EntityType entityType, int amount)
         {
-            int index = mTypes.IndexOf(entityType);
+            int index = indexOf(entityType);
             if (index < 0)
             {
-                mTypes.Add(entityType);
+                mTypes.Add(new EntityTypeRef<EntityType>(entityType));
                 mAmounts.Add(amount);
             }
             else
@@ -27,8 +28,20 @@ namespace DawnOfMan
 
         public int getAmount(EntityType entityType)
         {
-            int index = mTypes.IndexOf(entityType);
+            int index = indexOf(entityType);
             return index < 0 ? 0 : mAmounts[index];
+        }
+
+        private int indexOf(EntityType entityType)
+        {
+            for (int i = 0; i < mTypes.Count; i++)
+            {
+                if (mTypes[i].getId() == entityType.getId())
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         public int getCount()
@@ -38,7 +51,7 @@ namespace DawnOfMan
 
         public EntityType getType(int index)
         {
-            return mTypes[index];
+            return mTypes[index].Value;
         }
 
         public int getAmount(int index)
@@ -63,7 +76,8 @@ namespace DawnOfMan
             foreach (string entry in str.Split(',', System.StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] parts = entry.Split(':');
-                add(EntityTypeManager.CurrentInstance.findById(parts[0]), int.Parse(parts[1]));
+                mTypes.Add(new EntityTypeRef<EntityType>(parts[0]));
+                mAmounts.Add(int.Parse(parts[1]));
             }
         }
     }

@@ -132,6 +132,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOfferSavedWhileTheTraderWaitsLoadsTradesAndSavesAgain()
+        {
+            using (var game = new GameRunner())
+            {
+                Action<string> saveAndLoad = name =>
+                {
+                    game.run(2, "0 key F9");
+                    game.runUntil(() => GameRunner.shows("Game saved: " + name));
+                    game.run(2, "0 key Escape");
+                    game.toTitle();
+                    game.loadFromTitle(name);
+                };
+                game.clickOn(arrive(game));
+                string offer = saved(traders().Single(t => t.getParentTrader() == null).getTradeProducts());
+                saveAndLoad("quick1");
+                Trader main = traders().Single(t => t.getParentTrader() == null);
+                game.clickOn(main);
+                Assert.True(GameRunner.shows("Commission"));
+                Assert.Equal(offer, saved(main.getTradeProducts()));
+                game.click("Trade");
+                Assert.True(main.isDone());
+                saveAndLoad("quick2");
+                Assert.False(ErrorManager.hasErrorOcurred());
+            }
+        }
+
+        [Fact]
         public void AnIdleTraderGivesUpAfter240Seconds()
         {
             using (var game = new GameRunner())
