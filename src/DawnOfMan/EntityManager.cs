@@ -157,6 +157,11 @@ namespace DawnOfMan
             {
                 parent.getSlotStorage().removeItem(entity);
             }
+            entity.setManuallyActive(false);
+            if (Selection.CurrentInstance.getSelected() == entity)
+            {
+                Selection.CurrentInstance.clear(false);
+            }
             mMessageLog.clearTarget(entity);
             foreach (Entity other in mEntities)
             {

@@ -109,6 +109,11 @@ namespace DawnOfMan
             }
             mToggleRequest = null;
 
+            if (mTradePanel != null && mTradePanel.isTraderGone())
+            {
+                mTradePanel.destroy();
+            }
+
             if (Input.GetKeyDown(QuickSaveKey))
             {
                 Singleton<SavegameManager>.Instance.requestQuickSave();

@@ -115,6 +115,14 @@ namespace DawnOfMan
             destroy();
         }
 
+        /// <summary>
+        /// Done (it traded or gave up) or removed: the panel is closed then.
+        /// </summary>
+        public bool isTraderGone()
+        {
+            return mTrader.isDone() || mTrader.isDestroyed();
+        }
+
         public void setVisible(bool visible)
         {
             mPanel.setVisible(visible);

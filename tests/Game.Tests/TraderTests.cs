@@ -159,6 +159,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePanelClosesWhenItsTraderGivesUpAndTheStockStays()
+        {
+            using (var game = new GameRunner())
+            {
+                Trader main = arrive(game);
+                game.clickOn(main);
+                int goods = playerGoods();
+                game.runUntil(() => !GameRunner.shows("Commission"), 3000);
+                Assert.True(main.isDone());
+                Assert.Equal(goods, playerGoods());
+                game.runUntil(() => main.isDestroyed(), 5000);
+                Assert.Null(Selection.CurrentInstance.getSelected());
+            }
+        }
+
+        [Fact]
         public void AnIdleTraderGivesUpAfter240Seconds()
         {
             using (var game = new GameRunner())
