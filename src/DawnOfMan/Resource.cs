@@ -17,6 +17,20 @@ namespace DawnOfMan
             mPhysicalEntitySaveState.DerivedState = mResourceSaveState;
         }
 
+        /// <summary>
+        /// A resource on the ground is about half a unit across, so it does not hide a being
+        /// behind it from a click.
+        /// </summary>
+        public override float getHeight()
+        {
+            return 0.5f;
+        }
+
+        public override float getMaxHalfSize()
+        {
+            return 0.25f;
+        }
+
         public ResourceType getResourceType()
         {
             return (ResourceType)getEntityType();

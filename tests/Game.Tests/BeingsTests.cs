@@ -249,7 +249,7 @@ namespace Game.Tests
             {
                 game.newGame();
                 Resident resident = all<Resident>()[0];
-                // Away from the goods piled at the start, which would be in front of it.
+                // Away from the others at the start, who could stand in front of it.
                 resident.setPosition(GameUtil.floorPosition(resident.getPosition() + new Vector3(15f, 0f, 0f)));
                 game.clickOn(resident);
                 Assert.Same(resident, Selection.CurrentInstance.getSelected());

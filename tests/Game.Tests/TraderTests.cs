@@ -175,6 +175,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ATraderStandingAmongGoodsCanBeClicked()
+        {
+            using (var game = new GameRunner())
+            {
+                Trader main = arrive(game);
+                Vector3 towardsCamera = (GameCamera.CurrentInstance.getPosition() - main.getPosition()).normalized;
+                for (int i = 1; i <= 3; i++)
+                {
+                    EntityManager.CurrentInstance.spawn(type<ResourceType>("stone"), new EntityParameters(GameUtil.floorPosition(main.getPosition() + towardsCamera * i * 0.5f)));
+                }
+                game.clickOn(main);
+                Assert.True(GameRunner.shows("Commission"));
+            }
+        }
+
+        [Fact]
         public void AnIdleTraderGivesUpAfter240Seconds()
         {
             using (var game = new GameRunner())
