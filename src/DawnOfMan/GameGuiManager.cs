@@ -22,6 +22,11 @@ namespace DawnOfMan
         public const KeyCode QuickSaveKey = KeyCode.F9;
 
         private const int MessageCount = 5;
+        /// <summary>
+        /// How far back a clicked message's position puts the interactive camera: from its default
+        /// height, looking down 25 degrees, the position is then in the middle of the screen.
+        /// </summary>
+        private const float MessageFocusDistance = 40f;
 
         private State mState = new State();
 
@@ -32,6 +37,8 @@ namespace DawnOfMan
         private GuiTradePanel mTradePanel;
         private GuiPanel mTopBar;
         private GuiPanel mMessagePanel;
+        private List<GuiLabel> mMessageLabels = new List<GuiLabel>();
+        private List<Message> mShownMessages = new List<Message>();
         private Message mLastMessage;
         private int mLastMessageCount;
 
@@ -124,6 +131,34 @@ namespace DawnOfMan
             {
                 requestQuitGame();
             }
+
+            if (Input.GetMouseButtonDown(0) && cameraMode.isInteractive())
+            {
+                Vector2 mousePosition = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+                for (int i = 0; i < mMessageLabels.Count; i++)
+                {
+                    if (mMessageLabels[i].contains(mousePosition))
+                    {
+                        focus(mShownMessages[i]);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The camera follows the message's target, else goes to its position.
+        /// </summary>
+        private void focus(Message message)
+        {
+            GameCamera camera = GameCamera.CurrentInstance;
+            if (message.Target != null)
+            {
+                camera.setMode(new CameraModeFocusEntity(camera, message.Target));
+            }
+            else if (message.Position != null)
+            {
+                camera.focus(message.Position.Value, MessageFocusDistance, camera.getRotation().eulerAngles.y);
+            }
         }
 
         public void fixedUpdate(float timeStep)
@@ -147,12 +182,16 @@ namespace DawnOfMan
             mLastMessageCount = lastMessageCount;
 
             GuiGridLayout layout = new GuiGridLayout(1);
+            mMessageLabels.Clear();
+            mShownMessages.Clear();
             for (int i = Mathf.Max(messages.Count - MessageCount, 0); i < messages.Count; i++)
             {
                 Message message = messages[i];
                 GuiLabel label = new GuiLabel(message.Icon, message.Count > 1 ? (message.Log ?? message.Text) + " (" + message.Count + ")" : message.Text, GuiElementSize.Small);
                 label.setTextColor(GuiSettings.Instance.TextColor);
                 layout.add(label);
+                mMessageLabels.Add(label);
+                mShownMessages.Add(message);
             }
             removePanel(mMessagePanel);
             mMessagePanel = GuiManager.Instance.createPanel(layout, AlignmentFlags.Bottom | AlignmentFlags.Left, GuiPanelFlags.SmallTexture);

@@ -191,6 +191,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheArrivalMessageFocusesTheCameraOnTheTraderUntilItHasLeft()
+        {
+            using (var game = new GameRunner())
+            {
+                Trader main = arrive(game);
+                Func<string> clickMessage = () =>
+                {
+                    GUI.DrawRecord label = GUI.Drawn.First(r => r.Text == "A trader has arrived");
+                    return "0 click " + (label.Rect.x + 10) + " " + (label.Rect.y + 10);
+                };
+                game.run(2, clickMessage());
+                Assert.IsType<CameraModeFocusEntity>(GameCamera.CurrentInstance.getMode());
+                Assert.InRange(Vector3.Distance(GameCamera.CurrentInstance.getPosition(), main.getPosition()), 5f, 10f);
+
+                main.tick(241f);
+                game.runUntil(() => main.isDestroyed() && GameRunner.shows("A trader has arrived"), 5000);
+                Assert.True(GameCamera.CurrentInstance.getMode().isInteractive());
+                Vector3 camera = GameCamera.CurrentInstance.getPosition();
+                game.run(2, clickMessage());
+                Assert.True(GameCamera.CurrentInstance.getMode().isInteractive());
+                Assert.Equal(camera, GameCamera.CurrentInstance.getPosition());
+            }
+        }
+
+        [Fact]
         public void AnIdleTraderGivesUpAfter240Seconds()
         {
             using (var game = new GameRunner())
