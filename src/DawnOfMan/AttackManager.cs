@@ -112,7 +112,7 @@ namespace DawnOfMan
 
         /// <summary>
         /// range(min, max) of each type (max included), plus one of the first type per
-        /// ExtraRaiderPerPopulation alive residents; humans come as Raiders.
+        /// ExtraRaiderPerPopulation alive residents; humans come as armed and clothed Raiders.
         /// </summary>
         private void spawnRaid(RaidParameters raid)
         {
@@ -132,7 +132,14 @@ namespace DawnOfMan
                     EntityParameters parameters = new EntityParameters(GameUtil.floorPosition(edge + random.rangeFlatVector(GroupSpread)), Team.Hostile);
                     if (entityType is HumanType)
                     {
-                        entityManager.spawn<Raider>(entityType, parameters);
+                        Raider raider = entityManager.spawn<Raider>(entityType, parameters);
+                        // A spear and the outfit a trader wears in the cold: wool in the metal age,
+                        // skins before.
+                        string[] items = { "spear", KnowledgeManager.CurrentInstance.getSuperEra() == SuperEra.MetalAge ? "wool_outfit" : "skins_outfit" };
+                        for (int n = 0; n < items.Length; n++)
+                        {
+                            raider.getSlotStorage().addItem(entityManager.spawn(EntityTypeManager.CurrentInstance.findById(items[n]), parameters));
+                        }
                     }
                     else
                     {

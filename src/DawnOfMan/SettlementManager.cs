@@ -11,6 +11,12 @@ namespace DawnOfMan
     public class SettlementManager : TransientSingleton<SettlementManager>, SelfSerializable
     {
         private const float StartSpread = 6f;
+        /// <summary>
+        /// The starting walls and gates stand evenly on a ring of this radius around the start
+        /// location: residents go out to raiders within GameplayConstants.HumanCombatDistance and
+        /// meet them some 25 to 30 units out, so raiders coming from the edge pass the ring first.
+        /// </summary>
+        private const float WallRingRadius = 35f;
         private const float GroupSpread = 3f;
         private const float EdgeMargin = 8f;
         /// <summary>
@@ -50,13 +56,15 @@ namespace DawnOfMan
         private State mState = new State();
 
         /// <summary>
-        /// New game: the starting entities stand around the start location, buildables built.
+        /// New game: the starting entities stand around the start location, buildables built, walls
+        /// and gates on a ring.
         /// </summary>
         public void initState(string settlementName)
         {
             StartingConditions startingConditions = Scenario.CurrentInstance.getStartingConditions();
             mState.SettlementName = settlementName;
             mState.StartLocation = GameUtil.floorPosition(new Vector3(startingConditions.StartPosition.x, 0f, startingConditions.StartPosition.y));
+            List<PhysicalEntity> ring = new List<PhysicalEntity>();
             for (int i = 0; i < startingConditions.EntityTypes.Length; i++)
             {
                 for (int j = 0; j < startingConditions.EntityCounts[i]; j++)
@@ -66,7 +74,16 @@ namespace DawnOfMan
                     {
                         ((Buildable)entity).setBuilt();
                     }
+                    if (entity.hasAnyFlag(EntityFlags.Wall | EntityFlags.Gate))
+                    {
+                        ring.Add(entity);
+                    }
                 }
+            }
+            for (int i = 0; i < ring.Count; i++)
+            {
+                float angle = i * 2f * Mathf.PI / ring.Count;
+                ring[i].setPosition(GameUtil.floorPosition(mState.StartLocation + new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * WallRingRadius));
             }
         }
 

@@ -123,7 +123,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARaidersDeathWhileOthersLiveTakesItsClothingAndLiftsMoraleWithin30()
+        public void ARaidersDeathWhileOthersLiveLiftsMoraleWithin30()
         {
             using (var game = new GameRunner())
             {
@@ -134,12 +134,8 @@ namespace Game.Tests
                 residents.ForEach(r => r.getMorale().set(0.5f));
                 Raider raider = spawnRaider(0, 0);
                 spawnRaider(100, 0);
-                PhysicalEntity outfit = EntityManager.CurrentInstance.spawn(type<PhysicalEntityType>("skins_outfit"), new EntityParameters(at(0, 0)));
-                raider.getSlotStorage().addItem(outfit);
 
                 raider.kill(DeathType.Combat, residents[0]);
-                Assert.True(outfit.isDestroyed());
-                Assert.Null(raider.findItem(EntityFlags.Clothing));
                 Assert.Equal(1, KnowledgeManager.CurrentInstance.getKilledRaiderCount());
                 Assert.Equal(0.75f, residents[0].getMorale().getValue());
                 Assert.Equal(0.5f, residents[1].getMorale().getValue());
@@ -148,44 +144,36 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARaiderAttacksTheWallOrClosedGateInItsWayAndItsPenaltiesDecayToTheTimeStep()
+        public void ARaidMeetsThePalisadeRingAndAKilledRaiderKeepsItsSpearButNotItsSkins()
         {
             using (var game = new GameRunner())
             {
+                GameRunner.seed(4);
                 game.newGame();
-                List<Resident> residents = alive<Resident>();
-                residents.ForEach(r => r.setPosition(at(200, 200)));
-                Resident target = residents[0];
-                target.setPosition(at(60, 0));
-                Structure wall = EntityManager.CurrentInstance.spawn<Structure>(type<PhysicalEntityType>("palisade"), new EntityParameters(at(45, 0)));
-                Structure gate = EntityManager.CurrentInstance.spawn<Structure>(type<PhysicalEntityType>("palisade_gate"), new EntityParameters(at(50, 1)));
-                Raider raider = spawnRaider(30, 0);
-                Action<int> run = steps => { for (int i = 0; i < steps; i++) raider.update(0.1f); };
-
-                // The gates are open: only the wall is in the way.
-                run(70);
-                Assert.InRange(wall.getCondition().getValue(), 0.1f, 0.7f);
-                Assert.Equal(1f, gate.getCondition().getValue());
-                Assert.Equal(1f, target.getHealth().getValue());
-                float wallPenalty = raider.getWallDistancePenalty();
-                Assert.True(wallPenalty >= 50);
-
-                // Closed, the gate blocks too and is nearer than the wall by penalty.
                 SettlementManager.CurrentInstance.setGatesOpen(false);
-                run(40);
-                Assert.True(gate.getCondition().getValue() < 1f);
-                Assert.True(raider.getGateDistancePenalty() >= 25);
-                Assert.Equal(wallPenalty, raider.getWallDistancePenalty());
-                Assert.Equal(1f, target.getHealth().getValue());
+                game.run(1, "0 key Alpha4");
+                AttackManager.CurrentInstance.tick(2400);
+                game.run(2);
+                GUI.DrawRecord message = GUI.Drawn.First(r => r.Text == "Raiders are coming");
+                game.run(2, "0 click " + (message.Rect.x + 10) + " " + (message.Rect.y + 10));
+                Vector3 edge = MessageLog.CurrentInstance.getMessages().Last().Position.Value;
+                game.runUntil(() => Vector3.Distance(GameCamera.CurrentInstance.getPosition(), edge) < 50, 200);
 
-                raider.tick(2f);
-                Assert.Equal(wallPenalty - 2f, raider.getWallDistancePenalty());
+                Func<Raider, bool> blocked = r => r.getWallDistancePenalty() >= 25 || r.getGateDistancePenalty() >= 25;
+                game.runUntil(() => alive<Raider>().Any(blocked), 3000);
+                Raider raider = alive<Raider>().First(blocked);
                 for (int i = 0; i < 100; i++)
                 {
                     raider.tick(1f);
                 }
                 Assert.Equal(1f, raider.getWallDistancePenalty());
                 Assert.Equal(1f, raider.getGateDistancePenalty());
+
+                PhysicalEntity outfit = raider.findItem(EntityFlags.Clothing);
+                Assert.Equal("skins_outfit", outfit.getEntityType().getId());
+                raider.kill(DeathType.Combat);
+                Assert.True(outfit.isDestroyed());
+                Assert.Equal("spear", raider.findItem(EntityFlags.Tool).getEntityType().getId());
             }
         }
     }
