@@ -7,6 +7,11 @@ namespace DawnOfMan
     /// </summary>
     public class Stat
     {
+        /// <summary>
+        /// A value this near 0 or 1 counts as reaching it: five offsets of 0.2 from 1 leave 3e-08.
+        /// </summary>
+        private const float Tolerance = 1e-5f;
+
         public float Value = 1f;
 
         public float getValue()
@@ -26,12 +31,12 @@ namespace DawnOfMan
 
         public bool isMin()
         {
-            return Value <= 0f;
+            return Value <= Tolerance;
         }
 
         public bool isMax()
         {
-            return Value >= 1f;
+            return Value >= 1f - Tolerance;
         }
 
         /// <summary>

@@ -144,6 +144,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FiveUnarmedHitsEmptyAFullStat()
+        {
+            Stat health = new Stat();
+            for (int i = 0; i < 5; i++)
+            {
+                health.offset(-GameplayConstants.AttackDamages[0] / 100f);
+            }
+            Assert.True(health.isMin());
+        }
+
+        [Fact]
         public void ARaidMeetsThePalisadeRingAndAKilledRaiderKeepsItsSpearButNotItsSkins()
         {
             using (var game = new GameRunner())
