@@ -159,10 +159,14 @@ namespace Game.Tests
         {
             using (var game = new GameRunner())
             {
-                GameRunner.seed(4);
                 game.newGame();
+                Vector3 start = SettlementManager.CurrentInstance.getStartLocation();
+                Func<PhysicalEntity, float> distance = e => Vector2.Distance(new Vector2(e.getPosition().x, e.getPosition().z), new Vector2(start.x, start.z));
+                List<Structure> ring = all<Structure>().FindAll(s => s.hasAnyFlag(EntityFlags.Wall | EntityFlags.Gate));
+                Assert.InRange(ring.Max(distance) - ring.Min(distance), 0f, 0.01f);
+                Assert.All(alive<Resident>(), r => Assert.True(distance(r) < ring.Min(distance)));
+
                 SettlementManager.CurrentInstance.setGatesOpen(false);
-                game.run(1, "0 key Alpha4");
                 AttackManager.CurrentInstance.tick(2400);
                 game.run(2);
                 GUI.DrawRecord message = GUI.Drawn.First(r => r.Text == "Raiders are coming");
@@ -170,9 +174,12 @@ namespace Game.Tests
                 Vector3 edge = MessageLog.CurrentInstance.getMessages().Last().Position.Value;
                 game.runUntil(() => Vector3.Distance(GameCamera.CurrentInstance.getPosition(), edge) < 50, 200);
 
-                Func<Raider, bool> blocked = r => r.getWallDistancePenalty() >= 25 || r.getGateDistancePenalty() >= 25;
-                game.runUntil(() => alive<Raider>().Any(blocked), 3000);
-                Raider raider = alive<Raider>().First(blocked);
+                // The raiders have come up to the gate from outside.
+                Vector3 gate = ring.Single(s => s.hasAnyFlag(EntityFlags.Gate)).getPosition();
+                alive<Raider>().ForEach(r => r.setPosition(GameUtil.floorPosition(gate + (gate - start).normalized * 10f)));
+                game.run(1, "0 key Alpha4");
+                game.runUntil(() => alive<Raider>().Any(r => r.getGateDistancePenalty() >= 25), 400);
+                Raider raider = alive<Raider>().First(r => r.getGateDistancePenalty() >= 25);
                 for (int i = 0; i < 100; i++)
                 {
                     raider.tick(1f);
