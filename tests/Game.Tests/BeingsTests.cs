@@ -246,7 +246,7 @@ namespace Game.Tests
             {
                 game.newGame();
                 Resident resident = all<Resident>()[0];
-                // Away from the goods piled at the start, which would be in front of it.
+                // Away from the others at the start, who could stand in front of it.
                 resident.setPosition(GameUtil.floorPosition(resident.getPosition() + new Vector3(15f, 0f, 0f)));
                 // Standing still, its rules paused, so the orbit keeps its distance.
                 resident.setIdle(AnimationType.Count, 60f);

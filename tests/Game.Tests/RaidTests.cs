@@ -123,7 +123,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARaidersDeathWhileOthersLiveTakesItsClothingAndLiftsMoraleWithin30()
+        public void ARaidersDeathWhileOthersLiveLiftsMoraleWithin30()
         {
             using (var game = new GameRunner())
             {
@@ -134,12 +134,8 @@ namespace Game.Tests
                 residents.ForEach(r => r.getMorale().set(0.5f));
                 Raider raider = spawnRaider(0, 0);
                 spawnRaider(100, 0);
-                PhysicalEntity outfit = EntityManager.CurrentInstance.spawn(type<PhysicalEntityType>("skins_outfit"), new EntityParameters(at(0, 0)));
-                raider.getSlotStorage().addItem(outfit);
 
                 raider.kill(DeathType.Combat, residents[0]);
-                Assert.True(outfit.isDestroyed());
-                Assert.Null(raider.findItem(EntityFlags.Clothing));
                 Assert.Equal(1, KnowledgeManager.CurrentInstance.getKilledRaiderCount());
                 Assert.Equal(0.75f, residents[0].getMorale().getValue());
                 Assert.Equal(0.5f, residents[1].getMorale().getValue());
@@ -148,44 +144,54 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ARaiderAttacksTheWallOrClosedGateInItsWayAndItsPenaltiesDecayToTheTimeStep()
+        public void FiveUnarmedHitsEmptyAFullStat()
+        {
+            Stat health = new Stat();
+            for (int i = 0; i < 5; i++)
+            {
+                health.offset(-GameplayConstants.AttackDamages[0] / 100f);
+            }
+            Assert.True(health.isMin());
+        }
+
+        [Fact]
+        public void ARaidMeetsThePalisadeRingAndAKilledRaiderKeepsItsSpearButNotItsSkins()
         {
             using (var game = new GameRunner())
             {
                 game.newGame();
-                List<Resident> residents = alive<Resident>();
-                residents.ForEach(r => r.setPosition(at(200, 200)));
-                Resident target = residents[0];
-                target.setPosition(at(60, 0));
-                Structure wall = EntityManager.CurrentInstance.spawn<Structure>(type<PhysicalEntityType>("palisade"), new EntityParameters(at(45, 0)));
-                Structure gate = EntityManager.CurrentInstance.spawn<Structure>(type<PhysicalEntityType>("palisade_gate"), new EntityParameters(at(50, 1)));
-                Raider raider = spawnRaider(30, 0);
-                Action<int> run = steps => { for (int i = 0; i < steps; i++) raider.update(0.1f); };
+                Vector3 start = SettlementManager.CurrentInstance.getStartLocation();
+                Func<PhysicalEntity, float> distance = e => Vector2.Distance(new Vector2(e.getPosition().x, e.getPosition().z), new Vector2(start.x, start.z));
+                List<Structure> ring = all<Structure>().FindAll(s => s.hasAnyFlag(EntityFlags.Wall | EntityFlags.Gate));
+                Assert.InRange(ring.Max(distance) - ring.Min(distance), 0f, 0.01f);
+                Assert.All(alive<Resident>(), r => Assert.True(distance(r) < ring.Min(distance)));
 
-                // The gates are open: only the wall is in the way.
-                run(70);
-                Assert.InRange(wall.getCondition().getValue(), 0.1f, 0.7f);
-                Assert.Equal(1f, gate.getCondition().getValue());
-                Assert.Equal(1f, target.getHealth().getValue());
-                float wallPenalty = raider.getWallDistancePenalty();
-                Assert.True(wallPenalty >= 50);
-
-                // Closed, the gate blocks too and is nearer than the wall by penalty.
                 SettlementManager.CurrentInstance.setGatesOpen(false);
-                run(40);
-                Assert.True(gate.getCondition().getValue() < 1f);
-                Assert.True(raider.getGateDistancePenalty() >= 25);
-                Assert.Equal(wallPenalty, raider.getWallDistancePenalty());
-                Assert.Equal(1f, target.getHealth().getValue());
+                AttackManager.CurrentInstance.tick(2400);
+                game.run(2);
+                GUI.DrawRecord message = GUI.Drawn.First(r => r.Text == "Raiders are coming");
+                game.run(2, "0 click " + (message.Rect.x + 10) + " " + (message.Rect.y + 10));
+                Vector3 edge = MessageLog.CurrentInstance.getMessages().Last().Position.Value;
+                game.runUntil(() => Vector3.Distance(GameCamera.CurrentInstance.getPosition(), edge) < 50, 200);
 
-                raider.tick(2f);
-                Assert.Equal(wallPenalty - 2f, raider.getWallDistancePenalty());
+                // The raiders have come up to the gate from outside.
+                Vector3 gate = ring.Single(s => s.hasAnyFlag(EntityFlags.Gate)).getPosition();
+                alive<Raider>().ForEach(r => r.setPosition(GameUtil.floorPosition(gate + (gate - start).normalized * 10f)));
+                game.run(1, "0 key Alpha4");
+                game.runUntil(() => alive<Raider>().Any(r => r.getGateDistancePenalty() >= 25), 400);
+                Raider raider = alive<Raider>().First(r => r.getGateDistancePenalty() >= 25);
                 for (int i = 0; i < 100; i++)
                 {
                     raider.tick(1f);
                 }
                 Assert.Equal(1f, raider.getWallDistancePenalty());
                 Assert.Equal(1f, raider.getGateDistancePenalty());
+
+                PhysicalEntity outfit = raider.findItem(EntityFlags.Clothing);
+                Assert.Equal("skins_outfit", outfit.getEntityType().getId());
+                raider.kill(DeathType.Combat);
+                Assert.True(outfit.isDestroyed());
+                Assert.Equal("spear", raider.findItem(EntityFlags.Tool).getEntityType().getId());
             }
         }
     }

@@ -132,6 +132,90 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnOfferSavedWhileTheTraderWaitsLoadsTradesAndSavesAgain()
+        {
+            using (var game = new GameRunner())
+            {
+                Action<string> saveAndLoad = name =>
+                {
+                    game.run(2, "0 key F9");
+                    game.runUntil(() => GameRunner.shows("Game saved: " + name));
+                    game.run(2, "0 key Escape");
+                    game.toTitle();
+                    game.loadFromTitle(name);
+                };
+                game.clickOn(arrive(game));
+                string offer = saved(traders().Single(t => t.getParentTrader() == null).getTradeProducts());
+                saveAndLoad("quick1");
+                Trader main = traders().Single(t => t.getParentTrader() == null);
+                game.clickOn(main);
+                Assert.True(GameRunner.shows("Commission"));
+                Assert.Equal(offer, saved(main.getTradeProducts()));
+                game.click("Trade");
+                Assert.True(main.isDone());
+                saveAndLoad("quick2");
+                Assert.False(ErrorManager.hasErrorOcurred());
+            }
+        }
+
+        [Fact]
+        public void ThePanelClosesWhenItsTraderGivesUpAndTheStockStays()
+        {
+            using (var game = new GameRunner())
+            {
+                Trader main = arrive(game);
+                game.clickOn(main);
+                int goods = playerGoods();
+                game.runUntil(() => !GameRunner.shows("Commission"), 3000);
+                Assert.True(main.isDone());
+                Assert.Equal(goods, playerGoods());
+                game.runUntil(() => main.isDestroyed(), 5000);
+                Assert.Null(Selection.CurrentInstance.getSelected());
+            }
+        }
+
+        [Fact]
+        public void ATraderStandingAmongGoodsCanBeClicked()
+        {
+            using (var game = new GameRunner())
+            {
+                Trader main = arrive(game);
+                Vector3 towardsCamera = (GameCamera.CurrentInstance.getPosition() - main.getPosition()).normalized;
+                for (int i = 1; i <= 3; i++)
+                {
+                    EntityManager.CurrentInstance.spawn(type<ResourceType>("stone"), new EntityParameters(GameUtil.floorPosition(main.getPosition() + towardsCamera * i * 0.5f)));
+                }
+                game.clickOn(main);
+                Assert.True(GameRunner.shows("Commission"));
+            }
+        }
+
+        [Fact]
+        public void TheArrivalMessageFocusesTheCameraOnTheTraderUntilItHasLeft()
+        {
+            using (var game = new GameRunner())
+            {
+                Trader main = arrive(game);
+                Func<string> clickMessage = () =>
+                {
+                    GUI.DrawRecord label = GUI.Drawn.First(r => r.Text == "A trader has arrived");
+                    return "0 click " + (label.Rect.x + 10) + " " + (label.Rect.y + 10);
+                };
+                game.run(2, clickMessage());
+                Assert.IsType<CameraModeFocusEntity>(GameCamera.CurrentInstance.getMode());
+                Assert.InRange(Vector3.Distance(GameCamera.CurrentInstance.getPosition(), main.getPosition()), 5f, 10f);
+
+                main.tick(241f);
+                game.runUntil(() => main.isDestroyed() && GameRunner.shows("A trader has arrived"), 5000);
+                Assert.True(GameCamera.CurrentInstance.getMode().isInteractive());
+                Vector3 camera = GameCamera.CurrentInstance.getPosition();
+                game.run(2, clickMessage());
+                Assert.True(GameCamera.CurrentInstance.getMode().isInteractive());
+                Assert.Equal(camera, GameCamera.CurrentInstance.getPosition());
+            }
+        }
+
+        [Fact]
         public void AnIdleTraderGivesUpAfter240Seconds()
         {
             using (var game = new GameRunner())
