@@ -131,7 +131,7 @@ namespace Game.Tests
 
                 game.click(">");
                 Assert.Equal("25", labelOf("Meat limit: 25"));
-                TaskManager.CurrentInstance.tick(1f);
+                game.runUntil(() => task.getPerformers().Count > 0, 2000);
                 Assert.True(task.getPerformers()[0].hasTool(ResourceAttribute.Butchering, false));
             }
         }

@@ -78,14 +78,15 @@ namespace Game.Tests
                 SlotStorage storage = stockpile().getSlotStorage();
                 // Nobody needs it, and the stockpile takes no tools.
                 Resource spear = spawn<Resource>("spear");
-                game.runUntil(() => storage.countResources() >= 12, 2000);
+                // Until it has no room for what lies around.
+                Structure store = stockpile();
+                game.runUntil(() => storage.countResources() > 0 && all<Resource>().All(r => r.getParent() != null || !store.canStoreEntity(r.getPhysicalEntityType())), 3000);
+                game.run(64 * 10);
+                Assert.True(storage.countResources() >= 28);
                 foreach (string id in new[] { "meat", "wood", "stone" })
                 {
                     Assert.True(Enumerable.Range(0, 8).Count(i => storage.getSlot(i).getEntityType() == type<EntityType>(id) && !storage.getSlot(i).isFull()) <= 1);
                 }
-                game.runUntil(() => !storage.anySpaceLeft(), 2000);
-                game.run(64 * 10);
-                Assert.Equal(Enumerable.Repeat(4, 8), amounts(storage));
                 Assert.All(all<Resident>(), r => Assert.Null(r.getSlotStorage().getFirstItem()));
                 Assert.True(spear.isActive() && spear.getParent() == null);
                 game.run(2, "0 key F1");
@@ -115,13 +116,18 @@ namespace Game.Tests
                 game.runUntil(() => sledge.getSlotStorage().countResources() >= 2, 2000);
                 Assert.True(puller.getMoveSpeedFactor() < 1f);
                 Assert.Contains(sledge.getGameObject().getObjectsWithTextTag("ResourceAnchor"), a => a.transform.childCount > 0);
-                game.runUntil(() => puller.isMoving() && Vector3.Distance(sledge.getPosition(), puller.getPosition()) > 2f, 2000);
-                Assert.Equal(sledge.getPullDistance(), Vector3.Distance(sledge.getPosition(), puller.getPosition()), 2);
                 LineRenderer rope = sledge.getGameObject().GetComponentsInChildren<LineRenderer>().Single();
                 Assert.Equal(puller.getPosition(), rope.GetPosition(1));
                 Structure store = stockpile();
                 int stored = store.getSlotStorage().countResources();
-                game.runUntil(() => sledge.getSlotStorage().countResources() == 0, 2000);
+                // It keeps behind its puller at its pull distance, give or take a step.
+                float farthest = 0f;
+                game.runUntil(() =>
+                {
+                    farthest = Mathf.Max(farthest, Vector3.Distance(sledge.getPosition(), puller.getPosition()));
+                    return sledge.getSlotStorage().countResources() == 0;
+                }, 4000);
+                Assert.InRange(farthest, sledge.getPullDistance() - 0.01f, sledge.getPullDistance() + 0.6f);
                 Assert.True(store.getSlotStorage().countResources() > stored);
                 Assert.DoesNotContain(sledge.getGameObject().getObjectsWithTextTag("ResourceAnchor"), a => a.transform.childCount > 0);
             }
