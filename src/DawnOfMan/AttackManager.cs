@@ -69,7 +69,13 @@ namespace DawnOfMan
             raid.ExtraRaiderPerPopulation = extraRaiderPerPopulation;
             raid.Period = period.Value;
             raid.Variance = variance.Value;
-            mState.Raids.RemoveAll(r => r.Era == era);
+            for (int i = mState.Raids.Count - 1; i >= 0; i--)
+            {
+                if (mState.Raids[i].Era == era)
+                {
+                    mState.Raids.RemoveAt(i);
+                }
+            }
             mState.Raids.Add(raid);
             if (mState.RaidTime < 0f)
             {

@@ -98,9 +98,6 @@ namespace DawnOfMan
             return entity;
         }
 
-        //---------------------------------------------------------------------------------------
-        // Lifecycle
-
         public T spawn<T>(EntityType entityType, EntityParameters parameters) where T : PhysicalEntity, new()
         {
             T entity = new T();
@@ -275,15 +272,17 @@ namespace DawnOfMan
             }
         }
 
-        //---------------------------------------------------------------------------------------
-        // Counts
-
-        private int count(Predicate<Entity> predicate)
+        /// <summary>
+        /// Counts the entities of class T of the team (Team.Count: any) and type (null: any); alive
+        /// counts only living beings.
+        /// </summary>
+        private int count<T>(Team team, EntityType entityType, bool alive) where T : Entity
         {
             int result = 0;
-            foreach (Entity entity in mEntities)
+            for (int i = 0; i < mEntities.Count; i++)
             {
-                if (predicate(entity))
+                Entity entity = mEntities[i];
+                if (entity is T && (team == Team.Count || entity.getTeam() == team) && (entityType == null || entity.getEntityType() == entityType) && (!alive || ((Being)entity).isAlive()))
                 {
                     result++;
                 }
@@ -293,52 +292,56 @@ namespace DawnOfMan
 
         public int getResidentCount()
         {
-            return count(e => e is Resident);
+            return count<Resident>(Team.Count, null, false);
         }
 
         public int getAliveResidentCount()
         {
-            return count(e => e is Resident && ((Resident)e).isAlive());
+            return count<Resident>(Team.Count, null, true);
         }
 
         public int getAliveHumanCount(Team team)
         {
-            return count(e => e is Human && e.getTeam() == team && ((Human)e).isAlive());
+            return count<Human>(team, null, true);
         }
 
         public int getEntityCount(EntityType entityType)
         {
-            return count(e => e.getEntityType() == entityType);
+            return count<Entity>(Team.Count, entityType, false);
         }
 
         public int getEntityCount(Team team, EntityType entityType)
         {
-            return count(e => e.getEntityType() == entityType && e.getTeam() == team);
+            return count<Entity>(team, entityType, false);
         }
 
         public int getAliveEntityCount(EntityType entityType)
         {
-            return count(e => e.getEntityType() == entityType && e is Being && ((Being)e).isAlive());
+            return count<Being>(Team.Count, entityType, true);
         }
 
         public int getDeadAnimalCount(AnimalType animalType)
         {
-            return count(e => e.getEntityType() == animalType && e is Animal && ((Animal)e).isDead());
+            return count<Animal>(Team.Count, animalType, false) - count<Animal>(Team.Count, animalType, true);
         }
 
         public int getResidentAnimalCount()
         {
-            return count(isResidentAnimal);
+            return count<Animal>(Team.Player, null, true);
         }
 
         public int getShelteringAnimalCount()
         {
-            return count(e => isResidentAnimal(e) && !((Animal)e).isActive());
-        }
-
-        private bool isResidentAnimal(Entity entity)
-        {
-            return entity is Animal && entity.getTeam() == Team.Player && ((Animal)entity).isAlive();
+            int result = 0;
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                Animal animal = mEntities[i] as Animal;
+                if (animal != null && animal.getTeam() == Team.Player && animal.isAlive() && !animal.isActive())
+                {
+                    result++;
+                }
+            }
+            return result;
         }
 
         public int getAnimalCapacity()
@@ -371,7 +374,15 @@ namespace DawnOfMan
 
         public int getBuiltEntityCount(Team team, BuildableType buildableType)
         {
-            return count(e => e.getEntityType() == buildableType && e.getTeam() == team && ((Buildable)e).isBuilt());
+            int result = 0;
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                if (mEntities[i].getEntityType() == buildableType && mEntities[i].getTeam() == team && ((Buildable)mEntities[i]).isBuilt())
+                {
+                    result++;
+                }
+            }
+            return result;
         }
 
         /// <summary>
@@ -392,9 +403,6 @@ namespace DawnOfMan
             return getAliveResidentCount() < getCapacity(SlotType.Human);
         }
 
-        //---------------------------------------------------------------------------------------
-        // Techs
-
         public void unlockTech(TechType techType)
         {
             if (!isTechUnlocked(techType))
@@ -410,7 +418,16 @@ namespace DawnOfMan
 
         public int countLockedTechs()
         {
-            return EntityTypeManager.CurrentInstance.getTypeEntities<TechType>().FindAll(t => !isTechUnlocked((TechType)t)).Count;
+            List<EntityType> techTypes = EntityTypeManager.CurrentInstance.getTypeEntities<TechType>();
+            int locked = 0;
+            for (int i = 0; i < techTypes.Count; i++)
+            {
+                if (!isTechUnlocked((TechType)techTypes[i]))
+                {
+                    locked++;
+                }
+            }
+            return locked;
         }
 
         /// <summary>
@@ -421,40 +438,35 @@ namespace DawnOfMan
             return true;
         }
 
-        //---------------------------------------------------------------------------------------
-        // Finds
-
-        private T findNearest<T>(Vector3 position, float maxDistance, Predicate<T> predicate) where T : class
-        {
-            T nearest = null;
-            float nearestDistance = maxDistance;
-            foreach (Entity entity in mEntities)
-            {
-                T candidate = entity as T;
-                if (candidate != null && predicate(candidate))
-                {
-                    float distance = Vector3.Distance(position, ((PhysicalEntity)entity).getPosition());
-                    if (distance <= nearestDistance)
-                    {
-                        nearest = candidate;
-                        nearestDistance = distance;
-                    }
-                }
-            }
-            return nearest;
-        }
-
         /// <summary>
         /// The nearest entity whose type id or name is the given name.
         /// </summary>
         public PhysicalEntity findNearestNamed(Vector3 position, string name)
         {
-            return findNearest<PhysicalEntity>(position, float.MaxValue, e => e.getEntityType().getId() == name || e.getName() == name);
+            PhysicalEntity nearest = null;
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                PhysicalEntity entity = mEntities[i] as PhysicalEntity;
+                if (entity != null && (entity.getEntityType().getId() == name || entity.getName() == name) && isNearer(position, entity, nearest))
+                {
+                    nearest = entity;
+                }
+            }
+            return nearest;
         }
 
         public T findNearestActive<T>(Vector3 position, PhysicalEntityType entityType = null) where T : PhysicalEntity
         {
-            return findNearest<T>(position, float.MaxValue, e => e.isActive() && (entityType == null || e.getEntityType() == entityType));
+            T nearest = null;
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                T entity = mEntities[i] as T;
+                if (entity != null && entity.isActive() && (entityType == null || entity.getEntityType() == entityType) && isNearer(position, entity, nearest))
+                {
+                    nearest = entity;
+                }
+            }
+            return nearest;
         }
 
         /// <summary>
@@ -462,8 +474,24 @@ namespace DawnOfMan
         /// </summary>
         public T findNearestInActiveHuman<T>(Vector3 position, PhysicalEntityType entityType) where T : PhysicalEntity
         {
-            PhysicalEntity entity = findNearest<PhysicalEntity>(position, float.MaxValue, e => !e.isActive() && e.getEntityType() == entityType && e.getParent() is Human && e.getParent().isActive());
-            return entity != null ? entity.getParent() as T : null;
+            PhysicalEntity nearest = null;
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                PhysicalEntity entity = mEntities[i] as PhysicalEntity;
+                if (entity != null && !entity.isActive() && entity.getEntityType() == entityType && entity.getParent() is Human && entity.getParent().isActive() && isNearer(position, entity, nearest))
+                {
+                    nearest = entity;
+                }
+            }
+            return nearest != null ? nearest.getParent() as T : null;
+        }
+
+        /// <summary>
+        /// Whether entity is nearer to position than nearest (or there is no nearest yet).
+        /// </summary>
+        private static bool isNearer(Vector3 position, PhysicalEntity entity, PhysicalEntity nearest)
+        {
+            return nearest == null || Vector3.Distance(position, entity.getPosition()) < Vector3.Distance(position, nearest.getPosition());
         }
 
         /// <summary>
@@ -518,36 +546,41 @@ namespace DawnOfMan
 
         public Being findThunderTarget(Vector3 position, float radius)
         {
-            return findNearest<Being>(position, radius, b => b.isAlive() && b.isActive());
-        }
-
-        //---------------------------------------------------------------------------------------
-        // Residents
-
-        private void forResidents(Vector3 position, float radius, Action<Resident> action)
-        {
-            foreach (Entity entity in mEntities.ToArray())
+            Being nearest = null;
+            for (int i = 0; i < mEntities.Count; i++)
             {
-                Resident resident = entity as Resident;
-                if (resident != null && resident.isAlive() && Vector3.Distance(position, resident.getPosition()) <= radius)
+                Being being = mEntities[i] as Being;
+                if (being != null && being.isAlive() && being.isActive() && Vector3.Distance(position, being.getPosition()) <= radius && isNearer(position, being, nearest))
                 {
-                    action(resident);
+                    nearest = being;
                 }
             }
+            return nearest;
         }
 
         public void offsetResidentMorale(Vector3 position, float radius, float amount)
         {
-            forResidents(position, radius, r => r.getMorale().offset(amount));
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                Resident resident = mEntities[i] as Resident;
+                if (resident != null && resident.isAlive() && Vector3.Distance(position, resident.getPosition()) <= radius)
+                {
+                    resident.getMorale().offset(amount);
+                }
+            }
         }
 
         public void setResidentVictorious(Vector3 position, float radius)
         {
-            forResidents(position, radius, r => r.setVictorious());
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                Resident resident = mEntities[i] as Resident;
+                if (resident != null && resident.isAlive() && Vector3.Distance(position, resident.getPosition()) <= radius)
+                {
+                    resident.setVictorious();
+                }
+            }
         }
-
-        //---------------------------------------------------------------------------------------
-        // Save
 
         /// <summary>
         /// Writes the class name of each entity, then each entity's own state (id and type id
@@ -555,7 +588,11 @@ namespace DawnOfMan
         /// </summary>
         public void serialize(Serializer serializer, SerializerState serializerState)
         {
-            mState.Classes = mEntities.ConvertAll(e => e.GetType().Name).ToArray();
+            mState.Classes = new string[mEntities.Count];
+            for (int i = 0; i < mEntities.Count; i++)
+            {
+                mState.Classes[i] = mEntities[i].GetType().Name;
+            }
             serializer.serialize(mState, serializerState);
             Body body = new Body();
             body.Entities = mEntities;

@@ -8,6 +8,11 @@ namespace DawnOfMan {
     /// </summary>
     public class GameStateGame : GameState {
         /// <summary>
+        /// The band along each terrain edge that the camera and the arrivals keep out of.
+        /// </summary>
+        public const float TerrainMargin = 256.0f;
+
+        /// <summary>
         /// Strucure holding the game state for serialization (saving and loading).
         /// </summary>
         public class SaveState {
@@ -448,7 +453,7 @@ namespace DawnOfMan {
 
             // Keeps the camera 256 units inside each terrain edge. Example: for a 2048-wide
             // terrain it is clamped to 256..1792 on both x and z.
-            float margin = 256.0f;
+            float margin = TerrainMargin;
             // Only the x size is used for both axes, so the terrain is treated as square.
             float maxPosition = mSaveState.TerrainManager.getTerrainSize().x - margin;
             mSaveState.GameCamera.init(new Vector3(margin, 0.0f, margin), new Vector3(maxPosition, 0.0f, maxPosition));

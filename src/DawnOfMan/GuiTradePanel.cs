@@ -55,43 +55,26 @@ namespace DawnOfMan
 
         private void trade()
         {
-            // The goods: unlocked resources of the player that no being is holding, by type.
+            // The goods: unlocked resources of the player that no being is holding, paid in the
+            // order they are found.
             EntityManager entityManager = EntityManager.CurrentInstance;
-            Dictionary<EntityType, List<Resource>> goods = new Dictionary<EntityType, List<Resource>>();
-            int goodsCount = 0;
+            List<Resource> goods = new List<Resource>();
             foreach (Entity entity in entityManager.getEntities())
             {
                 Resource resource = entity as Resource;
                 if (resource != null && resource.getTeam() == Team.Player && !resource.isLocked() && !(resource.getParent() is Being))
                 {
-                    if (!goods.ContainsKey(resource.getEntityType()))
-                    {
-                        goods[resource.getEntityType()] = new List<Resource>();
-                    }
-                    goods[resource.getEntityType()].Add(resource);
-                    goodsCount++;
+                    goods.Add(resource);
                 }
             }
-            if (goodsCount < mPrice)
+            if (goods.Count < mPrice)
             {
                 GuiManager.Instance.showToast(StringList.get("trade_not_enough_goods"));
                 return;
             }
-
-            // Paid one at a time from the goods the settlement has most of, so no kind runs out
-            // before it must.
             for (int i = 0; i < mPrice; i++)
             {
-                List<Resource> most = null;
-                foreach (List<Resource> resources in goods.Values)
-                {
-                    if (most == null || resources.Count > most.Count)
-                    {
-                        most = resources;
-                    }
-                }
-                entityManager.destroyPhysicalEntity(most[most.Count - 1]);
-                most.RemoveAt(most.Count - 1);
+                entityManager.destroyPhysicalEntity(goods[i]);
             }
 
             EntityAmounts products = mTrader.getTradeProducts();

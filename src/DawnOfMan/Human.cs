@@ -95,16 +95,11 @@ namespace DawnOfMan
         }
 
         /// <summary>
-        /// Marks the human as victorious after the last raider near it died (read by celebration).
+        /// Marks the human as victorious after the last raider near it died; the mark is saved.
         /// </summary>
         public void setVictorious()
         {
             mHumanSaveState.Victorious = true;
-        }
-
-        public bool isVictorious()
-        {
-            return mHumanSaveState.Victorious;
         }
 
         public virtual void onArrivedSettlement()

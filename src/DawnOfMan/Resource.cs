@@ -40,10 +40,5 @@ namespace DawnOfMan
         {
             return mResourceSaveState.Locked;
         }
-
-        public void setLocked(bool locked)
-        {
-            mResourceSaveState.Locked = locked;
-        }
     }
 }

@@ -34,10 +34,6 @@ namespace DawnOfMan
 
         public void clear(bool playSound)
         {
-            if (playSound && mSelected != null)
-            {
-                Singleton<SfxPlayer>.Instance.play2D(AudioList<AudioListGlobal>.Instance.Cancel);
-            }
             mSelected = null;
         }
 

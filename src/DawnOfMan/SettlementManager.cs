@@ -165,16 +165,6 @@ namespace DawnOfMan
             mState.ControllableAnimal.Value = controllableAnimal;
         }
 
-        public GameplayFlags getGameplayFlags()
-        {
-            return mState.GameplayFlags;
-        }
-
-        public AnimalType getControllableAnimal()
-        {
-            return mState.ControllableAnimal.Value;
-        }
-
         public AlertLevel getAlertLevel()
         {
             return mState.AlertLevel;
@@ -261,15 +251,23 @@ namespace DawnOfMan
             {
                 entityManager.spawn<Trader>(getHumanType(), new EntityParameters(spreadPosition(edge, GroupSpread))).setParentTrader(trader);
             }
-            AnimalType animalType = (AnimalType)EntityTypeManager.CurrentInstance.getTypeEntities<AnimalType>().Find(t => t.hasAnyFlag(EntityFlags.Domestic) && ((AnimalType)t).getPullSpeedFactorBonus() > 0f);
+            AnimalType animalType = null;
+            List<EntityType> animalTypes = EntityTypeManager.CurrentInstance.getTypeEntities<AnimalType>();
+            for (int i = 0; i < animalTypes.Count && animalType == null; i++)
+            {
+                if (animalTypes[i].hasAnyFlag(EntityFlags.Domestic) && ((AnimalType)animalTypes[i]).getPullSpeedFactorBonus() > 0f)
+                {
+                    animalType = (AnimalType)animalTypes[i];
+                }
+            }
             if (animalType != null)
             {
                 Animal animal = entityManager.spawn<Animal>(animalType, new EntityParameters(spreadPosition(edge, GroupSpread), Team.Neutral));
-                EntityType transportType = EntityTypeManager.CurrentInstance.getTypeEntities<TransportType>().Find(t => t.hasAnyFlag(EntityFlags.PulledByAnimal));
-                if (transportType != null)
+                List<EntityType> transportTypes = EntityTypeManager.CurrentInstance.getFlaggedEntityTypes(EntityFlags.PulledByAnimal);
+                if (transportTypes.Count > 0)
                 {
                     // The transport follows the animal it holds; the animal holds it for the trader.
-                    Transport transport = entityManager.spawn<Transport>(transportType, new EntityParameters(spreadPosition(edge, GroupSpread), Team.Neutral));
+                    Transport transport = entityManager.spawn<Transport>(transportTypes[0], new EntityParameters(spreadPosition(edge, GroupSpread), Team.Neutral));
                     transport.setBuilt();
                     transport.attach(animal);
                     animal.attach(transport);
@@ -286,7 +284,7 @@ namespace DawnOfMan
             {
                 Resident resident = entity as Resident;
                 if (resident != null && resident.isAlive() && resident.getAge() == Age.Adult && resident.getGender() == Gender.Female &&
-                    mState.Pregnancies.Find(p => p.Mother.Value == resident) == null && resident.canGetPregnant() && RandomGenerator.Instance.randomBool(chance))
+                    findPregnancy(resident) == null && resident.canGetPregnant() && RandomGenerator.Instance.randomBool(chance))
                 {
                     Pregnancy pregnancy = new Pregnancy();
                     pregnancy.Mother.Value = resident;
@@ -324,7 +322,20 @@ namespace DawnOfMan
         /// </summary>
         public bool isDueToGiveBirth(Being being)
         {
-            return mState.Pregnancies.Find(p => p.Mother.Value == being && p.Time <= 0f) != null;
+            Pregnancy pregnancy = findPregnancy(being);
+            return pregnancy != null && pregnancy.Time <= 0f;
+        }
+
+        private Pregnancy findPregnancy(Being mother)
+        {
+            for (int i = 0; i < mState.Pregnancies.Count; i++)
+            {
+                if (mState.Pregnancies[i].Mother.Value == mother)
+                {
+                    return mState.Pregnancies[i];
+                }
+            }
+            return null;
         }
 
         private static HumanType getHumanType()
@@ -344,13 +355,12 @@ namespace DawnOfMan
         {
             RandomGenerator random = RandomGenerator.Instance;
             float size = TerrainManager.CurrentInstance.getTerrainSize().x;
-            float min = 256f + EdgeMargin;
-            float max = size - 256f - EdgeMargin;
+            float min = GameStateGame.TerrainMargin + EdgeMargin;
+            float max = size - GameStateGame.TerrainMargin - EdgeMargin;
             float along = random.range(min, max);
             float across = random.randomBool() ? min : max;
             Vector3 position = random.randomBool() ? new Vector3(along, 0f, across) : new Vector3(across, 0f, along);
-            NavigationNode node = EntityManager.CurrentInstance.getNavigationGraph().findNearestActiveNode(position);
-            return node != null ? node.getPosition() : GameUtil.floorPosition(position);
+            return EntityManager.CurrentInstance.getNavigationGraph().findNearestActiveNode(position).getPosition();
         }
 
         public void serialize(Serializer serializer, SerializerState serializerState)

@@ -105,7 +105,7 @@ namespace Game.Tests
                     DiseaseManager.CurrentInstance, AttackManager.CurrentInstance, HintManager.CurrentInstance, WarningManager.CurrentInstance);
                 foreach (string expected in new[] { "goal = \"grow_settlement\"", "hint_id = \"hint_x\"", "max = 9", "tameable_animal_spawn = false",
                     "birth_decrease_start_population = 71", "period = 73", "migration_min = 74", "migration_period = 76", "trader_period = 77",
-                    "maxes = [\n\t\t\t79", "enabled = false\nenabled = false" })
+                    "maxes = [\n\t\t\t79", "enabled = false\nenabled = false", "gameplay_flags = NoMigration|NoTraders" })
                 {
                     Assert.Contains(expected, state);
                 }
@@ -115,7 +115,6 @@ namespace Game.Tests
                 Assert.Equal(1, markersAt((int)bank.x));
                 Assert.False(KnowledgeManager.CurrentInstance.isKnowledgeEnabled());
                 Assert.Contains("show_tech_confirm_messages = false\ntech_cost_multiplier = 2.5", saved(KnowledgeManager.CurrentInstance));
-                Assert.Equal(GameplayFlags.NoMigration | GameplayFlags.NoTraders, SettlementManager.CurrentInstance.getGameplayFlags());
                 Assert.True(EntityManager.CurrentInstance.getNavigationGraph().findNearestAnyNode(new Vector3(300, 0, 300)).hasAnyFlag(NodeFlags.ShallowWater));
                 Assert.Equal(0.5f, SeasonManager.CurrentInstance.getTimeOfYear());
                 Assert.Equal(4f, TimeManager.CurrentInstance.getTimeScale());

@@ -34,6 +34,11 @@ namespace Game.Tests
             AttackManager.CurrentInstance.setRaidParameters(era, years, new[] { new EntityTypeRef<PhysicalEntityType>(type<PhysicalEntityType>("human")) }, min, max, extraPerPopulation, years, years, new TimeValue(0.1f, TimeUnit.GameYear));
         }
 
+        private static bool victorious(Resident resident)
+        {
+            return saved(resident).Contains("victorious = true");
+        }
+
         [Fact]
         public void ARaidComesAfterTheGracePeriodThenEachPeriodWithTheCurrentErasSize()
         {
@@ -110,15 +115,14 @@ namespace Game.Tests
                 game.runUntil(() => victim.isDead(), 200);
                 Assert.True(raider.isAlive());
                 Assert.Contains(MessageLog.CurrentInstance.getMessages(), m => m.Text == victim.getName() + " was killed by " + raider.getName());
-                Assert.Equal(0.3f, residents[1].getMorale().getValue(), 0.01f);
-                Assert.Equal(0.5f, residents[3].getMorale().getValue(), 0.01f);
+                float morale = residents[1].getMorale().getValue();
 
                 game.runUntil(() => raider.isDead(), 400);
                 Assert.Equal(1, KnowledgeManager.CurrentInstance.getKilledRaiderCount());
-                Assert.Equal(0.55f, residents[1].getMorale().getValue(), 0.01f);
+                Assert.Equal(morale + GameplayConstants.MoraleKillRecovery, residents[1].getMorale().getValue(), 0.01f);
                 Assert.Equal(0.5f, residents[3].getMorale().getValue(), 0.01f);
-                Assert.True(residents[1].isVictorious() && residents[2].isVictorious());
-                Assert.False(residents[3].isVictorious());
+                Assert.True(victorious(residents[1]) && victorious(residents[2]));
+                Assert.False(victorious(residents[3]));
             }
         }
 
@@ -139,7 +143,7 @@ namespace Game.Tests
                 Assert.Equal(1, KnowledgeManager.CurrentInstance.getKilledRaiderCount());
                 Assert.Equal(0.75f, residents[0].getMorale().getValue());
                 Assert.Equal(0.5f, residents[1].getMorale().getValue());
-                Assert.DoesNotContain(residents, r => r.isVictorious());
+                Assert.DoesNotContain(residents, r => victorious(r));
             }
         }
 

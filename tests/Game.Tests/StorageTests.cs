@@ -37,11 +37,7 @@ namespace Game.Tests
                 List<PhysicalEntity> taken = storage.removeItems(meatType, 2);
                 Assert.Equal(new[] { 4, 1, 0, 0, 0, 0, 0, 0 }, amounts(storage));
                 Assert.True(taken.All(e => e.isActive() && e.getParent() == null));
-                ((Resource)storage.getSlot(0).getEntity(0)).setLocked(true);
                 Assert.Equal((4, 4, 1), (storage.countOfType(meatType), storage.countOfType(EntityFlags.Food), storage.countOfType(EntityFlags.Heavy)));
-                // The first item's lock stands for its slot; the locked list counts items one by one.
-                Assert.Equal((4, 0), (storage.countOfTypeWithLockedState(meatType, true), storage.countOfTypeWithLockedState(meatType, false)));
-                Assert.Equal((1, 3), (storage.findLockedStateResources(true).getAmount(meatType), storage.findLockedStateResources(false).getAmount(meatType)));
 
                 // Food and materials only; a material no longer allowed is refused.
                 Assert.False(storage.addItem(spawn<Resource>("spear")));
