@@ -15,11 +15,6 @@ namespace Game.Tests
             return MessageLog.CurrentInstance.getMessages().Where(m => m.Text == text).Sum(m => m.Count);
         }
 
-        private static float flatDistance(Vector3 a, Vector3 b)
-        {
-            return new Vector2(a.x - b.x, a.z - b.z).magnitude;
-        }
-
         /// <summary>
         /// A new game at the highest speed, seeded.
         /// </summary>
@@ -39,7 +34,7 @@ namespace Game.Tests
                 Vector3 start = SettlementManager.CurrentInstance.getStartLocation();
                 List<Resident> residents = all<Resident>();
                 Assert.Equal(5, residents.Count);
-                Assert.All(residents, r => Assert.True(r.isAlive() && r.isActive() && flatDistance(r.getPosition(), start) < 10f && r.getGameObject().transform.position == r.getPosition()));
+                Assert.All(residents, r => Assert.True(r.isAlive() && r.isActive() && MathUtil.flatDistance(r.getPosition(), start) < 10f && r.getGameObject().transform.position == r.getPosition()));
             }
         }
 
@@ -70,13 +65,13 @@ namespace Game.Tests
                 {
                     NavigationPath path = pathOf(residents[i]);
                     List<Vector3> positions = path.getPositions();
-                    float length = flatDistance(residents[i].getPosition(), positions[0]) + flatDistance(positions[positions.Count - 1], targets[i]);
+                    float length = MathUtil.flatDistance(residents[i].getPosition(), positions[0]) + MathUtil.flatDistance(positions[positions.Count - 1], targets[i]);
                     for (int p = 1; p < positions.Count; p++)
                     {
-                        length += flatDistance(positions[p - 1], positions[p]);
+                        length += MathUtil.flatDistance(positions[p - 1], positions[p]);
                     }
                     Assert.Equal(NavigationPath.Status.Full, path.getStatus());
-                    Assert.True(length < flatDistance(residents[i].getPosition(), targets[i]) * 1.2f + 64f);
+                    Assert.True(length < MathUtil.flatDistance(residents[i].getPosition(), targets[i]) * 1.2f + 64f);
                 }
             }
         }
@@ -96,7 +91,7 @@ namespace Game.Tests
                 List<Migrant> migrants = all<Migrant>();
                 Assert.Equal(5, migrants.Count);
                 Migrant migrant = migrants[0];
-                Assert.True(flatDistance(migrant.getPosition(), settlement.getSettlementPositon()) > 100f);
+                Assert.True(MathUtil.flatDistance(migrant.getPosition(), settlement.getSettlementPositon()) > 100f);
                 game.run(2);
                 Assert.True(migrant.isMoving());
 
@@ -106,7 +101,7 @@ namespace Game.Tests
                 Assert.Equal(migrant.getName(), resident.getName());
                 Assert.Equal(Team.Neutral, migrant.getTeam());
                 Assert.Equal(Team.Player, resident.getTeam());
-                Assert.True(flatDistance(resident.getPosition(), settlement.getSettlementPositon()) <= 10f);
+                Assert.True(MathUtil.flatDistance(resident.getPosition(), settlement.getSettlementPositon()) <= 10f);
 
                 game.runUntil(() => all<Migrant>().Count == 0, 3000);
                 Assert.Equal(10, EntityManager.CurrentInstance.getAliveResidentCount());
@@ -293,7 +288,7 @@ namespace Game.Tests
                     return !resident.isMoving();
                 }, 2000);
                 Assert.True(detour >= 48f);
-                Assert.True(flatDistance(resident.getPosition(), target) < 1f);
+                Assert.True(MathUtil.flatDistance(resident.getPosition(), target) < 1f);
             }
         }
     }
