@@ -33,6 +33,11 @@ namespace DawnOfMan
                     item = storage.getFirstItem(SlotType.Resource);
                 }
             }
+            else
+            {
+                // On the way: the cargo is as it was.
+                return true;
+            }
             if (transport != null)
             {
                 transport.updateProps();

@@ -530,15 +530,12 @@ namespace DawnOfMan
         public Structure findNearestStore(Vector3 position, Team team, PhysicalEntityType entityType)
         {
             Structure nearest = null;
-            float nearestDistance = float.MaxValue;
             for (int i = 0; i < mEntities.Count; i++)
             {
                 Structure structure = mEntities[i] as Structure;
-                if (structure != null && structure.isBuilt() && structure.getTeam() == team && structure.canStoreEntity(entityType) &&
-                    Vector3.Distance(position, structure.getPosition()) < nearestDistance)
+                if (structure != null && structure.isBuilt() && structure.getTeam() == team && structure.canStoreEntity(entityType) && isNearer(position, structure, nearest))
                 {
                     nearest = structure;
-                    nearestDistance = Vector3.Distance(position, structure.getPosition());
                 }
             }
             return nearest;
