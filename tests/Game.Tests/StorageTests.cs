@@ -101,6 +101,8 @@ namespace Game.Tests
                 sledge.setPosition(GameUtil.floorPosition(sledge.getPosition() + new Vector3(0f, 0f, -12f)));
                 List<Resident> residents = all<Resident>();
                 Resident puller = residents[0];
+                // The others' rules paused: the puller alone hauls, so the stockpile has room.
+                residents.Skip(1).ToList().ForEach(r => r.setIdle(AnimationType.Count, 1000f));
                 Selection.CurrentInstance.select(puller);
                 game.clickOn(sledge);
                 game.runUntil(() => sledge.getAttachedHuman() == puller, 2000);
