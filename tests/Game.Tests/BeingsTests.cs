@@ -191,9 +191,11 @@ namespace Game.Tests
                 {
                     EntityManager.CurrentInstance.spawn(human, new EntityParameters(far.getPosition()));
                 }
+                // Names repeat, so far may share old's: its death adds nothing.
+                int announced = posted(far.getName() + " died of old age");
                 far.kill(DeathType.OldAge);
                 near.kill(DeathType.Starvation);
-                Assert.Equal(0, posted(far.getName() + " died of old age"));
+                Assert.Equal(announced, posted(far.getName() + " died of old age"));
                 Assert.Equal(1, posted(near.getName() + " starved to death"));
             }
         }
