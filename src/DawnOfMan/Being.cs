@@ -190,7 +190,10 @@ namespace DawnOfMan
             {
                 if ((nutrition && state.Nutrition.getValue() < GameplayConstants.StatLowThreshold) || (hydration && state.Hydration.getValue() < GameplayConstants.StatLowThreshold))
                 {
-                    state.Morale.decay(timeStep, GameplayConstants.MoraleLowStatsDecayTime);
+                    if (canDecayStats())
+                    {
+                        state.Morale.decay(timeStep, GameplayConstants.MoraleLowStatsDecayTime);
+                    }
                 }
                 else
                 {

@@ -103,11 +103,19 @@ namespace DawnOfMan
         }
 
         /// <summary>
-        /// Marks the buildable as taken apart.
+        /// Marks the buildable as taken apart; the goods in its slots are put down where it stands.
         /// </summary>
         public void recycle()
         {
             mBuildableSaveState.RecycleProgress = 1f;
+            SlotStorage storage = getSlotStorage();
+            PhysicalEntity item = storage != null ? storage.getFirstItem() : null;
+            while (item != null)
+            {
+                storage.removeItem(item);
+                item.setPosition(getPosition());
+                item = storage.getFirstItem();
+            }
         }
 
         public virtual void startRecycling()

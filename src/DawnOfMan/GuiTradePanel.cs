@@ -99,11 +99,11 @@ namespace DawnOfMan
         }
 
         /// <summary>
-        /// Done (it traded or gave up) or removed: the panel is closed then.
+        /// Done (it traded or gave up), dead or removed: the panel is closed then.
         /// </summary>
         public bool isTraderGone()
         {
-            return mTrader.isDone() || mTrader.isDestroyed();
+            return mTrader.isDone() || mTrader.isDead() || mTrader.isDestroyed();
         }
 
         public void setVisible(bool visible)

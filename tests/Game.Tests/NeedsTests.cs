@@ -65,6 +65,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AResidentWithANeedUnderHalfLosesNoMoraleWhileItRecoversAtTheTotem()
+        {
+            using (var game = new GameRunner())
+            {
+                Resident resident = start(game)[0];
+                resident.getMorale().set(0.3f);
+                resident.getHydration().set(0.45f);
+                game.runUntil(() => resident.isRecovering(), 2000);
+                game.runUntil(() => !resident.isRecovering(), 64 * 60);
+                Assert.True(resident.getMorale().isMax() && resident.getHydration().getValue() < 0.5f);
+            }
+        }
+
+        [Fact]
         public void AResidentLowInMoraleVisitsTheTotemAndNotAgainUntilItsCooldownHasRunOutEvenAcrossASave()
         {
             using (var game = new GameRunner())

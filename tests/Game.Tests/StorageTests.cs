@@ -162,6 +162,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARecycledLoadedSledgePutsItsGoodsDownWhereItStoodAndResidentsStoreThem()
+        {
+            using (var game = new GameRunner())
+            {
+                start(game);
+                // The starting goods are used up, so the stockpile has room for the cargo.
+                foreach (Resource goods in all<Resource>().Where(r => !r.hasAnyFlag(EntityFlags.Tool)))
+                {
+                    EntityManager.CurrentInstance.destroyPhysicalEntity(goods);
+                }
+                Transport sledge = all<Transport>().Single();
+                List<Resource> cargo = new List<Resource> { spawn<Resource>("wood"), spawn<Resource>("stone") };
+                cargo.ForEach(r => sledge.getSlotStorage().addItem(r));
+                Selection.CurrentInstance.select(sledge);
+                // Paused, so that nobody standing by takes the goods before they are seen.
+                game.run(2, "0 key Space", "1 key Delete");
+                Assert.True(sledge.isDestroyed());
+                Assert.All(cargo, r => Assert.True(r.isActive() && r.getParent() == null && r.getPosition() == sledge.getPosition()));
+                game.run(1, "0 key Alpha4");
+                game.runUntil(() => cargo.All(r => r.getParent() == stockpile()), 3000);
+            }
+        }
+
+        [Fact]
         public void ASaveWhoseSlotCountsChangedReHomesTheItemsAndPutsWhatNoLongerFitsOnTheMap()
         {
             using (var game = new GameRunner())

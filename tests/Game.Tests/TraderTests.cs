@@ -175,6 +175,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThePanelClosesWhenItsTraderIsKilledAndNoTradeIsMade()
+        {
+            using (var game = new GameRunner())
+            {
+                Trader main = arrive(game);
+                game.clickOn(main);
+                GUI.DrawRecord trade = GUI.Drawn.First(r => r.Kind == "button" && r.Tooltip == "Trade");
+                main.thunderKill();
+                game.run(2, "0 click " + (trade.Rect.x + trade.Rect.width / 2) + " " + (trade.Rect.y + trade.Rect.height / 2));
+                Assert.False(GameRunner.shows("Commission"));
+                Assert.False(main.isDone());
+            }
+        }
+
+        [Fact]
         public void ATraderStandingAmongGoodsCanBeClicked()
         {
             using (var game = new GameRunner())
