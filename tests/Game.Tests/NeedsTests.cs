@@ -39,7 +39,8 @@ namespace Game.Tests
                 Assert.False(residents[1].isRecovering());
                 Assert.True(MathUtil.flatDistance(residents[1].getPosition(), SettlementManager.CurrentInstance.getStartLocation()) < 20f);
                 game.runUntil(() => !residents[0].isRecovering(), 1000);
-                Assert.Equal(hydration + GameplayConstants.HydrationRecoveryPerResource, residents[0].getHydration().getValue(), 2);
+                // A sliced tick (eight game seconds here) may decay it in the frame the drink ends.
+                Assert.InRange(residents[0].getHydration().getValue(), hydration + GameplayConstants.HydrationRecoveryPerResource - 0.01f, hydration + GameplayConstants.HydrationRecoveryPerResource + 0.001f);
             }
         }
 
@@ -60,7 +61,7 @@ namespace Game.Tests
                 game.run(1);
                 Assert.Equal("9", GUI.Drawn.Last(r => r.Tooltip == "Meat").Text);
                 game.runUntil(() => !resident.isRecovering(), 1000);
-                Assert.Equal(nutrition + GameplayConstants.NutritionRecoveryPerMeal, resident.getNutrition().getValue(), 2);
+                Assert.InRange(resident.getNutrition().getValue(), nutrition + GameplayConstants.NutritionRecoveryPerMeal - 0.01f, nutrition + GameplayConstants.NutritionRecoveryPerMeal + 0.001f);
             }
         }
 
