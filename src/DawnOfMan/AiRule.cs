@@ -76,6 +76,15 @@ namespace DawnOfMan
         }
 
         /// <summary>
+        /// A need is met by one more portion only while it is under the threshold and the whole
+        /// portion fits under full, so a top-up never turns into recovering on and on.
+        /// </summary>
+        protected static bool needsPortion(float value, float threshold, float portion)
+        {
+            return value < threshold && value + portion <= 1f;
+        }
+
+        /// <summary>
         /// Keeps the entity this rule goes for, marked targeted so that no other being goes for it;
         /// null lets the kept one go.
         /// </summary>

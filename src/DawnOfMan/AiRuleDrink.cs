@@ -3,8 +3,7 @@ namespace DawnOfMan
     /// <summary>
     /// A being whose hydration is under the threshold walks to the nearest bank and drinks:
     /// recovering for HydrationRecoveryTime, its hydration rising by HydrationRecoveryPerResource.
-    /// It drinks only when a whole drink fits under full, so a top-up never turns into drinking on
-    /// and on.
+    /// It drinks only when a whole drink fits under full (AiRule.needsPortion).
     /// </summary>
     public class AiRuleDrink : AiRule
     {
@@ -24,7 +23,7 @@ namespace DawnOfMan
             {
                 return true;
             }
-            if (hydration.getValue() >= mThreshold || hydration.getValue() + GameplayConstants.HydrationRecoveryPerResource > 1f)
+            if (!needsPortion(hydration.getValue(), mThreshold, GameplayConstants.HydrationRecoveryPerResource))
             {
                 return false;
             }

@@ -21,7 +21,7 @@ namespace DawnOfMan
             {
                 return true;
             }
-            if (nutrition.getValue() >= mThreshold || nutrition.getValue() + GameplayConstants.NutritionRecoveryPerMeal > 1f)
+            if (!needsPortion(nutrition.getValue(), mThreshold, GameplayConstants.NutritionRecoveryPerMeal))
             {
                 return false;
             }

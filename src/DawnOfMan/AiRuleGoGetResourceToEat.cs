@@ -16,9 +16,8 @@ namespace DawnOfMan
 
         public override bool update(Being being, float timeStep)
         {
-            float nutrition = being.getNutrition().getValue();
             SlotStorage storage = being.getSlotStorage();
-            if (nutrition >= mThreshold || nutrition + GameplayConstants.NutritionRecoveryPerMeal > 1f || storage.countOfType(EntityFlags.Food) > 0 || !storage.anyEmptySlots())
+            if (!needsPortion(being.getNutrition().getValue(), mThreshold, GameplayConstants.NutritionRecoveryPerMeal) || storage.countOfType(EntityFlags.Food) > 0 || !storage.anyEmptySlots())
             {
                 setTarget(null);
                 return false;
