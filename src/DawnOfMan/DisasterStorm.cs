@@ -63,7 +63,7 @@ namespace DawnOfMan
             spawnThunder(target);
             // Higher intensity shortens the gap: at intensity 1 the period is 2 seconds, plus or
             // minus 1.
-            mTime = (mThunderPeriod * Mathf.Clamp01(2f - stormIntensity)) + mRandom.range(-ThunderVariance, ThunderVariance);
+            mTime = (mThunderPeriod * (2f - Mathf.Clamp01(stormIntensity))) + mRandom.range(-ThunderVariance, ThunderVariance);
         }
 
         public void spawnThunder(Vector3 target)

@@ -30,10 +30,9 @@ namespace DawnOfMan
 		{
 			base.tick (timeStep);
 			
-			// The penalty decays by one timestep per tick but never drops below timeStep itself,
-			// so it never reaches zero.
-			mRaiderSaveState.WallDistancePenalty = Mathf.Max (timeStep, mRaiderSaveState.WallDistancePenalty - timeStep);
-			mRaiderSaveState.GateDistancePenalty = Mathf.Max (timeStep, mRaiderSaveState.GateDistancePenalty - timeStep);
+			// The penalty decays by one timestep per tick down to zero.
+			mRaiderSaveState.WallDistancePenalty = Mathf.Max (0f, mRaiderSaveState.WallDistancePenalty - timeStep);
+			mRaiderSaveState.GateDistancePenalty = Mathf.Max (0f, mRaiderSaveState.GateDistancePenalty - timeStep);
 		}
 		
 		public override OutfitColors getOutfitColors ()

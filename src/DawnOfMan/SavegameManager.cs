@@ -99,8 +99,7 @@ namespace DawnOfMan
 
 		private void onWrite(FileOpResult result, string errorMessage)
 		{
-			// Runs for deletes as well as saves, so the list used for naming and for the latest
-			// save follows every file operation.
+			// Refreshes the list used for naming and for the latest save after each save.
 			GameApi.Instance.getFileHelper().listFiles("Saves", onFilesListed);
 			// Show the result to the player
 			if(result == FileOpResult.Success)
@@ -231,7 +230,12 @@ namespace DawnOfMan
 
 		public void deleteSave(string name)
 		{
-			GameApi.Instance.getFileHelper().delete("Saves", name, onWrite);
+			GameApi.Instance.getFileHelper().delete("Saves", name, onDelete);
+		}
+
+		private void onDelete(FileOpResult result, string errorMessage)
+		{
+			GameApi.Instance.getFileHelper().listFiles("Saves", onFilesListed);
 		}
 
 		/// <summary>

@@ -519,8 +519,8 @@ namespace DawnOfMan
 							nearestMinableDist = dist;
 						}
 					}
-					// Assumes at least one minable was found in range, because nearestMinable
-					// stays null otherwise.
+					if(nearestMinable == null)
+						throw new GameException("Could not find minable " + mState.EntityType);
 					position = nearestMinable.getPosition();
 					break;
 				case MarkerType.NearestEntity:

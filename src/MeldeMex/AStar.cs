@@ -110,7 +110,11 @@ namespace MeldeMex
 			}
 
 			mOpenNodes.Clear();
-			openNode(mStartNode);
+			// Without a start or end node nothing is opened, so the path comes out Blocked.
+			if(mStartNode != null && mEndNode != null)
+			{
+				openNode(mStartNode);
+			}
 
 			if((flags & PathingFlags.FastMode) != 0)
 			{
@@ -124,8 +128,10 @@ namespace MeldeMex
 			}
 			
 			mMaxIterations = mUpdateIterations[mUpdateIterations.Length-1];
-			// A null start node throws here, before the Blocked check below is reached.
-			mStartNode.getAStarData().setHScore(heuristic(mStartNode, mEndNode, mHeuristicWeights[0]));
+			if(mStartNode != null && mEndNode != null)
+			{
+				mStartNode.getAStarData().setHScore(heuristic(mStartNode, mEndNode, mHeuristicWeights[0]));
+			}
 			mUpdateIndex = 0;
 			mIterationCount = 0;
 			mPath = new NavigationPath(endPosition, mEndNode, mFlags);

@@ -210,8 +210,7 @@ namespace MeldeMex
             string antivirus = string.Empty;
             if (Util.anyInstalled(new string[] { "Bitdefender", "Avast", "ESET", "Symantec", "AVG", "Avira", "Kaspersky", "McAfee", "Panda", "Trend Micro" }, ref antivirus))
             {
-                // This line gets no trailing newline, unlike the others.
-                info += "Antivirus detected: " + antivirus;
+                info += "Antivirus detected: " + antivirus + Environment.NewLine;
             }
 
             if (Application.genuineCheckAvailable && !Application.genuine)

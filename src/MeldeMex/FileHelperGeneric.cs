@@ -125,10 +125,16 @@ namespace MeldeMex
                         errorMessage = e.Message;
                     }
                 } else if (op is FileOpDelete) {
-                    // Deleting a missing file is not an error here.
-                    File.Delete(path);
+                    try {
+                        // Deleting a missing file is not an error here.
+                        File.Delete(path);
 
-                    success1 = true;
+                        success1 = true;
+                    } catch (IOException e) {
+                        errorMessage = e.Message;
+                    } catch (UnauthorizedAccessException e) {
+                        errorMessage = e.Message;
+                    }
                 } else {
                     throw new Exception("Unhandled FileOp type");
                 }

@@ -11,12 +11,13 @@ namespace MeldeMex {
 
         private int mDelay;
         private bool mIsInitialised;
+        private Timer mInitTimer;
 
         public FileHelperGenericEmulateAsync(string[] registeredFolders, int asyncDelayMs = 1000):base(registeredFolders)
         {
             mDelay = asyncDelayMs;
-            // A period of -1 fires once. The timer object is not kept anywhere.
-            new Timer(obj => {
+            // A period of -1 fires once. The timer is kept, so it is not collected before it fires.
+            mInitTimer = new Timer(obj => {
                 mIsInitialised = true;
             }, null, mDelay, -1);
         }

@@ -55,9 +55,8 @@ namespace MeldeMex
                 
                 float height = texture.height;
                 
-                // Half the width is used as a vertical offset, which centres the arrow only when
-                // the start element is square.
-                float y = mStart.getPosition().y + width * 0.5f - height * 0.5f; 
+                // Centred on the vertical middle of the start element.
+                float y = mStart.getPosition().y + mStart.getSize().y * 0.5f - height * 0.5f; 
                 
                 // Spans the gap from the right edge of the start element to the left edge of the
                 // end element.

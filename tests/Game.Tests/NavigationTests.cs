@@ -74,6 +74,16 @@ namespace Game.Tests
             NavigationPath partial = findPath(graph, 50f, 40f, 70f, 40f, PathingFlags.FastMode);
             Assert.True(partial.isPartial());
             Assert.True(partial.anyNodes());
+
+            // With no active node left, neither end has a node and the path is Blocked.
+            for (int z = 0; z <= 80; z += 2)
+            {
+                for (int x = 0; x <= 80; x += 2)
+                {
+                    graph.findNearestAnyNode(new Vector3(x, 0f, z)).setActive(false);
+                }
+            }
+            Assert.Equal(NavigationPath.Status.Blocked, findPath(graph, 10f, 20f, 40f, 20f, PathingFlags.None).getStatus());
         }
 
         [Fact]

@@ -188,8 +188,8 @@ namespace Game.Tests
                 {
                     raider.tick(1f);
                 }
-                Assert.Equal(1f, raider.getWallDistancePenalty());
-                Assert.Equal(1f, raider.getGateDistancePenalty());
+                Assert.Equal(0f, raider.getWallDistancePenalty());
+                Assert.Equal(0f, raider.getGateDistancePenalty());
 
                 PhysicalEntity outfit = raider.findItem(EntityFlags.Clothing);
                 Assert.Equal("skins_outfit", outfit.getEntityType().getId());
