@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace DawnOfMan
 {
@@ -39,20 +38,18 @@ namespace DawnOfMan
         private static Resource findResource(Being being, SlotStorage storage)
         {
             Resource nearest = null;
-            float nearestDistance = float.MaxValue;
             List<Entity> entities = EntityManager.CurrentInstance.getEntities();
             for (int i = 0; i < entities.Count; i++)
             {
                 Resource resource = entities[i] as Resource;
                 if (resource == null || resource.getParent() != null || !resource.isActive() || resource.isLocked() || resource.getTargeterCount() > 0 ||
-                    Vector3.Distance(being.getPosition(), resource.getPosition()) >= nearestDistance || !storage.canStoreEntity(resource.getPhysicalEntityType()))
+                    !EntityManager.isNearer(being.getPosition(), resource, nearest) || !storage.canStoreEntity(resource.getPhysicalEntityType()))
                 {
                     continue;
                 }
                 if (EntityManager.CurrentInstance.findNearestStore(resource.getPosition(), being.getTeam(), resource.getPhysicalEntityType()) != null)
                 {
                     nearest = resource;
-                    nearestDistance = Vector3.Distance(being.getPosition(), resource.getPosition());
                 }
             }
             return nearest;

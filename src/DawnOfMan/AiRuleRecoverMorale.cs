@@ -30,16 +30,14 @@ namespace DawnOfMan
                 return false;
             }
             Structure nearest = null;
-            float nearestDistance = float.MaxValue;
             List<Entity> entities = EntityManager.CurrentInstance.getEntities();
             for (int i = 0; i < entities.Count; i++)
             {
                 Structure structure = entities[i] as Structure;
                 if (structure != null && structure.isBuilt() && structure.getTeam() == being.getTeam() && structure.getStructureType().getMoraleRestoreCooldown() > 0f &&
-                    !resident.hasMoraleCooldown(structure.getStructureType()) && (structure.getPosition() - being.getPosition()).magnitude < nearestDistance)
+                    !resident.hasMoraleCooldown(structure.getStructureType()) && EntityManager.isNearer(being.getPosition(), structure, nearest))
                 {
                     nearest = structure;
-                    nearestDistance = (structure.getPosition() - being.getPosition()).magnitude;
                 }
             }
             if (nearest == null)

@@ -489,7 +489,7 @@ namespace DawnOfMan
         /// <summary>
         /// Whether entity is nearer to position than nearest (or there is no nearest yet).
         /// </summary>
-        private static bool isNearer(Vector3 position, PhysicalEntity entity, PhysicalEntity nearest)
+        public static bool isNearer(Vector3 position, PhysicalEntity entity, PhysicalEntity nearest)
         {
             return nearest == null || Vector3.Distance(position, entity.getPosition()) < Vector3.Distance(position, nearest.getPosition());
         }
