@@ -264,7 +264,7 @@ namespace DawnOfMan
 
                 if(Mathf.Abs(mPitchAcceleration) > MinDisplacement)
                 {
-                    float pitchDelta = -mPitchAcceleration * timeStep * 60;
+                    float pitchDelta = -mPitchAcceleration * timeStep * PitchStep;
 
                     float postPitch = Mathf.Clamp(mCamera.getCurrentPitch() + pitchDelta, MinPitch, MaxPitch);
 

@@ -196,13 +196,13 @@ namespace DawnOfMan
         {
             // The low 6 bits spread entities over 64 tick groups, so for example ids 5 and 69
             // share a group.
-            return mSaveState.Id & 0x3f;
+            return mSaveState.Id & GameConstants.TickTimeSlicingMask;
         }
 
         public int getSlicedUpdateId()
         {
             // The low 3 bits spread sliced updates over 8 groups.
-            return mSaveState.Id & 0x7;
+            return mSaveState.Id & GameConstants.UpateTimeSlicingMask;
         }
     }
 }

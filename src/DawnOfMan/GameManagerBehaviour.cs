@@ -13,7 +13,7 @@ namespace DawnOfMan {
         /// <summary>
         /// GameStateGame spreads its heavy ticks over this many fixed frames.
         /// </summary>
-        private const int FixedFrameCycle = 64;
+        private const int FixedFrameCycle = GameConstants.TickTimeSlicing;
 
         private int mFixedFrameIndex;
 

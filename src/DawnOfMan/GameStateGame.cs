@@ -592,10 +592,10 @@ namespace DawnOfMan {
             float heightSpacing = 1.0f * terrainSize.x / (mSaveState.TerrainManager.getHeightMapSize() - 1.0f);
             // Snaps the 256 margin down to a heightmap sample so graph nodes fall on samples.
             // Example: with spacing 3, 256 % 3 = 1, giving 255.
-            float position = 256.0f - 256.0f % heightSpacing;
+            float position = TerrainMargin - TerrainMargin % heightSpacing;
             // The graph covers the terrain minus a 256 band on each side, the same band the camera
             // is held out of.
-            mNavigationGraph.init(new Vector2(position, position), new Vector2(position + terrainSize.x - 512.0f, position + terrainSize.x - 512.0f), heightSpacing,
+            mNavigationGraph.init(new Vector2(position, position), new Vector2(position + terrainSize.x - 2 * TerrainMargin, position + terrainSize.x - 2 * TerrainMargin), heightSpacing,
                 TerrainConstants.TerrainLayerIndex, TerrainConstants.WaterPlaneLayerIndex, TerrainManager.CurrentInstance.getTerrain().hasEdibleDetail);
         }
 
@@ -637,8 +637,8 @@ namespace DawnOfMan {
 
             // Scales per-step time to the cycle of frame slots, so a tick run once per cycle gets
             // the whole cycle's time. Example: a 1/64 step gives a coefficient of 1.
-            float timeStepCoef = timeStep * 64.0f;
-            float gameDeltaCoef = gameDelta * 64.0f;
+            float timeStepCoef = timeStep * GameConstants.TickTimeSlicing;
+            float gameDeltaCoef = gameDelta * GameConstants.TickTimeSlicing;
 
             // Heavy per-manager ticks are spread out so each frame index runs at most one of them;
             // index 15 and indexes above 18 run none.

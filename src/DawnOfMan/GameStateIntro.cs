@@ -42,7 +42,7 @@ namespace DawnOfMan {
             // Alpha over the 5 second intro: fades in over the first second (at 4.5 left, alpha
             // 0.5), stays at 1, and fades out over the last second.
             if (mIntroTime > 4.0f) {
-                logoAlpha = 5.0f - mIntroTime;
+                logoAlpha = Intro - mIntroTime;
             }
             else if (mIntroTime < 1.0f) {
                 logoAlpha = mIntroTime;

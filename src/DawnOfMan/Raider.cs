@@ -81,7 +81,7 @@ namespace DawnOfMan
 
 			// Every raider death lifts morale of residents within 30 units by 0.25, whether or not
 			// the raid is over.
-			entityManager.offsetResidentMorale (getPosition (), 30, 0.25f);
+			entityManager.offsetResidentMorale (getPosition (), GameplayConstants.MoraleKillRecoveryRadius, GameplayConstants.MoraleKillRecovery);
 		}
 		
 		public float getWallDistancePenalty ()

@@ -170,7 +170,7 @@ namespace DawnOfMan
 			}
 			
 			// A death lowers morale of residents within 20 units by 0.2.
-			EntityManager.CurrentInstance.offsetResidentMorale (getPosition (), 20, -0.2f);
+			EntityManager.CurrentInstance.offsetResidentMorale (getPosition (), GameplayConstants.MoraleDeathDecayRadius, -GameplayConstants.MoraleDeathDecay);
 		}
 		
 		public override void onBirth ()

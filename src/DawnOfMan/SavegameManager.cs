@@ -8,7 +8,7 @@ namespace DawnOfMan
 {
 	public class Savegame
 	{
-		public int Version = 30;
+		public int Version = Definitions.SavegameVersion;
 		public string ScenarioId;
 		public int Population;
 		public string SettlementName;

@@ -111,7 +111,7 @@ namespace DawnOfMan
 				mTraderSaveState.IdleTime += timeStep;
 				
 				// A trader left idle for more than 240 time units gives up and is marked done.
-				if (mTraderSaveState.IdleTime > 240) {
+				if (mTraderSaveState.IdleTime > GameplayConstants.TraderWaitTime) {
 					done ();
 				}
 			}
@@ -127,13 +127,13 @@ namespace DawnOfMan
 			string outfitType;
 			
 			if (KnowledgeManager.CurrentInstance.getSuperEra () == SuperEra.MetalAge) {
-				if (SeasonManager.CurrentInstance.getTemperature () < 15) {
+				if (SeasonManager.CurrentInstance.getTemperature () < GameplayConstants.ColdTemperature) {
 					outfitType = "wool_outfit";	
 				} else {
 					outfitType = "linen_outfit";
 				}
 			} else {
-				if (SeasonManager.CurrentInstance.getTemperature () < 15) {
+				if (SeasonManager.CurrentInstance.getTemperature () < GameplayConstants.ColdTemperature) {
 					outfitType = "skins_outfit";
 				} else {
 					outfitType = "leather_outfit";

@@ -603,7 +603,7 @@ namespace DawnOfMan
 
         public override Vector2i getCellSize()
         {
-            return new Vector2i(1, 1);
+            return Constants.Vector2iOne;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace MeldeMex
 		{}
 
 		//--------------------------------------------------------------------------
-		public NavigationPath calculatePath(string requestId, NavigationGraph graph, Vector3 startPosition, NavigationNode startNode, Vector3 endPosition, NavigationNode endNode, PathingFlags flags, float unblockRadius = 20.0f)
+		public NavigationPath calculatePath(string requestId, NavigationGraph graph, Vector3 startPosition, NavigationNode startNode, Vector3 endPosition, NavigationNode endNode, PathingFlags flags, float unblockRadius = UnblockRadius)
 		{
 			// A request made while a search is running is refused with null.
 			if(mBusy)

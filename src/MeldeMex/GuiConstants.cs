@@ -18,7 +18,7 @@ namespace MeldeMex
 
         public const float ReferenceHeight = 1080.0f;
         
-        public const float ReferenceHeightInv = 1.0f / 1080.0f;
+        public const float ReferenceHeightInv = 1.0f / ReferenceHeight;
         
         private const float Margin = 12.0f;
         

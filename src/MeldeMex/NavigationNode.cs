@@ -174,7 +174,7 @@ namespace MeldeMex
         public int getColorIndex(NavigationColorType navigationColorType = NavigationColorType.Regular)
         {
             var color = mNavigationColors[(int) navigationColorType];
-            return color != null ? color.getIndex() : -1;
+            return color != null ? color.getIndex() : NavigationColor.InvalidIndex;
         }
 
         public void setNavigationColor(NavigationColorType navigationColorType, NavigationColor navigationColor)
