@@ -155,7 +155,6 @@ namespace DawnOfMan
                 }
             }
 
-            var scenario = TransientSingleton<Scenario>.CurrentInstance;
             for (var i = 0; i < mState.NextDisasters.Length; i++)
             {
                 var scenarioDisaster = mScenarioDisasters[i];

@@ -246,7 +246,7 @@ namespace DawnOfMan {
                     else {
                         // Each rebuild allocates a new texture. The old copy was released above,
                         // so the cache holds at most one copy per slot.
-                        resizedTextures[index] = Util.createResizedTexture((Texture2D)originalTexture, size.x, size.y);
+                        resizedTextures[index] = Util.createResizedTexture(originalTexture, size.x, size.y);
                     }
                 }
 

@@ -302,15 +302,14 @@ public class SlotStorage : SelfSerializable
     public void initState(SlotDefinition[] slotDefinitions, StorageRestriction[] storageRestrictions)
     {
         mStorageRestrictions = storageRestrictions;
-        int num = slotDefinitions.Length;
-        int num2 = 0;
-        for (int i = 0; i < num; i++)
+        int slotCount = 0;
+        for (int i = 0; i < slotDefinitions.Length; i++)
         {
-            num2 += slotDefinitions[i].Count;
+            slotCount += slotDefinitions[i].Count;
         }
         // Replaces any earlier array, so entities in old slots are no longer reachable from this
         // storage.
-        mSaveState.Slots = new Slot[num2];
+        mSaveState.Slots = new Slot[slotCount];
 
         if (storageRestrictions != null)
         {

@@ -30,7 +30,7 @@ namespace MeldeMex
             init(size, flags, 0.0f);
         }
 
-        public GuiLabel(Texture2D icon, GuiElementSize size, GuiFlags flags = GuiFlags.None) : this(icon, (string)null, size, flags)
+        public GuiLabel(Texture2D icon, GuiElementSize size, GuiFlags flags = GuiFlags.None) : this(icon, null, size, flags)
         {
         }
 
