@@ -17,11 +17,11 @@ namespace DawnOfMan
         {
         }
 
-        public virtual void update(float intensity)
+        public virtual void update(float timeStep)
         {
         }
 
-        public virtual void tick(float intensity)
+        public virtual void tick(float timeStep)
         {
         }
 

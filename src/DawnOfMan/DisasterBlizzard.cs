@@ -23,8 +23,8 @@ namespace DawnOfMan
         {
             base.init();
 
-            var mCamera = TransientSingleton<GameCamera>.CurrentInstance;
-            mBlizzardParticles = TransientSingleton<ParticleManager>.CurrentInstance.create(GlobalResources.getParticles(GlobalParticles.Blizzard), mCamera.getPosition() + mCamera.getDirection() * ZOffset);
+            var camera = TransientSingleton<GameCamera>.CurrentInstance;
+            mBlizzardParticles = TransientSingleton<ParticleManager>.CurrentInstance.create(GlobalResources.getParticles(GlobalParticles.Blizzard), camera.getPosition() + camera.getDirection() * ZOffset);
             // Emission starts at zero and rises with intensity, so snow fades in.
             mBlizzardParticles.setEmissionRatio(0);
             TransientSingleton<TerrainManager>.CurrentInstance.setWeather(Weather.Blizzard);
@@ -35,10 +35,10 @@ namespace DawnOfMan
 
         public override void update(float timeStep)
         {
-            var mCamera = TransientSingleton<GameCamera>.CurrentInstance;
+            var camera = TransientSingleton<GameCamera>.CurrentInstance;
             // Keeps the particle volume ZOffset units in front of the camera so snow always
             // surrounds the view.
-            mBlizzardParticles.setPosition(mCamera.getPosition() + mCamera.getDirection() * ZOffset);
+            mBlizzardParticles.setPosition(camera.getPosition() + camera.getDirection() * ZOffset);
             mBlizzardParticles.setEmissionRatio(TransientSingleton<DisasterManager>.CurrentInstance.getIntensity());
         }
 

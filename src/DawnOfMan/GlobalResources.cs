@@ -106,8 +106,8 @@ namespace DawnOfMan {
             }
 
             for (int i = 0; i < (int)GlobalModel.Count; ++i) {
-                var particle = (GlobalModel)i;
-                addModel(particle, "Main/Models/" + particle.ToString() + "/Prefab" + particle);
+                var model = (GlobalModel)i;
+                addModel(model, "Main/Models/" + model.ToString() + "/Prefab" + model);
             }
 
             for (int i = 0; i < (int)GlobalImage.Count; ++i) {

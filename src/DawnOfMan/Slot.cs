@@ -717,14 +717,14 @@ public class SlotStorage : SelfSerializable
             int count = slot.getAmount();
             for (int j = 0; j < count; ++j)
             {
-                Resource firstEntity = slot.getEntity(j) as Resource;
-                if (firstEntity != null && firstEntity.isLocked() == lockedState)
+                Resource resource = slot.getEntity(j) as Resource;
+                if (resource != null && resource.isLocked() == lockedState)
                 {
                     if (entityAmounts == null)
                     {
                         entityAmounts = new EntityAmounts();
                     }
-                    entityAmounts.add(firstEntity.getResourceType(), 1);
+                    entityAmounts.add(resource.getResourceType(), 1);
                 }
             }
         }

@@ -102,7 +102,7 @@ namespace MeldeMex
             bool success = true;
             string errorMessage = null;
             foreach (var op in ops) {
-                bool success1 = false;
+                bool opSuccess = false;
                 string path = folder + Slash + op.Filename;
                 if (op is FileOpSave) {
                     try {
@@ -118,7 +118,7 @@ namespace MeldeMex
                         File.Delete(path);
                         File.Move(filenameTemp, path);
 
-                        success1 = true;
+                        opSuccess = true;
                     } catch (IOException e) {
                         errorMessage = e.Message;
                     } catch (UnauthorizedAccessException e) {
@@ -129,7 +129,7 @@ namespace MeldeMex
                         // Deleting a missing file is not an error here.
                         File.Delete(path);
 
-                        success1 = true;
+                        opSuccess = true;
                     } catch (IOException e) {
                         errorMessage = e.Message;
                     } catch (UnauthorizedAccessException e) {
@@ -139,7 +139,7 @@ namespace MeldeMex
                     throw new Exception("Unhandled FileOp type");
                 }
 
-                success = success && success1;
+                success = success && opSuccess;
             }
 
             var result = success ? FileOpResult.Success : FileOpResult.Error;
