@@ -65,6 +65,17 @@ namespace Game.Tests
             return all<Structure>().Single(s => s.getStructureType().getId() == "stockpile");
         }
 
+        /// <summary>
+        /// Destroys every resource but the tools, so the goods a test spawns are the only ones.
+        /// </summary>
+        private static void destroyStartingGoods()
+        {
+            foreach (Resource goods in all<Resource>().Where(r => !r.hasAnyFlag(EntityFlags.Tool)))
+            {
+                EntityManager.CurrentInstance.destroyPhysicalEntity(goods);
+            }
+        }
+
         [Fact]
         public void ResidentsCarryTheStartingGoodsIntoTheStockpileCondensedAndLeaveWhatItRefusesOrHasNoRoomFor()
         {
@@ -168,10 +179,7 @@ namespace Game.Tests
             {
                 start(game);
                 // The starting goods are used up, so the stockpile has room for the cargo.
-                foreach (Resource goods in all<Resource>().Where(r => !r.hasAnyFlag(EntityFlags.Tool)))
-                {
-                    EntityManager.CurrentInstance.destroyPhysicalEntity(goods);
-                }
+                destroyStartingGoods();
                 Transport sledge = all<Transport>().Single();
                 List<Resource> cargo = new List<Resource> { spawn<Resource>("wood"), spawn<Resource>("stone") };
                 cargo.ForEach(r => sledge.getSlotStorage().addItem(r));
@@ -237,10 +245,7 @@ namespace Game.Tests
             {
                 start(game);
                 // The starting goods are used up, so the meat is the only thing to store.
-                foreach (Resource goods in all<Resource>().Where(r => !r.hasAnyFlag(EntityFlags.Tool)))
-                {
-                    EntityManager.CurrentInstance.destroyPhysicalEntity(goods);
-                }
+                destroyStartingGoods();
                 Animal goat = spawn<Animal>("wild_goat");
                 goat.setPosition(goat.getPosition() + new Vector3(8f, 0f, 0f));
                 goat.kill(DeathType.Combat);
